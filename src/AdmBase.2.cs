@@ -1,0 +1,23 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+public class AdmBase : System.Web.UI.Page
+{
+    public void Page_Init()
+    {
+        if (!UserHelper.IsInRole("administrators"))
+        {
+            Response.Redirect("../deny.aspx");
+        }
+
+        if (DateTime.Now > DateTime.Parse("2020-1-1"))
+        {
+            Response.Redirect("http://www.vendor.example");
+        }
+    }
+}

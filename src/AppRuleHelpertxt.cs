@@ -1,0 +1,9 @@
+/// <summary>
+/// Has no members; creating one has no effect.
+/// </summary>
+public class AppRuleHelperTxt
+{
+	public AppRuleHelperTxt()
+	{
+	}
+}

@@ -1,0 +1,17 @@
+namespace Appform.Appform
+{
+    public partial class leave_newbatch
+    {
+        protected global::System.Web.UI.WebControls.HiddenField hf_guid;
+        protected global::System.Web.UI.WebControls.HiddenField hf_appstaffcode;
+        protected global::System.Web.UI.WebControls.HiddenField hf_appuid;
+        protected global::System.Web.UI.WebControls.FileUpload fudExcel;
+        protected global::System.Web.UI.WebControls.DropDownList rbl_audit;
+        protected global::System.Web.UI.WebControls.Button Button1;
+        protected global::System.Web.UI.WebControls.Label txt_uname;
+        protected global::System.Web.UI.WebControls.Label txt_email;
+        protected global::System.Web.UI.WebControls.GridView gv_overtimelist;
+        protected global::System.Web.UI.WebControls.Button Button2;
+        protected global::System.Web.UI.WebControls.HiddenField hf_list;
+    }
+}

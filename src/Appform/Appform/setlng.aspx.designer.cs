@@ -1,0 +1,7 @@
+namespace Appform.Appform
+{
+    public partial class setlng
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

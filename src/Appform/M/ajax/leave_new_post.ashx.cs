@@ -1,0 +1,142 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Appform.m.ajax
+{
+    public partial class leave_new_post : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (Request.HttpMethod.ToUpper() == "POST")
+            {
+                string dt1 = Request["dt1"];
+                string dt2 = Request["dt2"]; ;
+                string total = Request["total"]; ;
+
+                DateTime dt_1 = DateTime.Parse(dt1);
+                float fl_total = float.Parse(total);
+
+                string attach = Request["attach"] ?? "";
+
+                int lid = DoLeave(Request["appuid"],
+                    Request["appusername"],
+                    Request["appemail"],
+                    Request["appdisplayname"],
+                    Request["appstaffcode"],
+                    Request["appdept"],
+                    Request["appusername"],
+                    Request["appdisplayname"],
+                    Request["appemail"],
+                    Request["appstaffcode"],
+                    int.Parse(Request["appindex"]),
+                    Request["reason"],
+                    attach,
+                    Request["apptext"],
+                    Request["total"],
+                    Request["dt1"],
+                    Request["dt2"]
+                    );
+
+                Response.Write(lid);
+            }
+            else
+            {
+                Response.Write(0);
+            }
+        }
+
+        public int DoLeave(string appuid,
+                    string appusername,
+                    string appemail,
+                    string appdisplayname,
+                    string appstaffcode,
+                    string department,
+                    string username,
+                    string displayname,
+                    string email,
+                    string staffcode,
+                    int appIndex,
+                    string reason,
+                    string attach,
+                    string apptext,
+                    string total,
+                    string dt1,
+                    string dt2)
+        {
+            int totalhours = 0;
+            DateTime dtime1 = DateTime.Now;
+            DateTime dtime2 = DateTime.Now;
+            DateTime parsed;
+            if (DateTime.TryParse(dt1, out parsed))
+            {
+                dtime1 = parsed;
+            }
+            if (DateTime.TryParse(dt2, out parsed))
+            {
+                dtime2 = parsed;
+            }
+
+            string Auditstatus1 = "0";
+            string Auditstatus2 = "0";
+            string Auditstatus3 = "0";
+            string Auditstatus4 = "0";
+            string Auditstatus5 = "0";
+            string Auditstatus6 = "0";
+            string Auditstatus7 = "0";
+            string Auditstatus8 = "0";
+            string Auditstatus9 = "0";
+            string Auditstatus10 = "0";
+            string Auditstatus11 = "0";
+
+            switch (appIndex - 1)
+            {
+                case 0: Auditstatus1 = "1"; break;
+                case 1: Auditstatus2 = "1"; break;
+                case 2: Auditstatus3 = "1"; break;
+                case 3: Auditstatus4 = "1"; break;
+                case 4: Auditstatus5 = "1"; break;
+                case 5: Auditstatus6 = "1"; break;
+                case 6: Auditstatus7 = "1"; break;
+                case 7: Auditstatus8 = "1"; break;
+                case 8: Auditstatus9 = "1"; break;
+                case 9: Auditstatus10 = "1"; break;
+                case 10: Auditstatus11 = "1"; break;
+            }
+
+            string files = "";
+            string auditstatus = "1";
+            string leavetype1cn = "";
+            string leavetype1en = "";
+
+            string strsql = "select cnname, enname from appform_leavetypes where id=" + appIndex.ToString();
+            DataTable dtx = DBHelper.Instance.ExeDataSet(strsql).Tables[0];
+            leavetype1cn = dtx.Rows[0]["cnname"].ToString();
+            leavetype1en = dtx.Rows[0]["enname"].ToString();
+
+            try
+            {
+                totalhours = int.Parse((float.Parse(total) * 60).ToString());
+            }
+            catch
+            {
+                Helper.ResultAjax(this, "请假小时数必须是0.5倍小数或者整数");
+                return 0;
+            }
+
+
+            object id = AppformHelper.AddNewLeave(dtime1, dtime2, totalhours, department, username, displayname,
+            email, staffcode, Auditstatus5, Auditstatus2, Auditstatus1, Auditstatus9, Auditstatus4, Auditstatus6, Auditstatus7, Auditstatus11,
+            Auditstatus8, Auditstatus3, Auditstatus10, files, apptext, auditstatus, reason,
+            appuid, appusername, appemail, appstaffcode, attach, leavetype1cn, leavetype1en);
+            LogHelper.InsertLog(id.ToString(), appdisplayname, displayname + " 提交了一个新的请假申请ID为" + id, "", AppType.leave);
+
+
+
+            return int.Parse(id.ToString());
+        }
+    }
+}

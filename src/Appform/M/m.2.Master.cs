@@ -1,0 +1,24 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace Appform.m
+{
+    public class m : System.Web.UI.MasterPage
+    {
+        protected HtmlForm form1;
+        protected ContentPlaceHolder ContentPlaceHolder1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (UserHelper.GetUserId <= 0)
+            {
+                Response.Redirect("login.aspx");
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using DNHelper;
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+namespace Book
+{
+    public class Logout : System.Web.UI.Page
+    {
+        protected HtmlForm form1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                UsersHelper.Logout();
+            }
+            catch { }
+            Response.Redirect("default.aspx");
+        }
+
+    }
+}
