@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI.WebControls;
-using EeekSoft.Web.PopupWin;
 using System.Net;
 using System.IO;
 using System.Globalization;

@@ -10,14 +10,8 @@ using System.Web.UI.WebControls;
 
 namespace Worklog
 {
-    public class chagepwd : System.Web.UI.Page
+    public partial class chagepwd : System.Web.UI.Page
     {
-        protected HtmlHead Head1;
-        protected HtmlForm form1;
-        protected TextBox pwd;
-        protected Button btn_submit;
-        protected RequiredFieldValidator RequiredFieldValidator3;
-
         protected void Page_Load(object sender, EventArgs e)
         {
         }

@@ -174,6 +174,7 @@ public partial class AuditingList : System.Web.UI.Page
                 }
             }
             Helper.Result( (Page)this, "申请流程完成", "AuditingList.aspx" );
+            return;
         }
         if (isoverime)
         {

@@ -12,20 +12,8 @@ using System.IO;
 
 namespace Appform.Appform
 {
-    public class Batchovertime_new : System.Web.UI.Page
+    public partial class Batchovertime_new : System.Web.UI.Page
     {
-        protected HiddenField hf_guid;
-        protected HiddenField hf_appstaffcode;
-        protected HiddenField hf_appuid;
-        protected FileUpload fudExcel;
-        protected DropDownList rbl_audit;
-        protected Button Button3;
-        protected Label txt_uname;
-        protected Label txt_email;
-        protected GridView gv_overtimelist;
-        protected Button Button2;
-        protected HiddenField hf_list;
-
         protected void Page_Load(object sender, EventArgs e)
         {
             if (!this.Page.IsPostBack)

@@ -263,8 +263,8 @@ namespace Appform.Appform
                     // Staff rows start at row 5 (index 4), under the title, legend, month and day
                     // header rows. They follow the staffcode order of the totals query.
                     IRow dr1 = ws.CreateRow(4 + rowIndex);
-                    //前4个字段
-                    for (int i = 0; i < 4; i++)
+                    //前5个字段
+                    for (int i = 0; i < 5; i++)
                     {
 
                         dr1.HeightInPoints = 30;

@@ -8,7 +8,7 @@ using DNTUtils;
 
 namespace Appform.Appform
 {
-    public class CalLeaveTime : IHttpHandler
+    public class Handler_CalLeaveTime : IHttpHandler
     {
 
         public void ProcessRequest(HttpContext context)
@@ -111,7 +111,7 @@ namespace Appform.Appform
                     else
                     {
                       
-                        for (int i = 0; i <= (dt2 - dt1).Days; i++)
+                        for (int i = 0; i <= (dt2.Date - dt1.Date).Days; i++)
                         {
                             if (i == 0)//开始第1天
                             {
@@ -132,7 +132,7 @@ namespace Appform.Appform
 
 
                             }
-                            else if (i == (dt2 - dt1).Days)//结束最后一天
+                            else if (i == (dt2.Date - dt1.Date).Days)//结束最后一天
                             {
                                  
 

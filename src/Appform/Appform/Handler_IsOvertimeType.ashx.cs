@@ -8,7 +8,7 @@ using DNTUtils;
 
 namespace Appform.Appform
 {
-    public class CalOvertimeType : IHttpHandler
+    public class Handler_IsOvertimeType : IHttpHandler
     {
 
         public void ProcessRequest(HttpContext context)

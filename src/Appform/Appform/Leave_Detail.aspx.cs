@@ -78,6 +78,7 @@ namespace Appform.Appform
                         if (drowuser["staffcode"].ToString() != staffcode && drowuser["appstaffcode"].ToString() != staffcode)
                         {
                             Helper.Result(this, "无权查看其他用户的请假单", "default.aspx");
+                            return;
                         }
                     }
 

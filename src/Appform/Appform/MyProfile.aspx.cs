@@ -9,7 +9,7 @@ namespace Appform.Appform
     using DNTScripts;
 
 
-    public class MyProfile : System.Web.UI.Page
+    public partial class MyProfile : System.Web.UI.Page
     {
         protected HtmlHead Head1;
         protected HtmlForm form1;

@@ -194,6 +194,7 @@ namespace Appform.Appform
                         
                         //跳转回列表
                         Helper.Result(this, "申请流程完成", "AuditingList.aspx");
+                        return;
                     }
 
                 }

@@ -118,7 +118,7 @@ namespace Appform.Appform
                 string touser = ds2.Tables[0].Rows[0]["email"].ToString();
                 string username = ds2.Tables[0].Rows[0]["displayname"].ToString();
                 string msg = user + "提交了申请，等待" + username + "审批，留言：" + this.txt_msg.Text;
-                Appform.LogHelper.InsertLog(this.appid.ToString(), user, msg, "提交审批", uid.ToString(), touid, AppType.overtime);
+                LogHelper.InsertLog(this.appid.ToString(), user, msg, "提交审批", uid.ToString(), touid, AppType.overtime);
                 if (Helper.IsSendmail)
                 {
                     string title = "请求审批通知:" + user + " 请求审批ID为" + appid + "的加班单";

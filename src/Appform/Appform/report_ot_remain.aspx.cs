@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 
 namespace Appform.Appform
 {
-    public partial class Rpt_OT_Remain : System.Web.UI.Page
+    public partial class report_ot_remain : System.Web.UI.Page
     {
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -1,6 +1,6 @@
 namespace Appform.Appform
 {
-    public partial class Rpt_OT_Remain
+    public partial class report_ot_remain
     {
         protected global::System.Web.UI.HtmlControls.HtmlForm form1;
 

@@ -10,28 +10,8 @@ namespace Appform.Appform
     using System.Web.UI.HtmlControls;
     using DNTScripts;
 
-    public class Search : System.Web.UI.Page
+    public partial class Search : System.Web.UI.Page
     {
-        protected Panel pnl_leave;
-        protected Panel pnl_overtime;
-        protected RadioButtonList rbl_type;
-        protected RadioButtonList rbl_status;
-        protected RadioButtonList rbl_status2;
-        protected HtmlTableRow tr_type;
-        protected CheckBoxList rb_leavetype;
-        protected RadioButtonList rbl_timetype;
-        protected HtmlInputText txt_startdate;
-        protected HtmlInputText txt_enddate;
-        protected DropDownList ddl_dept;
-        protected TextBox txt_key;
-        protected Button Button3;
-        protected LinkButton ept;
-        protected Button btn_prev;
-        protected Button btn_today;
-        protected Button btn_next;
-        protected ListView lv_lists;
-        protected DataPager DataPager1;
-        protected HiddenField hf_ids;
 
         public bool isovertime = false;
         public bool isen = false;

@@ -10,10 +10,8 @@ namespace Appform.Appform
     using DNHelper;
     using DNTScripts;
 
-    public class setlng : System.Web.UI.Page
+    public partial class setlng : System.Web.UI.Page
     {
-        protected HtmlForm form1;
-
         protected void Page_Load(object sender, EventArgs e)
         {
            

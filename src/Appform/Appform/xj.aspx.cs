@@ -10,11 +10,8 @@ namespace Appform.Appform
     using DNTScripts;
     
 
-    public class xj : System.Web.UI.Page
+    public partial class xj : System.Web.UI.Page
     {
-        protected HtmlForm form1;
-        protected Button Button1;
-
         protected void Page_Load(object sender, EventArgs e)
         {
         

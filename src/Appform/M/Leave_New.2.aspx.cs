@@ -13,74 +13,9 @@ using DNHelper;
 
 namespace Appform.M
 {
-    public class Leave_New : System.Web.UI.Page
+    public partial class Leave_New : System.Web.UI.Page
     {
-        protected Literal lt_dept;
-        protected Literal lt_loginname;
-        protected Literal lt_displayname;
-        protected Literal lt_email;
-        protected Literal lt_staffcode;
-        protected Literal lt_remain;
-        protected DropDownList ddl_type;
-        protected TextBox txt_reason;
         protected Button btn_submit;
-
-        public int uid = 0;
-        public string username = "";
-        public string initdt1 = "";
-        public string initdt2 = "";
-
-        protected void Page_Load(object sender, EventArgs e)
-        {
-            bool isen = LngHelper.IsEn;
-
-            this.uid = UserHelper.GetUserId ;
-            this.username = UserHelper.GetUserName;
-
-            if (isen) {
-                btn_submit.Text = "Submit";
-            }
-
-            if (!this.Page.IsPostBack)
-            {
-                string sql = " select  id, cnname from dbo.appform_leavetypes ; ";
-                sql += " select * from users_users where uid=" + this.uid + "; ";
-                sql += " select top 1 * from appform_workcalendar  ";
-                DataSet ds = DBHelper.Instance.ExeDataSet(sql);
-
-                ddl_type.DataSource = ds.Tables[0];
-                ddl_type.DataTextField = "cnname";
-                ddl_type.DataValueField = "id";
-                ddl_type.DataBind();
-
-                DataTable dtUser = ds.Tables[1];
-                if (dtUser.Rows.Count > 0)
-                {
-                    DataRow row = dtUser.Rows[0];
-                    lt_loginname.Text = row["username"].ToString();
-                    lt_displayname.Text = row["displayname"].ToString();
-                    lt_email.Text = row["email"].ToString();
-                    lt_staffcode.Text = row["staffcode"].ToString();
-                    lt_dept.Text = row["department"].ToString();
-                }
-
-                DataTable dtCalendar = ds.Tables[2];
-                if (dtCalendar.Rows.Count > 0)
-                {
-                    initdt1 = DateTime.Now.ToString("yyyy-MM-dd ") + dtCalendar.Rows[0]["dtfrom1"].ToString().Substring(0, 5);
-                    initdt2 = DateTime.Now.ToString("yyyy-MM-dd ") + dtCalendar.Rows[0]["dtto2"].ToString().Substring(0, 5);
-                }
-                else
-                {
-                    initdt1 = DateTime.Now.ToString("yyyy-MM-dd 08:00");
-                    initdt2 = DateTime.Now.ToString("yyyy-MM-dd 17:00");
-                }
-
-                string annual = AppformHelper.GetAnnualHour(DateTime.Now.Year, lt_loginname.Text, lt_staffcode.Text);
-                string remaindays = annual.Split('$')[0];
-                lt_remain.Text = (float.Parse(remaindays) * 8).ToString("0.00");
-            }
-        }
 
         protected void btn_submit_Click(object sender, EventArgs e)
         {
@@ -93,9 +28,9 @@ namespace Appform.M
 
             if (ddl_type.SelectedIndex == 0)
             {
-                if (totalhour22 > float.Parse(remain) * 8)
+                if (totalhour22 > float.Parse(remain))
                 {
-                    Helper.Result(this, "年休假不足，您还有" + float.Parse(remain) + "天年休假", "leave_new.aspx");
+                    Helper.Result(this, "年休假不足，您还有" + float.Parse(remain) / 8 + "天年休假", "leave_new.aspx");
                     return;
                 }
             }

@@ -1,0 +1,9 @@
+namespace Book.Admin
+{
+    public partial class Editroles
+    {
+        protected global::System.Web.UI.WebControls.GridView RoleList;
+        protected global::System.Web.UI.WebControls.Panel pnlAddRole;
+        protected global::System.Web.UI.WebControls.TextBox txtNewRole;
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+
+namespace Appform.Tests
+{
+    /// <summary>
+    /// The site in this process: an ASP.NET application domain over src/, as the host makes one, where a test's
+    /// code runs against the program's own classes, web.config and database.
+    /// </summary>
+    public static class Web
+    {
+        private static WebDomain domain;
+
+        public static string Root
+        {
+            get
+            {
+                string dir = Path.GetDirectoryName(typeof(Web).Assembly.Location);
+                while (!File.Exists(Path.Combine(dir, "Appform.csproj")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                return dir;
+            }
+        }
+
+        private static WebDomain Domain
+        {
+            get
+            {
+                if (domain == null)
+                {
+                    string src = Path.Combine(Root, "src") + "/";
+                    AppDomainSetup setup = new AppDomainSetup();
+                    setup.ApplicationBase = src;
+                    setup.PrivateBinPath = "bin";
+                    setup.PrivateBinPathProbe = "*";
+                    setup.ConfigurationFile = src + "web.config";
+                    setup.DynamicBase = Path.Combine(Root, ".run", "aspnet-tests");
+                    AppDomain d = AppDomain.CreateDomain("site", null, setup);
+                    d.SetData(".appDomain", "*");
+                    d.SetData(".appPath", src);
+                    d.SetData(".appVPath", "/");
+                    d.SetData(".appId", "tests");
+                    d.SetData(".domainId", "tests");
+                    d.SetData(".hostingVirtualPath", "/");
+                    d.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
+                    d.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+                    MethodInfo hosting = typeof(ApplicationHost).GetMethod("SetHostingEnvironment", BindingFlags.NonPublic | BindingFlags.Static);
+                    d.DoCallBack((CrossAppDomainDelegate)Delegate.CreateDelegate(typeof(CrossAppDomainDelegate), hosting));
+                    domain = (WebDomain)d.CreateInstanceFromAndUnwrap(typeof(WebDomain).Assembly.Location, typeof(WebDomain).FullName);
+                }
+                return domain;
+            }
+        }
+
+        /// <summary>
+        /// Runs the code in the site's domain. It may capture nothing (it crosses the domain by serialization).
+        /// </summary>
+        public static void Run(Action action)
+        {
+            Domain.Run(action);
+        }
+    }
+
+    public class WebDomain : MarshalByRefObject
+    {
+        public WebDomain()
+        {
+            string dir = Path.GetDirectoryName(GetType().Assembly.Location);
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(dir, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
+            HttpRuntime.ProcessRequest(new SimpleWorkerRequest("deny.aspx", "", new StringWriter()));
+        }
+
+        public void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.ToString());
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+}
