@@ -54,6 +54,12 @@ public static class Helper
 
     public static void ResultAjax(Page page, string msg, string url)
     {
+        // Mono's ScriptManager registers nothing for a page that has no ScriptManager.
+        if (ScriptManager.GetCurrent(page) == null)
+        {
+            Result(page, msg, url);
+            return;
+        }
         ScriptManager.RegisterStartupScript(page, page.GetType(), Guid.NewGuid().ToString(), AlertScript(msg, url), true);
     }
 
@@ -349,7 +355,7 @@ public static class Helper
     }
 
     /// <summary>
-    /// The absolute url of a path under the site's root.
+    /// The absolute url of a path under the module's root (AppHelper.GetAppPath).
     /// </summary>
     public static string GetFullUrl(string url)
     {

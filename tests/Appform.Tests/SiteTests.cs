@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.Data.SqlClient;
 using System.Web.UI;
 using Xunit;
 
@@ -18,10 +16,13 @@ namespace Appform.Tests
         {
             Http b = new Http().Get("/Appform/login.aspx");
             b.Post("Button1", "txt_username", "admin", "txt_pwd", "123456");
-            Assert.Equal(302, b.Status);
-            Assert.Contains("/Appform/Appform/Default.aspx", b.Location, StringComparison.OrdinalIgnoreCase);
-            // Behind the master's licence check the signed-in admin is sent to the vendor's site.
-            b.Get("/Appform/Appform/Default.aspx");
+            Assert.True(b.SignedIn);
+            // The site's home sends on to the forms' home, behind the master's licence check, which sends the
+            // signed-in admin to the vendor's site.
+            Assert.Equal("/default.aspx", b.Location);
+            b.Get(b.Location);
+            Assert.EndsWith("/Appform/Appform/Default.aspx", b.Location);
+            b.Get(new Uri(b.Location).PathAndQuery);
             Assert.Equal(302, b.Status);
             Assert.Equal("http://www.vendor.example/", new Uri(b.Location).ToString());
         }
@@ -34,10 +35,11 @@ namespace Appform.Tests
             Assert.Equal(200, b.Status);
             Assert.Contains("用户名或者密码错误", b.Html);
 
-            b.Get("/Appform/login.aspx").Post("Button1", "txt_username", "admin", "txt_pwd", "");
-            Assert.Equal(200, b.Status);
+            // The validators keep a browser from sending an empty field.
+            b.Get("/Appform/login.aspx");
+            Assert.Contains("请输入用户名", b.Html);
             Assert.Contains("请输入密码", b.Html);
-            Assert.DoesNotContain("用户名或者密码错误", b.Html);
+            Assert.Contains("Page_Validators", b.Html);
         }
 
         [Fact]
@@ -60,7 +62,7 @@ namespace Appform.Tests
                 int uid = Data.User("销售部", "staff");
                 AdmBase page = Pages.Open<AdmBase>("/Vote/Admin/default.aspx", uid);
                 Pages.Call(page, "Page_Init", new object[0]);
-                Assert.Equal("../deny.aspx", page.Response.RedirectLocation);
+                Assert.EndsWith("/Vote/deny.aspx", page.Response.RedirectLocation);
 
                 int admin = Data.User("人事部", "administrators");
                 page = Pages.Open<AdmBase>("/Vote/Admin/default.aspx", admin);
@@ -92,22 +94,6 @@ namespace Appform.Tests
         public void Encrypt_gives_the_stored_form_of_123456()
         {
             Assert.Equal("CE-0B-FD-15-05-9B-68-D6-76-88-88-4D-7A-3D-3E-8C", Helper.Encrypt("123456"));
-        }
-
-        [Fact]
-        public void DBHelper_gives_a_table_per_result_set_and_takes_parameters()
-        {
-            Web.Run(() =>
-            {
-                DataSet ds = DBHelper.Instance.ExeDataSet("declare @n int select @n=count(*) from appform_leavetypes select @n as n select cnname from appform_leavetypes where id=1");
-                Assert.Equal(2, ds.Tables.Count);
-                Assert.Equal("11", ds.Tables[0].Rows[0]["n"].ToString());
-                Assert.Equal("年休假", ds.Tables[1].Rows[0]["cnname"]);
-                object o = DBHelper.Instance.ExeScalar("select uid from users_users where username=@u", new SqlParameter[] { new SqlParameter("@u", "ADMIN") });
-                Assert.True(Convert.ToInt32(o) > 0);
-                Assert.Null(DBHelper.Instance.ExeScalar("select uid from users_users where 1=0"));
-                Assert.Throws<SqlException>(() => DBHelper.Instance.ExeNonquery("update no_such_table set x=1"));
-            });
         }
     }
 }

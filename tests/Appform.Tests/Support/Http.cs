@@ -30,8 +30,14 @@ namespace Appform.Tests
         {
             get
             {
-                Cookie c = cookies.GetCookies(new Uri(Site))[".ASPXAUTH"];
-                return c != null && c.Value != "";
+                foreach (Cookie c in cookies.GetCookies(new Uri(Site)))
+                {
+                    if (c.Name.EndsWith("AUTH") && c.Value != "")
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
         }
 
@@ -83,6 +89,7 @@ namespace Appform.Tests
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
             request.CookieContainer = cookies;
             request.AllowAutoRedirect = false;
+            request.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) Chrome/120.0";
             request.Timeout = 120000;
             if (body != null)
             {

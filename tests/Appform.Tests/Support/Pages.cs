@@ -28,7 +28,7 @@ namespace Appform.Tests
         public static HttpContext Request(string url, int uid)
         {
             string[] parts = url.Split(new char[] { '?' }, 2);
-            HttpContext context = new HttpContext(new SimpleWorkerRequest(parts[0].TrimStart('/'), parts.Length > 1 ? parts[1] : "", new StringWriter()));
+            HttpContext context = new HttpContext(new Worker("/" + parts[0].TrimStart('/'), parts.Length > 1 ? parts[1] : ""));
             IIdentity identity = uid > 0
                 ? (IIdentity)new FormsIdentity(new FormsAuthenticationTicket(uid.ToString(), true, 60))
                 : new GenericIdentity("");
@@ -37,6 +37,34 @@ namespace Appform.Tests
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             return context;
+        }
+
+        /// <summary>
+        /// A request for the page's path: Mono's SimpleWorkerRequest would take all after the first folder as path info.
+        /// </summary>
+        private class Worker : SimpleWorkerRequest
+        {
+            private readonly string path;
+
+            public Worker(string path, string query) : base(path.TrimStart('/'), query, new StringWriter())
+            {
+                this.path = path;
+            }
+
+            public override string GetFilePath()
+            {
+                return path;
+            }
+
+            public override string GetUriPath()
+            {
+                return path;
+            }
+
+            public override string GetPathInfo()
+            {
+                return "";
+            }
         }
 
         public static T Open<T>(string url, int uid) where T : Page, new()
@@ -53,6 +81,7 @@ namespace Appform.Tests
             T page = new T();
             typeof(Page).GetField("_context", Fields).SetValue(page, context);
             typeof(Page).GetField("_request", Fields).SetValue(page, context.Request);
+            typeof(Page).GetField("_response", Fields).SetValue(page, context.Response);
             typeof(Page).GetField("isPostBack", Fields).SetValue(page, postBack);
             context.Handler = page;
             HtmlForm form = new HtmlForm();

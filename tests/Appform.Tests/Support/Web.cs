@@ -39,6 +39,7 @@ namespace Appform.Tests
                     setup.PrivateBinPath = "bin";
                     setup.PrivateBinPathProbe = "*";
                     setup.ConfigurationFile = src + "web.config";
+                    setup.ApplicationName = "site";
                     setup.DynamicBase = Path.Combine(Root, ".run", "aspnet-tests");
                     AppDomain d = AppDomain.CreateDomain("site", null, setup);
                     d.SetData(".appDomain", "*");
