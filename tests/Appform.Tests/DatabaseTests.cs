@@ -83,9 +83,10 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                DBHelper.Instance.ExeNonquery("insert into appform_leavelists(fromdate,todate,totalhour,username,staffcode,app_sickleave,apptext,process,auditstatus) values('2031-5-6 8:00','2031-5-6 17:00',480,'fn','F1',1,'2',1,1)");
-                Assert.Equal(480, DBHelper.Instance.ExeScalar("select dbo.GetLeaveHoursByTypeId('fn','F1',2,2031)"));
-                Assert.Equal(0, DBHelper.Instance.ExeScalar("select dbo.GetLeaveHoursByTypeId('fn','F1',1,2031)"));
+                string sc = "F" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                DBHelper.Instance.ExeNonquery("insert into appform_leavelists(fromdate,todate,totalhour,username,staffcode,app_sickleave,apptext,process,auditstatus) values('2031-5-6 8:00','2031-5-6 17:00',480,'fn','" + sc + "',1,'2',1,1)");
+                Assert.Equal(480, DBHelper.Instance.ExeScalar("select dbo.GetLeaveHoursByTypeId('fn','" + sc + "',2,2031)"));
+                Assert.Equal(0, DBHelper.Instance.ExeScalar("select dbo.GetLeaveHoursByTypeId('fn','" + sc + "',1,2031)"));
             });
         }
 

@@ -12,5 +12,6 @@
         <li><a href="Leave_My.aspx"><asp:Label ID="lbl_leavelist" runat="server" Text="我的请假" /></a></li>
         <li><a href="Overtime_new.aspx"><asp:Label ID="lbl_overtimenew" runat="server" Text="加班申请" /></a></li>
         <li><a href="MyOvertime.aspx"><asp:Label ID="lbl_overtimelist" runat="server" Text="我的加班" /></a></li>
+        <li><a href="query.aspx">假期查询 / Balance</a></li>
     </ul>
 </asp:Content>

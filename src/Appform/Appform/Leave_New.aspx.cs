@@ -17,6 +17,7 @@ namespace Appform.Appform
         protected void Page_Load(object sender, EventArgs e)
         {
             uid = UserHelper.GetUserId;
+            isen = LngHelper.IsEn;
             if (!IsPostBack)
             {
                 bool b = Helper.GetWebconfig("allow_batch_leave").ToString() == "1";
@@ -67,11 +68,13 @@ namespace Appform.Appform
         protected void Button1_Click(object sender, EventArgs e)
         {
             
-           DateTime dastart= DateTime.Parse(txt_startdate.Text) ;
+           DateTime dastart;
+           DateTime.TryParse(txt_startdate.Text, out dastart);
             string hour = AppformHelper.GetAnnualHour(dastart.Year, txt_loginname.Text, txt_staffcode.Text);
             string yearavailablehour = hour.Split('$')[0];
             string yearallhour = hour.Split('$')[1];
-            float currenthour = float.Parse(txt_hours.Text);
+            float currenthour;
+            float.TryParse(txt_hours.Text, out currenthour);
             if (rbl_leavetypes.SelectedIndex == 0)//年假
             {
                 if (currenthour > float.Parse(yearavailablehour) *8)

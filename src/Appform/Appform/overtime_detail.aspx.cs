@@ -65,6 +65,7 @@ namespace Appform.Appform
                         if (dr["staffcode"].ToString() != exsit && dr["appstaffcode"].ToString() != exsit)
                         {
                             Helper.Result(this, "无权查看其他用户的请假单", "default.aspx");
+                            return;
                         }
                     }
                     this.lbl_deptname.Text = dr["department"].ToString();

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Appform.Appform.Handler_IsOvertimeType" %>
