@@ -121,7 +121,10 @@ public static class Helper
             settings.AppendChild(add);
         }
         add.SetAttribute("value", value);
-        doc.Save(path);
+        using (XmlTextWriter writer = new XmlTextWriter(path, new UTF8Encoding(false)))
+        {
+            doc.Save(writer);
+        }
         ConfigurationManager.RefreshSection("appSettings");
     }
 

@@ -265,7 +265,7 @@ CREATE TABLE dbo.users_users (
     isstaff      INT NULL CONSTRAINT DF_uu_isstaff DEFAULT 1,
     pinyin       NVARCHAR(50)  NULL,
     calid        INT           NULL,
-    loginname    NVARCHAR(50)  NULL
+    loginname    NVARCHAR(50)  NULL CONSTRAINT DF_uu_loginname DEFAULT (N'')
 )
 GO
 

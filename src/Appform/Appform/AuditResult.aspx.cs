@@ -128,7 +128,8 @@ namespace Appform.Appform
 
         protected void lv_lists_PagePropertiesChanging(object sender, PagePropertiesChangingEventArgs e)
         {
-
+            DataPager2.SetPageProperties(e.StartRowIndex, e.MaximumRows, false);
+            Bind();
         }
     }
 }

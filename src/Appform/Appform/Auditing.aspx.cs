@@ -135,6 +135,7 @@ namespace Appform.Appform
                     }
                 }
             }
+            if (form_ds.Tables[0].Rows.Count == 0) return;
             DataRow dr = form_ds.Tables[0].Rows[0];
             lbl_username.Text = dr["displayname"].ToString();
             lbl_fromdate.Text = DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm");

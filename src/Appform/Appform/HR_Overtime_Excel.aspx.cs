@@ -34,7 +34,7 @@ namespace Appform.Appform
         {
             // The name is unique only to the second and is used for both the sheet and the file in
             // ../temp.
-            string fname = DateTime.Now.ToString("Overtime_yyyyMMddHHmmss");
+            string fname = DateTime.Now.ToString("'Overtime_'yyyyMMddHHmmss");
             string strufu = "";
             string file = "";
             string filterstr = "";

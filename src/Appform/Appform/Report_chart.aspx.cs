@@ -62,14 +62,14 @@ namespace Appform.Appform
 
                 if (dept == "")
                 {
-                    j_sql = j_sql + "  select sum(totalhour)/480 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
-                    q_sql = q_sql + "  select sum(totalhour)/480 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
+                    j_sql = j_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
+                    q_sql = q_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
                 }
 
                 else
                 {
-                    j_sql = j_sql + "  select sum(totalhour)/480 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
-                    q_sql = q_sql + "  select sum(totalhour)/480 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
+                    j_sql = j_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
+                    q_sql = q_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
                 }
             }
             html = html + "</tr>";

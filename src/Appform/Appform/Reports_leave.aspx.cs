@@ -167,7 +167,7 @@ namespace Appform.Appform
                                     HtmlTableCell td = new HtmlTableCell();
                                     td.Attributes.Add("class", "cell");
                                     td.Attributes.Add("style", " background-color:red ");
-                                    td.Controls.Add(new LiteralControl(leavetype + "(" + man + "h)"));
+                                    td.Controls.Add(new LiteralControl(leavetype + "(" + man / 60.0 + "h)"));
                                     hr.Cells.Add(td);
                                 }
                                 else
@@ -201,7 +201,7 @@ namespace Appform.Appform
 
             string strsql = @" 
  
-select users_users.username as username, users_users.staffcode, SUM(TotalHour) as TotalHour  from users_users
+select users_users.username as username, users_users.staffcode, SUM(TotalHour)/60.0 as TotalHour  from users_users
  left join 
  
 (

@@ -18,6 +18,8 @@ namespace Appform.Tests
 
         private readonly CookieContainer cookies = new CookieContainer();
 
+        public CookieContainer Cookies { get { return cookies; } }
+
         public int Status;
         public string Location;
         public string Html;

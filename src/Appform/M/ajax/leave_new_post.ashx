@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Appform.m.ajax.leave_new_post" %>
