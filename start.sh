@@ -1,7 +1,9 @@
 #!/bin/bash
 # Starts the site: the stand-ins it needs from stubs/, then src/ under Mono (fastcgi-mono-server4) behind nginx on
 # 127.0.0.1, with a new database loaded from src/app_data/schema.sql. Prints the site's address.
-# PORT (default 8080) is the site's port; the database stand-in listens on 14330, as src/web.config says.
+# PORT (default 8080) is the site's port; the database stand-in listens on 14330, as src/web.config says; mail (SMTP
+# 2525, Exchange and WeChat Work on 2580, as src/app_data/email.xml and qywx_config.xml say) is written into .run/mail/;
+# the directory (web.config's ad_path, port 3389) has the one account aduser / Ad123456.
 set -e
 cd "$(dirname "$0")"
 ROOT=$(pwd)
@@ -19,14 +21,26 @@ if [ -n "$need" ]; then
 fi
 
 bash "$ROOT/stop.sh" >/dev/null 2>&1 || true
-dotnet build "$ROOT/Appform.csproj" -nologo -v q
-dotnet build "$ROOT/stubs/SqlServer" -nologo -v q -c Release -o "$RUN/sqlserver"
+mkdir -p "$ROOT/src/temp" "$ROOT/src/Appform/temp"
+dotnet build "$ROOT/Appform.csproj" -nologo -v q -clp:ErrorsOnly
+dotnet build "$ROOT/stubs/SqlServer" -nologo -v q -clp:ErrorsOnly -c Release -o "$RUN/sqlserver"
+dotnet build "$ROOT/stubs/Mail" -nologo -v q -clp:ErrorsOnly -c Release -o "$RUN/mailserver"
+dotnet build "$ROOT/stubs/Ldap" -nologo -v q -clp:ErrorsOnly -c Release -o "$RUN/ldapserver"
 
 rm -f "$RUN/appform.db"
 dotnet "$RUN/sqlserver/SqlServer.dll" 14330 "$RUN/appform.db" --init "$ROOT/src/app_data/schema.sql" > "$RUN/sqlserver.log" 2>&1 &
 echo $! > "$RUN/sqlserver.pid"
 for i in $(seq 1 100); do grep -q listening "$RUN/sqlserver.log" && break; sleep 0.2; done
 grep -q listening "$RUN/sqlserver.log" || { cat "$RUN/sqlserver.log"; exit 1; }
+
+rm -rf "$RUN/mail"
+dotnet "$RUN/mailserver/Mail.dll" 2525 2580 "$RUN/mail" > "$RUN/mail.log" 2>&1 &
+echo $! > "$RUN/mail.pid"
+dotnet "$RUN/ldapserver/Ldap.dll" 3389 dc=example,dc=com EXAMPLE aduser:Ad123456 > "$RUN/ldap.log" 2>&1 &
+echo $! > "$RUN/ldap.pid"
+for i in $(seq 1 50); do grep -q listening "$RUN/mail.log" && grep -q listening "$RUN/ldap.log" && break; sleep 0.2; done
+grep -q listening "$RUN/mail.log" || { cat "$RUN/mail.log"; exit 1; }
+grep -q listening "$RUN/ldap.log" || { cat "$RUN/ldap.log"; exit 1; }
 
 export MONO_IOMAP=all
 fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:9001 > "$RUN/mono.log" 2>&1 &

@@ -16,8 +16,18 @@ public static class ADHelper
         {
             using (DirectoryEntry entry = new DirectoryEntry(Helper.GetWebconfig("ad_path"), username, password))
             {
-                object bound = entry.NativeObject;
-                return true;
+                try
+                {
+                    // Binds with the account and reads the entry (Mono does not implement NativeObject).
+                    entry.RefreshCache();
+                    return true;
+                }
+                finally
+                {
+                    // Mono's LDAP client takes the process down when the connection is closed while its reader
+                    // thread is still taking the last reply in: let it settle first.
+                    System.Threading.Thread.Sleep(50);
+                }
             }
         }
         catch (Exception)
