@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 ./start.sh
-dotnet build tests/Appform.Tests -nologo -v q
+dotnet build tests/Appform.Tests -nologo -v q -clp:ErrorsOnly
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
 set +e
 MONO_IOMAP=all mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \

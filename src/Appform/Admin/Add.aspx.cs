@@ -90,7 +90,7 @@ namespace Appform.Admin
                 {
                     DBHelper.Instance.ExeNonquery(sql);
                     Session["selyear"] = this.txtyear.Text;
-                    Helper.Result(this, "操作成功", "AnnualLeave_List.aspx");
+                    Helper.Result(this, "操作成功", "List.aspx");
                 }
             }
         }

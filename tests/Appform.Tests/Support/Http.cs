@@ -73,7 +73,7 @@ namespace Appform.Tests
             StringBuilder body = new StringBuilder();
             foreach (string key in form)
             {
-                body.Append(Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(form[key]) + "&");
+                body.Append(WebUtility.UrlEncode(key) + "=" + WebUtility.UrlEncode(form[key]) + "&");
             }
             string action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>").Value, "action"));
             return Send(new Uri(new Uri(Url), action).PathAndQuery, body.ToString());

@@ -34,6 +34,9 @@ namespace Appform.Tests
                 if (domain == null)
                 {
                     string src = Path.Combine(Root, "src") + "/";
+                    // No file watching in this domain: when a settings page (through the started site) saves
+                    // web.config, ASP.NET would unload the domain, and each new one takes inotify instances.
+                    Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
                     AppDomainSetup setup = new AppDomainSetup();
                     setup.ApplicationBase = src;
                     setup.PrivateBinPath = "bin";
