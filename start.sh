@@ -43,6 +43,9 @@ grep -q listening "$RUN/mail.log" || { cat "$RUN/mail.log"; exit 1; }
 grep -q listening "$RUN/ldap.log" || { cat "$RUN/ldap.log"; exit 1; }
 
 export MONO_IOMAP=all
+# Mono's polling file watcher: the site restarts when web.config is saved, and inotify instances (128 a user)
+# would run out after some dozen restarts.
+export MONO_MANAGED_WATCHER=1
 fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:9001 > "$RUN/mono.log" 2>&1 &
 echo $! > "$RUN/mono.pid"
 

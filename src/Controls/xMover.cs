@@ -50,7 +50,10 @@ namespace Dotnetcms.Controls
             items.Clear();
             foreach (object o in (IEnumerable)source)
             {
-                items.Add(new ListItem(o.ToString(), o.ToString()));
+                if (o != null && o.ToString() != "")
+                {
+                    items.Add(new ListItem(o.ToString(), o.ToString()));
+                }
             }
         }
 
@@ -83,7 +86,8 @@ namespace Dotnetcms.Controls
                 + "for(var i=a.options.length-1;i>=0;i--){if(a.options[i].selected){var o=a.options[i];a.remove(i);b.add(new Option(o.text,o.value));}}}"
                 + "function xMoverKeep(id){var b=document.getElementById(id+'_rightlstbox'),v=[];"
                 + "for(var i=0;i<b.options.length;i++){v.push(encodeURIComponent(b.options[i].text)+'='+encodeURIComponent(b.options[i].value));}"
-                + "document.getElementById(id+'_right').value=v.join('&');return true;}", true);
+                + "document.getElementById(id+'_right').value=v.join('&');return true;}"
+                + "function AddListItem(l,t,v){for(var i=0;i<l.options.length;i++){if(l.options[i].value==v){return;}}l.add(new Option(t,v));}", true);
             Page.ClientScript.RegisterOnSubmitStatement(typeof(xMover), ClientID, "xMoverKeep('" + ClientID + "');");
         }
 

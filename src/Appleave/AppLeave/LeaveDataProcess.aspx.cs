@@ -32,7 +32,7 @@ namespace Appleave.AppLeave
         protected void gv_leavedata_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int id = Convert.ToInt32(gv_leavedata.DataKeys[e.RowIndex].Value);
-            DataRow[] rows = this.DataSource.Select("id=" + id);
+            DataRow[] rows = this.DataSource.Select("id='" + id + "'");
             if (rows != null && rows.Length > 0)
             {
                 rows[0].Delete();
@@ -53,7 +53,7 @@ namespace Appleave.AppLeave
         protected void gv_leavedata_SelectedIndexChanged(object sender, EventArgs e)
         {
             int id = Convert.ToInt32(gv_leavedata.DataKeys[gv_leavedata.SelectedIndex].Value);
-            DataRow[] rows = this.DataSource.Select("id=" + id);
+            DataRow[] rows = this.DataSource.Select("id='" + id + "'");
             if (rows != null && rows.Length > 0)
             {
                 DataRow r = rows[0];
@@ -71,7 +71,7 @@ namespace Appleave.AppLeave
         protected void gv_leavedata_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
             int id = Convert.ToInt32(gv_leavedata.DataKeys[e.RowIndex].Value);
-            DataRow[] rows = this.DataSource.Select("id=" + id);
+            DataRow[] rows = this.DataSource.Select("id='" + id + "'");
             if (rows != null && rows.Length > 0)
             {
                 DataRow r = rows[0];

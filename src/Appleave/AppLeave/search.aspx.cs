@@ -173,7 +173,7 @@ FROM  ";
             }
             else
             {
-                sql += " and  todate< '" + enddate + "'";
+                sql += " and  todate< '" + enddate.AddDays(1) + "'";
             }
             
             sql += " order by id desc ";

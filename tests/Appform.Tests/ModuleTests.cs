@@ -1,0 +1,1071 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Security.Principal;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
+using System.Web.Compilation;
+using System.Web.Hosting;
+using System.Web.Security;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using Xunit;
+using F = Appform.Appform;
+using L = Appleave.AppLeave;
+
+namespace Appform.Tests
+{
+    /// <summary>
+    /// Issue G: the other modules. The Appleave pages sit behind the Appform master's licence check and run in-process
+    /// with the controls of their own markup (compiled by ASP.NET, the content built without the master); ImportData
+    /// and UserImportData take their upload in-process too; the other user, role, department and settings pages of
+    /// Book, Dotnet, Helpdesk, Vote and Worklog go over HTTP to the started site. The settings pages save web.config,
+    /// which restarts the site: those tests wait for it and put the files back as they were.
+    /// </summary>
+    public class ModuleTests
+    {
+        // ---------------------------------------------------------------- users, roles and departments (Dotnet)
+
+        [Fact]
+        public void UserImportData_imports_a_sheet_and_gives_new_users_without_a_password_the_default_one()
+        {
+            Web.Run(() =>
+            {
+                string t = Tag();
+                Upload sheet = new Upload().File("FileUpload1", "users.xlsx", Book(".xlsx", "Sheet1",
+                    new[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" },
+                    "a" + t, "", "张三", "A" + t, "1", "", "a" + t + "@example.com", "职员", "导入部" + t, "", "男", "", "",
+                    "b" + t, "secret" + t, "李四", "B" + t, "2", "", "b" + t + "@example.com", "经理", "导入部" + t, "", "女", "", ""));
+                Dotnet.Admin.UserImportData page = Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
+                Pages.Call(page, "Page_Load");
+                Pages.Call(page, "Button1_Click");
+                Assert.Equal(new[] { "操作成功，如果新用户未设置密码，系统将统一重置为123456" }, Pages.Messages(page).ToArray());
+                Assert.Equal("张三:A" + t + ":导入部" + t + ":" + Helper.Encrypt("123456") + ",李四:B" + t + ":导入部" + t + ":" + Helper.Encrypt("secret" + t),
+                    Rows("select displayname, staffcode, department, password from users_users where username in ('a" + t + "','b" + t + "') order by username"));
+
+                // A second import updates the row by user name, and an empty password leaves the password as it is.
+                sheet = new Upload().File("FileUpload1", "users.xls", Book(".xls", "Sheet1",
+                    new[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" },
+                    "b" + t, "", "李四四", "B" + t, "2", "", "", "", "别部" + t, "", "", "", ""));
+                page = Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
+                Pages.Call(page, "Button1_Click");
+                Assert.Equal("李四四:别部" + t + ":" + Helper.Encrypt("secret" + t), Rows("select displayname, department, password from users_users where username='b" + t + "'"));
+            });
+        }
+
+        [Fact]
+        public void Users_SetRight_sets_one_users_roles_and_adds_or_resets_roles_of_many()
+        {
+            Http b = Admin();
+            int[] u = Users(2);
+            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[0]);
+            Assert.Contains(Display(u[0]), b.Html);
+            b.Post("Button1", "ctlRoles", "staff=staff&manager=manager");
+            Assert.Contains("操作成功", b.Html);
+            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[0]);
+            Assert.Equal("staff,manager", string.Join(",", Right(b.Html)));
+
+            // Many users: the button adds the roles to those they have, the reset replaces them.
+            string uids = u[0] + "," + u[1] + ",x";
+            b.Get("/Dotnet/Admin/Users_SetRight.aspx?uids=" + uids).Post("Button1", "ctlRoles", "supervisor=supervisor&manager=manager");
+            Assert.Equal("staff;manager;supervisor;", Roles(u[0]));
+            Assert.Equal("supervisor;manager;", Roles(u[1]));
+            b.Get("/Dotnet/Admin/Users_SetRight.aspx?uids=" + uids).Post("reset", "ctlRoles", "worker=worker");
+            Assert.Equal("worker;", Roles(u[0]));
+            Assert.Equal("worker;", Roles(u[1]));
+
+            // Taking every role away leaves none.
+            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[1]).Post("Button1", "ctlRoles", "");
+            Assert.Equal("", Roles(u[1]));
+        }
+
+        [Fact]
+        public void User_MoveDept_moves_users_and_Users_Dept_Reset_rebuilds_the_departments_from_them()
+        {
+            Http b = Admin();
+            int[] u = Users(2);
+            string to = "移入部" + Tag();
+            Run("update users_users set department=N'" + to + "' where uid=" + u[1]);
+            b.Get("/Dotnet/Admin/Users_Dept_Reset.aspx").Post("Button2");
+            Assert.Contains("操作成功", b.Html);
+            Assert.Equal("1", Rows("select count(*) from users_dept where catname=N'" + to + "'"));
+            Assert.Equal("0", Rows("select count(*) from users_dept where catname not in (select department from users_users)"));
+
+            b.Get("/Dotnet/Admin/User_MoveDept.aspx?uids=" + u[0] + ",x");
+            Assert.Contains(">" + to + "</option>", b.Html);
+            b.Post("Button1", "ddl_dept", to);
+            Assert.Contains("操作成功", b.Html);
+            Assert.Equal(to, Rows("select department from users_users where uid=" + u[0]));
+
+            // The user picker lists the department's users.
+            b.Get("/Dotnet/Common/Pop_Users.aspx").Post(null, "__EVENTTARGET", "ddl_dept", "ddl_dept", to);
+            Assert.Contains(Display(u[0]), b.Html);
+            Assert.Contains(Display(u[1]), b.Html);
+            Assert.Equal(2, Regex.Matches(b.Html, "<tr>").Count - 1);
+        }
+
+        [Fact]
+        public void Users_Xfpinyin_recomputes_the_pinyin_initials_of_every_display_name()
+        {
+            int[] u = Users(3);
+            Run("update users_users set displayname=N'张三', pinyin='' where uid=" + u[0]);
+            Run("update users_users set displayname=N'欧阳锋', pinyin='X' where uid=" + u[1]);
+            Run("update users_users set displayname=N'Tom 李-2', pinyin=null where uid=" + u[2]);
+            Http b = Admin().Get("/Dotnet/Admin/Users_Xfpinyin.aspx").Post("btn_fix_pin");
+            Assert.Contains("操作成功", b.Html);
+            Assert.Equal("ZS,OYF,TOML2", Rows("select pinyin from users_users where uid in (" + u[0] + "," + u[1] + "," + u[2] + ") order by uid"));
+        }
+
+        [Fact]
+        public void UserQuery_lists_a_roles_members_and_removes_one()
+        {
+            int[] u = Users(2);
+            string role = "查询角色" + Tag();
+            Run("insert into users_roles(rolename) values(N'" + role + "')");
+            Run("insert into users_usersinroles(uid,rolename) values(" + u[0] + ",N'" + role + "'); insert into users_usersinroles(uid,rolename) values(" + u[1] + ",N'" + role + "')");
+            Http b = Admin().Get("/Dotnet/Admin/UserQuery.aspx?name=" + Uri.EscapeDataString(role));
+            Assert.Contains("共 2 人", b.Html);
+            Assert.Contains("selected=\"selected\" value=\"" + role + "\"", b.Html);
+            string id = Rows("select id from users_usersinroles where uid=" + u[0]);
+            Assert.Contains("UserQuery.aspx?t=del&amp;id=" + id + "'", b.Html);
+
+            b.Get("/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id);
+            Assert.Equal(200, b.Status);
+            b.Get("/Dotnet/Admin/UserQuery.aspx?name=" + Uri.EscapeDataString(role));
+            Assert.Contains("共 1 人", b.Html);
+            Assert.Equal("", Roles(u[0]));
+            Assert.Equal(role + ";", Roles(u[1]));
+        }
+
+        [Fact]
+        public void Module_admin_pages_send_others_to_deny_and_are_not_behind_the_licence_check()
+        {
+            int emp = Users(1)[0];
+            Run("insert into users_usersinroles(uid,rolename) values(" + emp + ",'staff')");
+            string id = Rows("select id from users_usersinroles where uid=" + emp);
+            Http e = new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", Rows("select username from users_users where uid=" + emp), "txt_pwd", "123456");
+            Http a = Admin();
+            string[][] pages =
+            {
+                new[] { "/Dotnet/Admin/Intro.aspx", "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/UserImportData.aspx?types=users", "/Dotnet/deny.aspx" },
+                new[] { "/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id, "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/User_MoveDept.aspx?uids=1", "/Dotnet/deny.aspx" },
+                new[] { "/Dotnet/Admin/Users_Dept_Reset.aspx", "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/Users_SetRight.aspx?id=1", "/Dotnet/deny.aspx" },
+                new[] { "/Dotnet/Admin/Users_Xfpinyin.aspx", "/Dotnet/deny.aspx" }, new[] { "/Helpdesk/Admin/EmailConfig.aspx", "/Helpdesk/deny.aspx" },
+                new[] { "/Helpdesk/Admin/Qywx_Setting.aspx", "/Helpdesk/deny.aspx" }, new[] { "/Vote/Admin/default.aspx", "/Vote/deny.aspx" },
+                new[] { "/Worklog/Settings/deptmgr.aspx", "/Worklog/deny.aspx" }, new[] { "/Appleave/AppLeave/ImportData.aspx", "/Appleave/deny.aspx" }
+            };
+            foreach (string[] p in pages)
+            {
+                e.Get(p[0]);
+                Assert.True(e.Status == 302 && e.Location == p[1], p[0] + ": " + e.Status + " " + e.Location);
+                Assert.Contains("拒绝访问", e.Get(p[1]).Html);
+                a.Get(p[0].Replace("id=" + id, "id=0"));
+                Assert.True(a.Status == 200, p[0] + ": " + a.Status + " " + a.Html);
+            }
+            Assert.Equal("staff;", Roles(emp));
+            Assert.Contains("系统管理", a.Get("/Dotnet/Admin/Intro.aspx").Html);
+        }
+
+        // ---------------------------------------------------------------- Book: roles, users, mail, sign-out
+
+        [Fact]
+        public void Book_edituserroles_adds_renames_and_deletes_roles_and_locks_system_roles()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            int u = Users(1)[0];
+            string name = "书角色" + Tag();
+            Http b = Admin().Get("/Book/Admin/edituserroles.aspx").Post(P + "btnAdd", P + "txtNewRole", name);
+            Assert.Contains(">" + name + "<", b.Html);
+            string roleid = Rows("select roleid from users_roles where rolename=N'" + name + "'");
+            Run("insert into users_usersinroles(uid,rolename) values(" + u + ",N'" + name + "')");
+
+            // The system role's row has neither the rename nor the delete link.
+            Assert.Matches("<td>1</td><td>administrators</td><td>是</td><td></td><td></td>", b.Html);
+            int row = Regex.Matches(b.Html.Substring(0, b.Html.IndexOf(">" + name + "<")), "<td>\\d+</td><td>").Count;
+            b.Post(null, "__EVENTTARGET", P + "RoleList", "__EVENTARGUMENT", "Edit$" + row);
+            Match box = Regex.Match(b.Html, "value=\"" + name + "\" name=\"([^\"]*)\"");
+            Match save = Regex.Match(b.Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">保存");
+            b.Post(null, "__EVENTTARGET", save.Groups[1].Value, box.Groups[1].Value, name + "改");
+            Assert.Equal(name + "改", Rows("select rolename from users_roles where roleid=" + roleid));
+            Assert.Equal(name + "改;", Roles(u));
+
+            b.Post(null, "__EVENTTARGET", P + "RoleList", "__EVENTARGUMENT", "Delete$" + row);
+            Assert.Equal("0", Rows("select count(*) from users_roles where roleid=" + roleid));
+            Assert.Equal("", Roles(u));
+        }
+
+        [Fact]
+        public void Book_userlists_searches_users_and_saves_their_staff_codes_and_departments()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            int[] u = Users(2);
+            string dept = Rows("select department from users_users where uid=" + u[0]);
+            Http b = Admin().Get("/Book/Admin/userlists.aspx").Post(P + "Button1", P + "txtsearchname", dept);
+            MatchCollection codes = Regex.Matches(b.Html, "name=\"([^\"]*txt_staffcode)\"");
+            Assert.Equal(2, codes.Count);
+            b.Post(P + "btn_updatestaffcode", P + "txtsearchname", dept, codes[0].Groups[1].Value, "C1'x", codes[1].Groups[1].Value, "C2");
+            Assert.Contains("操作成功", b.Html);
+            Assert.Equal("C1'x,C2", Rows("select staffcode from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
+            string dept2 = dept + "新";
+            b.Post(P + "btn_updatedept", P + "txtsearchname", dept, Regex.Matches(b.Html, "name=\"([^\"]*txt_dept)\"")[1].Groups[1].Value, dept2);
+            Assert.Equal(dept + "," + dept2, Rows("select department from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
+        }
+
+        [Fact]
+        public void Book_emailconfig_saves_the_smtp_settings_and_the_switch_and_sends_a_test_mail()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            string[] saved = Keep("web.config", "app_data/email.xml");
+            try
+            {
+                string[] before = Mails();
+                Http b = Admin().Get("/Book/Admin/emailconfig.aspx");
+                b.Post(P + "Button1", P + "txt_mail", "book@example.com", P + "txt_friendlyname", "书", P + "txt_smtp", "127.0.0.1", P + "cb_issendmail", "on");
+                Assert.Contains("操作成功", b.Html);
+                Settle();
+                Assert.Contains("<add key=\"issendmail\" value=\"1\" />", File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")));
+                b = Admin().Get("/Book/Admin/emailconfig.aspx");
+                Assert.Contains("value=\"book@example.com\"", b.Html);
+                Assert.Contains("value=\"书\"", b.Html);
+                b.Post(P + "Button2");
+                Assert.Contains("From: book@example.com\nTo: book@example.com\nSubject: 预定测试邮件", NewMail(before));
+            }
+            finally
+            {
+                Put(saved);
+            }
+        }
+
+        [Fact]
+        public void Book_logout_signs_out()
+        {
+            Http b = Admin();
+            Assert.True(b.SignedIn);
+            b.Get("/Book/Logout.aspx");
+            Assert.Equal("/Book/default.aspx", b.Location);
+            Assert.False(b.SignedIn);
+            Assert.Equal("/default.aspx", b.Get(b.Location).Location);
+        }
+
+        // ---------------------------------------------------------------- Helpdesk, Vote: settings and export
+
+        [Fact]
+        public void Helpdesk_EmailConfig_saves_the_smtp_settings_and_sends_a_test_mail_by_smtp()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            string[] saved = Keep("web.config", "app_data/email.xml");
+            try
+            {
+                string[] before = Mails();
+                Http b = Admin().Get("/Helpdesk/Admin/EmailConfig.aspx");
+                string[] f = { P + "txt_smtp", "127.0.0.1", P + "txt_port", "2525", P + "txt_mail", "hd@example.com", P + "txt_friendlyname", "服务台",
+                    P + "txt_organizer", "org@example.com", P + "cb_issendmail", "on", P + "txt_testemail", "to@example.com" };
+                b.Post(P + "save", f);
+                Assert.Contains("操作成功", b.Html);
+                Settle();
+                string email = File.ReadAllText(Path.Combine(Web.Root, "src", "app_data", "email.xml"));
+                Assert.Matches("<name>organizer</name>\\s*<value>org@example.com</value>", email);
+                Assert.Matches("<name>ews_mail</name>\\s*<value>oa@example.com</value>", email);
+                b = Admin().Get("/Helpdesk/Admin/EmailConfig.aspx");
+                Assert.Contains("value=\"hd@example.com\"", b.Html);
+                Assert.Matches("<input id=\"[^\"]*cb_issendmail\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
+                b.Post(P + "test", f);
+                Assert.Contains("系统已经发送邮件", b.Html);
+                Assert.Contains("From: hd@example.com\nTo: to@example.com\nSubject: 预定测试邮件", NewMail(before));
+            }
+            finally
+            {
+                Put(saved);
+            }
+        }
+
+        [Fact]
+        public void Qywx_Setting_saves_the_config_switches_notices_and_sends_a_test_notice()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            string[] saved = Keep("web.config", "app_data/qywx_config.xml");
+            try
+            {
+                string[] before = Mails();
+                Http b = Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
+                string config = System.Net.WebUtility.HtmlDecode(Regex.Match(b.Html, "<textarea[^>]*>\r?\n?(.*?)</textarea>", RegexOptions.Singleline).Groups[1].Value);
+                Assert.Contains("<corpid>", config);
+                config = Regex.Replace(config, "<agentid>\\d+</agentid>", "<agentid>1000077</agentid>");
+                b.Post(P + "btn_save", P + "txt_wx_config", config);
+                Assert.Contains("操作成功", b.Html);
+                Assert.Contains("<agentid>1000077</agentid>", File.ReadAllText(Path.Combine(Web.Root, "src", "app_data", "qywx_config.xml")));
+                b.Post(null, "__EVENTTARGET", P + "cb_wx_notice", P + "cb_wx_notice", "on", P + "txt_wx_config", config);
+                Settle();
+                Assert.Contains("<add key=\"is_qywx_notice\" value=\"1\" />", File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")));
+                b = Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
+                Assert.Matches("<input id=\"[^\"]*cb_wx_notice\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
+                b.Post(P + "btn_test", P + "txt_toUser", "zhangsan", P + "cb_wx_notice", "on");
+                Assert.Contains("请查看企业微信里通知", b.Html);
+                string notice = NewMail(before);
+                Assert.Contains("(agent 1000077)", notice);
+                Assert.Contains("To: zhangsan", notice);
+            }
+            finally
+            {
+                Put(saved);
+            }
+        }
+
+        [Fact]
+        public void Vote_settings_are_saved_and_Leave_New_shows_or_hides_the_batch_entry_by_them()
+        {
+            const string P = "ctl00$ContentPlaceHolder1$";
+            string[] saved = Keep("web.config");
+            try
+            {
+                Http b = Admin().Get("/Vote/Admin/default.aspx");
+                b.Post(P + "btn_companyname", P + "txt_companyname", "模块公司", P + "cb_allow_batch_overtime", "on");
+                Assert.Contains("操作成功", b.Html);
+                Settle();
+                b = Admin().Get("/Vote/Admin/default.aspx");
+                Assert.Contains("value=\"模块公司\"", b.Html);
+                Assert.Matches("<input id=\"[^\"]*cb_allow_batch_leave\" type=\"checkbox\" name=\"[^\"]*\" />", b.Html);
+                Assert.Matches("<input id=\"[^\"]*cb_allow_batch_overtime\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
+                Web.Run(() => Assert.False(BatchLeaveShown()));
+            }
+            finally
+            {
+                Put(saved);
+            }
+            Web.Run(() => Assert.True(BatchLeaveShown()));
+        }
+
+        [Fact]
+        public void Export_Data_exports_leave_overtime_users_and_departments_as_xls_that_NPOI_opens()
+        {
+            Http b = Admin();
+            string[][] heads = { new[] { "leave", "department", "types" }, new[] { "overtime", "department", "types" },
+                new[] { "users", "UID", "公司组织" }, new[] { "dept", "id", "部门名称" } };
+            foreach (string[] h in heads)
+            {
+                b.Get("/Helpdesk/helpdesk/Export_Data.aspx?types=" + h[0]).Post("Button1");
+                Assert.Equal("/Helpdesk/temp/" + h[0] + ".xls", b.Location);
+                NPOI.SS.UserModel.ISheet sheet = new NPOI.HSSF.UserModel.HSSFWorkbook(new MemoryStream(Download(b.Location))).GetSheetAt(0);
+                NPOI.SS.UserModel.IRow head = sheet.GetRow(0);
+                Assert.Equal(h[1], head.GetCell(0).StringCellValue);
+                Assert.Equal(h[2], head.GetCell(head.LastCellNum - 1 - (h[0] == "leave" || h[0] == "overtime" ? 1 : 0)).StringCellValue);
+                if (h[0] == "users")
+                {
+                    Assert.Equal(int.Parse(Rows("select count(*) from users_users")), sheet.LastRowNum);
+                    Assert.Equal("admin", sheet.GetRow(1).GetCell(1).StringCellValue);
+                }
+            }
+        }
+
+        // ---------------------------------------------------------------- Worklog: departments and the password reset
+
+        [Fact]
+        public void Deptmgr_shows_the_department_tree()
+        {
+            string t = Tag();
+            string parent = Rows("insert into users_dept(catname,parentid) values(N'父" + t + "',0); select scope_identity()");
+            string child = Rows("insert into users_dept(catname,parentid) values(N'子" + t + "'," + parent + "); select scope_identity()");
+            try
+            {
+                Http b = Admin().Get("/Worklog/Settings/deptmgr.aspx");
+                Assert.Matches("href=\"dept.aspx\\?id=" + parent + "\">父" + t + "</a>.*?<span id=\"[^\"]*TreeView1_\\d+\"[^>]*>.*?href=\"dept.aspx\\?id=" + child + "\">子" + t + "</a>",
+                    Regex.Replace(b.Html, "\\s+", " "));
+            }
+            finally
+            {
+                Run("delete from users_dept where id in (" + parent + "," + child + ")");
+            }
+        }
+
+        [Fact]
+        public void Chagepwd_sets_a_new_password_with_a_fresh_code()
+        {
+            int u = Users(1)[0];
+            Run("insert into users_getpwd(uid,display) values(" + u + ",4711)");
+            Http b = new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=4711").Post("btn_submit", "pwd", "neu4711");
+            Assert.Contains("alert('修改成功');location.href='login.aspx'", b.Html);
+            Assert.Equal(Helper.Encrypt("neu4711"), Rows("select password from users_users where uid=" + u));
+            Assert.Equal("0", Rows("select count(*) from users_getpwd where uid=" + u));
+            b.Get(new Uri(new Uri(b.Url), "login.aspx").PathAndQuery).Post("Button1", "txt_username", Rows("select username from users_users where uid=" + u), "txt_pwd", "neu4711");
+            Assert.True(b.SignedIn);
+        }
+
+        [Fact]
+        public void Chagepwd_refuses_a_wrong_an_old_or_a_used_code_and_stops_after_six_tries()
+        {
+            int u = Users(1)[0];
+            Run("insert into users_getpwd(uid,display) values(" + u + ",1234); insert into users_getpwd(uid,display,createdate) values(" + u + ",2345,getdate()-2)");
+            Http b = new Http();
+            foreach (string code in new[] { "9999", "2345", "abc" })
+            {
+                b.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=" + code).Post("btn_submit", "pwd", "x" + code);
+                Assert.Contains("修改失败，验证码已经过期", b.Html);
+            }
+            b.Get("/Worklog/chagepwd.aspx?uid=" + (u + 1000000) + "&code=1234").Post("btn_submit", "pwd", "y");
+            Assert.Contains("修改失败", b.Html);
+            Assert.Equal(Helper.Encrypt("123456"), Rows("select password from users_users where uid=" + u));
+
+            // A code is spent once used; the session's tries are counted and stop after six.
+            Http c = new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z1");
+            Assert.Contains("修改成功", c.Html);
+            c.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z2");
+            Assert.Contains("修改失败", c.Html);
+            Assert.Equal(Helper.Encrypt("z1"), Rows("select password from users_users where uid=" + u));
+            for (int i = 0; i < 6; i++)
+            {
+                b.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=9999").Post("btn_submit", "pwd", "w");
+            }
+            Assert.Contains("你多次修改失败，系统暂停修改密码", b.Html);
+        }
+
+        // ---------------------------------------------------------------- Appleave: the older leave pages
+
+        [Fact]
+        public void Appleave_pages_answer_the_vendor_redirect_over_http()
+        {
+            Http b = Admin();
+            foreach (string page in new[] { "ApplyNew.aspx", "Auditing.aspx?id=1", "MyLeave.aspx", "leave_view.aspx?id=1", "search.aspx", "search.aspx?t=o", "LeaveDataProcess.aspx" })
+            {
+                b.Get("/Appleave/AppLeave/" + page);
+                Assert.True(b.Status == 302 && new Uri(b.Location).ToString() == "http://www.vendor.example/", page + ": " + b.Status + " " + b.Html);
+            }
+        }
+
+        [Fact]
+        public void ApplyNew_stores_a_leave_form_with_its_type_and_goes_to_the_next_step()
+        {
+            Web.Run(() =>
+            {
+                int emp = Data.User("请假部" + Tag(), "staff");
+                int id = Apply(emp, 1, DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), "4");
+                DataRow r = Data.Row("select * from appform_leavelists where id=" + id);
+                Assert.Equal(new object[] { "病假", "Sick Leave", "2", "240", "1", "0", "1", "0", "a.pdf", Data.Row("select staffcode from users_users where uid=" + emp)[0] },
+                    new object[] { r["cnleavetype"], r["enleavetype"], r["apptext"].ToString(), r["totalhour"].ToString(), r["app_sickleave"].ToString(),
+                        r["app_annulleave"].ToString(), r["process"].ToString(), r["auditstatus"].ToString(), r["attach"], r["staffcode"] });
+                Assert.Equal(DateTime.Today.AddDays(1).AddHours(8), r["fromdate"]);
+                Assert.StartsWith("员工", Data.Row("select contents from appform_log where apptype='leave' and appid=" + id)[0].ToString());
+
+                // Hours that are no number are refused, and nothing is stored.
+                L.ApplyNew page = Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=", emp, false);
+                Pages.Call(page, "Page_Load");
+                Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = 0;
+                Field<TextBox>(page, "txt_hours").Text = "x";
+                Pages.Call(page, "Button1_Click");
+                Assert.Equal(new[] { "请假小时数必须是0.5倍小数或者整数" }, Pages.Messages(page).ToArray());
+                Assert.Equal("1", Data.Row("select count(*) from appform_leavelists where staffcode=(select staffcode from users_users where uid=" + emp + ")")[0].ToString());
+            });
+        }
+
+        [Fact]
+        public void Leave_view_shows_a_form_with_its_log_and_sends_it_to_an_approver()
+        {
+            Web.Run(() =>
+            {
+                string dept = "送审部" + Tag();
+                int emp = Data.User(dept, "staff");
+                int mgr = Data.User(dept, "manager");
+                int id = Apply(emp, 0, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "8");
+                L.AppLeaveView page = Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
+                Pages.Call(page, "Page_Load");
+                Assert.Equal(id.ToString(), Field<Label>(page, "lbl_id").Text);
+                Assert.Equal("年休假", Data.Row("select cnleavetype from appform_leavelists where id=" + id)[0]);
+                Assert.Equal(1, Field<Repeater>(page, "rpt_log").Items.Count);
+                DropDownList to = Field<DropDownList>(page, "ddl_to");
+                Assert.Equal(dept + "-" + Data.Row("select displayname from users_users where uid=" + mgr)[0], to.Items[1].Text);
+                to.SelectedValue = mgr.ToString();
+                Field<TextBox>(page, "txt_msg").Text = "请批";
+                Pages.Call(page, "btn_msg_Click");
+                Assert.Equal("leave_detail.aspx?id=" + id, Pages.Location(page));
+                DataRow log = Data.Row("select * from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
+                Assert.Equal(new object[] { "提交审批", emp.ToString(), "0" }, new object[] { log["title"], log["fromid"].ToString(), log["isprocess"].ToString() });
+                Assert.EndsWith("留言：请批", log["contents"].ToString());
+
+                // Without a choice nothing is sent.
+                page = Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
+                Pages.Call(page, "Page_Load");
+                Pages.Call(page, "btn_msg_Click");
+                Assert.Equal(new[] { "请选择人员" }, Pages.Messages(page).ToArray());
+            });
+        }
+
+        [Fact]
+        public void Auditing_approves_a_leave_form_mails_the_applicant_and_hr_finishes_it()
+        {
+            Web.Run(() =>
+            {
+                string dept = "审批部" + Tag();
+                int emp = Data.User(dept, "staff");
+                int mgr = Data.User(dept, "manager");
+                int hr = Data.User(dept, "hr operator");
+                int id = Apply(emp, 0, DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "8");
+
+                // Only the user the form was sent to may approve it.
+                L.Auditing page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
+                Pages.Call(page, "Page_Load");
+                Assert.Equal(new[] { "您无权审批本假单" }, Pages.Messages(page).ToArray());
+                Assert.False(Field<Button>(page, "pass").Enabled);
+
+                LogHelper.InsertLog(id.ToString(), "", "", "提交审批", emp.ToString(), mgr.ToString(), AppType.leave);
+                page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
+                Pages.Call(page, "Page_Load");
+                Assert.Empty(Pages.Messages(page));
+                Assert.Equal(Data.Row("select displayname from users_users where uid=" + emp)[0], Field<Label>(page, "lbl_username").Text);
+                Assert.True(Field<HtmlTableRow>(page, "tr_apptext").Visible);
+                string[] before = Mails();
+                Setting("issendmail", "1");
+                try
+                {
+                    Pages.Call(page, "pass_Click");
+                }
+                finally
+                {
+                    Setting("issendmail", "0");
+                }
+                Assert.Equal("appform_nextstep.aspx?id=" + id, Pages.Location(page));
+                Assert.Equal("1", Data.Row("select isprocess from appform_log where appid=" + id + " and apptype='leave' and toid=" + mgr + " and title='提交审批'")[0].ToString());
+                Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + id)[0].ToString());
+                string mail = NewMail(before);
+                Assert.Contains("To: " + Data.Row("select email from users_users where uid=" + emp)[0], mail);
+                Assert.Contains("Subject: 请假单审批结果通知", mail);
+
+                LogHelper.InsertLog(id.ToString(), "", "", "提交审批", mgr.ToString(), hr.ToString(), AppType.leave);
+                page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, hr, false);
+                Pages.Call(page, "Page_Load");
+                Pages.Call(page, "pass_Click");
+                Assert.Equal("1", Data.Row("select auditstatus from appform_leavelists where id=" + id)[0].ToString());
+                Assert.NotNull(Data.Row("select id from appform_log where appid=" + id + " and apptype='leave' and title='申请完成'"));
+            });
+        }
+
+        [Fact]
+        public void Auditing_denies_an_overtime_form()
+        {
+            Web.Run(() =>
+            {
+                string dept = "加班部" + Tag();
+                int emp = Data.User(dept, "staff");
+                int mgr = Data.User(dept, "manager");
+                DataRow u = Data.Row("select * from users_users where uid=" + emp);
+                int id = AppformHelper.AddNewOvertime(dept, u["username"].ToString(), u["displayname"].ToString(), u["email"].ToString(), u["staffcode"].ToString(),
+                    DateTime.Today.AddHours(18), DateTime.Today.AddHours(20), 120, "赶工", "1", emp, u["username"].ToString(), u["email"].ToString(), u["staffcode"].ToString(), "平时加班", "加班费");
+                LogHelper.InsertLog(id.ToString(), "", "", "提交审批", emp.ToString(), mgr.ToString(), AppType.overtime);
+                L.Auditing page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?t=o&id=" + id, mgr, false);
+                Pages.Call(page, "Page_Load");
+                Assert.Equal("加班单", Field<Label>(page, "lbl_type").Text);
+                Assert.False(Field<HtmlTableRow>(page, "tr_apptext").Visible);
+                Field<TextBox>(page, "txt_auidtnote").Text = "不需要";
+                Pages.Call(page, "deny_Click");
+                Assert.EndsWith("AuditingList.aspx", Pages.Location(page));
+                Assert.Equal("-1", Data.Row("select auditstatus from appform_overtimelists where id=" + id)[0].ToString());
+                Assert.EndsWith("拒绝原因：不需要", Data.Row("select contents from appform_log where apptype='overtime' and appid=" + id + " and title='审批拒绝'")[0].ToString());
+            });
+        }
+
+        [Fact]
+        public void MyLeave_lists_own_forms_and_cancels_one_not_yet_approved()
+        {
+            Web.Run(() =>
+            {
+                int emp = Data.User("我的部" + Tag(), "staff");
+                int open = Apply(emp, 4, DateTime.Today.AddDays(4).ToString("yyyy-MM-dd"), "2.5");
+                int done = Apply(emp, 4, DateTime.Today.AddDays(5).ToString("yyyy-MM-dd"), "1");
+                DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id=" + done);
+                L.MyLeave page = Markup<L.MyLeave>("/Appleave/AppLeave/MyLeave.aspx", emp, false);
+                Pages.Call(page, "Page_Load");
+                Pages.Call(page, "Page_PreRender");
+                ListView list = Field<ListView>(page, "lv_lists");
+                Assert.Equal(2, list.Items.Count);
+                Assert.Equal("1小时", ((Label)list.Items[0].FindControl("lbl_totalhour")).Text);
+                Assert.Equal("2.5小时", ((Label)list.Items[1].FindControl("lbl_totalhour")).Text);
+                Assert.Contains("Leave_Detail.aspx?id=" + open, ((Button)list.Items[1].FindControl("btn_view")).OnClientClick);
+
+                Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[0], list, new CommandEventArgs("del", done.ToString())));
+                Assert.Equal(new[] { "该记录已经被审批完成，请联系管理员进行取消" }, Pages.Messages(page).ToArray());
+                Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[1], list, new CommandEventArgs("del", open.ToString())));
+                Assert.Equal("2:-2", Rows("select process, auditstatus from appform_leavelists where id=" + open));
+                Assert.Equal("1:1", Rows("select process, auditstatus from appform_leavelists where id=" + done));
+                Assert.Single(list.Items);
+            });
+        }
+
+        [Fact]
+        public void Search_finds_forms_by_id_name_status_and_dates_including_the_end_day()
+        {
+            Web.Run(() =>
+            {
+                int emp = Data.User("查询部" + Tag(), "staff");
+                string code = Data.Row("select staffcode from users_users where uid=" + emp)[0].ToString();
+                string day = DateTime.Today.AddDays(10).ToString("yyyy-MM-dd");
+                int a = Apply(emp, 4, day, "8");
+                int b = Apply(emp, 4, DateTime.Today.AddDays(12).ToString("yyyy-MM-dd"), "8");
+                DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id=" + b);
+                Assert.Equal(a + "", Search(code, "", day, day, ""));
+                Assert.Equal(b + "," + a, Search(code, "", day, "", ""));
+                Assert.Equal(b + "", Search(code, "", "", "", "1"));
+                Assert.Equal(a + "", Search(code, a.ToString(), "", "", ""));
+                Assert.Equal("", Search(code, "", DateTime.Today.AddDays(11).ToString("yyyy-MM-dd"), "", "0"));
+            });
+        }
+
+        [Fact]
+        public void ImportData_stores_annual_and_sick_days_as_minutes_per_user_and_year()
+        {
+            Web.Run(() =>
+            {
+                string t = Tag();
+                string[] head = { "登录名", "员工号", "所属年份", "年休假天数", "带薪病假天数" };
+                L.ImportData page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xlsx", Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, 2031, 5, 2.5, "", "X" + t, 2031, 1, 1)));
+                Pages.Call(page, "btnUpload_Click");
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
+                Assert.Equal("2400:1200", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+                Assert.Equal("", Rows("select id from leave_data where staffcode='X" + t + "'"));
+
+                page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xlsx", Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, "2031", "6", "0")));
+                Pages.Call(page, "btnUpload_Click");
+                Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+
+                page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xls", Book(".xls", "Sheet1", head, "u" + t, "S" + t, 2031, 9, 9)));
+                Pages.Call(page, "btnUpload_Click");
+                Assert.Equal(new[] { "上传文件扩展必须是(xlsx)文件！" }, Pages.Messages(page).ToArray());
+                Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+            });
+        }
+
+        [Fact]
+        public void LeaveDataProcess_compares_a_sheet_with_leave_annualleave_then_updates_and_deletes_rows()
+        {
+            Web.Run(() =>
+            {
+                string t = Tag();
+                string a = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','甲','A" + t + "','80','n'); select scope_identity()");
+                string b = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','乙','B" + t + "','40',''); select scope_identity()");
+                string[] head = { "deptname", "groupname", "username", "staffcode", "sex", "totalhour", "note" };
+                L.LeaveDataProcess page = Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
+                    new Upload().File("fudExcel", "annual.xlsx", Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "")));
+                page.FillDataSource();
+                Pages.Call(page, "btnUpload_Click");
+                GridView grid = Field<GridView>(page, "gv_leavedata");
+                Assert.Equal("有更新:96:n2", Cells(grid, "A" + t, 0, 7, 9));
+                Assert.Equal("未更改::", Cells(grid, "B" + t, 0, 7, 9));
+                Assert.Equal("新增:8:", Cells(grid, "C" + t, 0, 7, 9));
+                Assert.Equal("", Rows("select id from leave_annualleave where staffcode='C" + t + "'"));
+
+                // The changed row takes the sheet's values; the unchanged one is deleted; an edit saves what is typed.
+                grid.SelectedIndex = Row(grid, "A" + t);
+                Pages.Call(page, "gv_leavedata_SelectedIndexChanged");
+                Assert.Equal("96:n2", Rows("select totalhour, note from leave_annualleave where id=" + a));
+                Pages.Call(page, "gv_leavedata_RowDeleting", grid, new GridViewDeleteEventArgs(Row(grid, "B" + t)));
+                Assert.Equal("", Rows("select id from leave_annualleave where id=" + b));
+                int i = Row(grid, "A" + t);
+                Pages.Call(page, "gv_leavedata_RowEditing", grid, new GridViewEditEventArgs(i));
+                ((TextBox)grid.Rows[i].FindControl("totalhour")).Text = "100";
+                ((TextBox)grid.Rows[i].FindControl("note")).Text = "改";
+                Pages.Call(page, "gv_leavedata_RowUpdating", grid, new GridViewUpdateEventArgs(i));
+                Assert.Equal("100:改", Rows("select totalhour, note from leave_annualleave where id=" + a));
+                Assert.Equal("已更新:100", Cells(grid, "A" + t, 0, 6));
+
+                // A workbook without the template sheet is refused.
+                page = Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
+                    new Upload().File("fudExcel", "other.xls", Book(".xls", "Sheet1", head, "部", "", "甲", "A" + t, "", "1", "")));
+                Pages.Call(page, "btnUpload_Click");
+                Assert.Equal(new[] { "没有找到《模板工作表》工作表!" }, Pages.Messages(page).ToArray());
+            });
+        }
+
+        // ---------------------------------------------------------------- helpers
+
+        private static int next = Environment.TickCount % 100000;
+
+        private static string Tag()
+        {
+            return "g" + (++next) + Guid.NewGuid().ToString("N").Substring(0, 4);
+        }
+
+        /// <summary>
+        /// A browser signed in as the administrator.
+        /// </summary>
+        private static Http Admin()
+        {
+            return new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", "admin", "txt_pwd", "123456");
+        }
+
+        /// <summary>
+        /// New employees of a new department, with the password 123456 and no role; their uids.
+        /// </summary>
+        private static int[] Users(int n)
+        {
+            string dept = "模块部" + Tag();
+            int[] result = new int[n];
+            for (int i = 0; i < n; i++)
+            {
+                result[i] = int.Parse(Rows("insert into users_users(username,password,displayname,staffcode,email,department) values('m" + Tag()
+                    + "','" + Helper.Encrypt("123456") + "',N'员工" + Tag() + "','S" + Tag() + "','m@example.com',N'" + dept + "'); select scope_identity()"));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A leave form of the type (its index in the list) for one day from 08:00 to 17:00, made with ApplyNew by the
+        /// employee, attachment a.pdf; its id.
+        /// </summary>
+        private static int Apply(int uid, int type, string day, string hours)
+        {
+            L.ApplyNew page = Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=a.pdf", uid, false);
+            Pages.Call(page, "Page_Load");
+            Assert.Equal("08:00", Field<DropDownList>(page, "ddl_starttime").SelectedValue);
+            Assert.Equal("17:00", Field<DropDownList>(page, "ddl_endtime").SelectedValue);
+            Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
+            Field<TextBox>(page, "txt_startdate").Text = day;
+            Field<TextBox>(page, "txt_enddate").Text = day;
+            Field<TextBox>(page, "txt_hours").Text = hours;
+            Field<TextBox>(page, "txt_reason").Text = "家事";
+            Pages.Call(page, "Button1_Click");
+            Match m = Regex.Match(Pages.Location(page) ?? "", "^appform_nextstep.aspx\\?id=(\\d+)&init=1$");
+            Assert.True(m.Success, Pages.Location(page));
+            return int.Parse(m.Groups[1].Value);
+        }
+
+        /// <summary>
+        /// The ids search.aspx lists for the name or staff code, id, dates and statuses given ("" leaves one out).
+        /// </summary>
+        private static string Search(string key, string id, string from, string to, string status)
+        {
+            L.Search page = Markup<L.Search>("/Appleave/AppLeave/search.aspx", 1, false);
+            Pages.Call(page, "Page_Load");
+            Field<TextBox>(page, "username").Text = key;
+            Field<TextBox>(page, "txt_id").Text = id;
+            Field<HtmlInputText>(page, "txt_startdate").Value = from;
+            Field<HtmlInputText>(page, "txt_enddate").Value = to;
+            foreach (ListItem item in Field<CheckBoxList>(page, "cbl_status").Items)
+            {
+                item.Selected = item.Value == status;
+            }
+            Pages.Call(page, "Button3_Click");
+            List<string> ids = new List<string>();
+            foreach (ListViewDataItem item in Field<ListView>(page, "lv_lists").Items)
+            {
+                ids.Add(((DataRowView)item.DataItem)["id"].ToString());
+            }
+            return string.Join(",", ids.ToArray());
+        }
+
+        private static int Row(GridView grid, string staffcode)
+        {
+            for (int i = 0; i < grid.Rows.Count; i++)
+            {
+                if (grid.Rows[i].Cells[4].Text == staffcode)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The texts of the cells of the grid's row with the staff code, joined by ':' (the status without its image).
+        /// </summary>
+        private static string Cells(GridView grid, string staffcode, params int[] cells)
+        {
+            List<string> texts = new List<string>();
+            foreach (int c in cells)
+            {
+                TableCell cell = grid.Rows[Row(grid, staffcode)].Cells[c];
+                string text = cell.Text;
+                if (cell.Controls.Count > 0)
+                {
+                    StringWriter w = new StringWriter();
+                    cell.RenderControl(new HtmlTextWriter(w));
+                    text = Regex.Replace(w.ToString(), "<[^>]+>", "");
+                }
+                texts.Add(HttpUtility.HtmlDecode(text).Replace("\u00a0", "").Trim());
+            }
+            return string.Join(":", texts.ToArray());
+        }
+
+        /// <summary>
+        /// Sets a web.config appSetting in the site's domain only, as read under the current request's path.
+        /// </summary>
+        private static void Setting(string key, string value)
+        {
+            System.Collections.Specialized.NameValueCollection settings = System.Web.Configuration.WebConfigurationManager.AppSettings;
+            PropertyInfo readOnly = typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+            readOnly.SetValue(settings, false);
+            settings[key] = value;
+            readOnly.SetValue(settings, true);
+        }
+
+        /// <summary>
+        /// The text of settings files under src/, to be put back by Put.
+        /// </summary>
+        private static string[] Keep(params string[] files)
+        {
+            List<string> kept = new List<string>();
+            foreach (string f in files)
+            {
+                kept.Add(f);
+                kept.Add(File.ReadAllText(Path.Combine(Web.Root, "src", f)));
+            }
+            return kept.ToArray();
+        }
+
+        private static void Put(string[] kept)
+        {
+            for (int i = 0; i < kept.Length; i += 2)
+            {
+                string file = Path.Combine(Web.Root, "src", kept[i]);
+                if (File.ReadAllText(file) != kept[i + 1])
+                {
+                    File.WriteAllText(file, kept[i + 1]);
+                }
+            }
+            Settle();
+        }
+
+        /// <summary>
+        /// Waits while the site restarts after web.config changed: a request sent meanwhile would wait a minute.
+        /// </summary>
+        private static void Settle()
+        {
+            Thread.Sleep(4000);
+        }
+
+        private static string[] Mails()
+        {
+            string dir = Path.Combine(Web.Root, ".run", "mail");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0];
+        }
+
+        /// <summary>
+        /// The one message the mail stand-in received since the files given.
+        /// </summary>
+        private static string NewMail(string[] before)
+        {
+            List<string> files = new List<string>(Mails());
+            files.RemoveAll(f => Array.IndexOf(before, f) >= 0);
+            Assert.Single(files);
+            return File.ReadAllText(files[0]).Replace("\r\n", "\n");
+        }
+
+        private static byte[] Download(string path)
+        {
+            using (System.Net.WebClient c = new System.Net.WebClient())
+            {
+                return c.DownloadData(Http.Site + path);
+            }
+        }
+
+        /// <summary>
+        /// Whether Leave_New shows its batch entry with the allow_batch_leave that web.config now holds (run in the
+        /// site's domain, which does not watch web.config: the value is read from the file and set in the domain).
+        /// </summary>
+        private static bool BatchLeaveShown()
+        {
+            string value = Regex.Match(File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")), "key=\"allow_batch_leave\" value=\"(\\d)\"").Groups[1].Value;
+            F.Leave_New page = Pages.Open<F.Leave_New>("/Appform/Appform/Leave_New.aspx", 1);
+            Setting("allow_batch_leave", value);
+            Pages.Call(page, "Page_Load");
+            return Field<PlaceHolder>(page, "pnl_batch_cn").Visible;
+        }
+
+        private static string Display(int uid)
+        {
+            return Rows("select displayname from users_users where uid=" + uid);
+        }
+
+        private static string Roles(int uid)
+        {
+            string r = "";
+            foreach (string role in Rows("select rolename from users_usersinroles where uid=" + uid + " order by id").Split(','))
+            {
+                r += role == "" ? "" : role + ";";
+            }
+            return r;
+        }
+
+        /// <summary>
+        /// The items of the role mover's right list.
+        /// </summary>
+        private static List<string> Right(string html)
+        {
+            List<string> items = new List<string>();
+            foreach (Match m in Regex.Matches(Regex.Match(html, "id=\"ctlRoles_rightlstbox\">(.*?)</select>").Groups[1].Value, "value=\"([^\"]*)\""))
+            {
+                items.Add(m.Groups[1].Value);
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// The rows of a query on the site's database, the values of a row joined by ':', the rows by ','.
+        /// </summary>
+        private static string Rows(string sql)
+        {
+            string cs = System.Xml.Linq.XDocument.Load(Path.Combine(Web.Root, "src", "web.config")).Root.Element("connectionStrings").Element("add").Attribute("connectionString").Value;
+            using (System.Data.SqlClient.SqlConnection con = new System.Data.SqlClient.SqlConnection(cs))
+            {
+                DataSet ds = new DataSet();
+                new System.Data.SqlClient.SqlDataAdapter(sql, con).Fill(ds);
+                List<string> rows = new List<string>();
+                if (ds.Tables.Count > 0)
+                {
+                    foreach (DataRow r in ds.Tables[ds.Tables.Count - 1].Rows)
+                    {
+                        rows.Add(string.Join(":", Array.ConvertAll(r.ItemArray, v => v.ToString())));
+                    }
+                }
+                return string.Join(",", rows.ToArray());
+            }
+        }
+
+        private static void Run(string sql)
+        {
+            Rows(sql);
+        }
+
+        /// <summary>
+        /// A workbook of one sheet: the head row, then the values row by row.
+        /// </summary>
+        private static byte[] Book(string ext, string sheet, string[] head, params object[] values)
+        {
+            NPOI.SS.UserModel.IWorkbook book = ext == ".xls" ? (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook() : new NPOI.XSSF.UserModel.XSSFWorkbook();
+            NPOI.SS.UserModel.ISheet s = book.CreateSheet(sheet);
+            for (int i = 0; i < head.Length + values.Length; i++)
+            {
+                object v = i < head.Length ? head[i] : values[i - head.Length];
+                NPOI.SS.UserModel.IRow row = s.GetRow(i / head.Length) ?? s.CreateRow(i / head.Length);
+                if (v is int || v is double)
+                {
+                    row.CreateCell(i % head.Length).SetCellValue(Convert.ToDouble(v));
+                }
+                else if (v != null)
+                {
+                    row.CreateCell(i % head.Length).SetCellValue(v.ToString());
+                }
+            }
+            MemoryStream m = new MemoryStream();
+            book.Write(m);
+            return m.ToArray();
+        }
+
+        /// <summary>
+        /// The page compiled from its markup, made by uid, with its controls (a content page's content built into a
+        /// form, without the master); a body makes the request a POST of that form.
+        /// </summary>
+        private static T Markup<T>(string url, int uid, bool postBack, Upload body = null) where T : Page
+        {
+            string[] parts = url.Split(new char[] { '?' }, 2);
+            HttpContext context = new HttpContext(new Worker(parts[0], parts.Length > 1 ? parts[1] : "", body));
+            context.User = new GenericPrincipal(uid > 0 ? (IIdentity)new FormsIdentity(new FormsAuthenticationTicket(uid.ToString(), true, 60))
+                : new GenericIdentity(""), new string[0]);
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            // The .ashx beside the Appform master are compiled with it; their parser asks the application.
+            context.ApplicationInstance = new HttpApplication();
+            HttpContext.Current = context;
+            Directory.CreateDirectory(HttpRuntime.CodegenDir);
+            Page page = (Page)BuildManager.CreateInstanceFromVirtualPath("~" + parts[0], typeof(Page));
+            BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            typeof(Page).GetField("_context", f).SetValue(page, context);
+            typeof(Page).GetField("_request", f).SetValue(page, context.Request);
+            typeof(Page).GetField("_response", f).SetValue(page, context.Response);
+            typeof(Page).GetField("isPostBack", f).SetValue(page, postBack);
+            context.Handler = page;
+            page.GetType().GetMethod("FrameworkInitialize", f).Invoke(page, null);
+            Hashtable templates = (Hashtable)typeof(Page).GetField("contentTemplates", f).GetValue(page);
+            if (templates != null)
+            {
+                HtmlForm form = new HtmlForm();
+                form.ID = "form1";
+                page.Controls.Add(form);
+                foreach (DictionaryEntry t in templates)
+                {
+                    ((ITemplate)t.Value).InstantiateIn(form);
+                }
+            }
+            // What the ScriptManager's Init does, so that its messages are registered.
+            foreach (Control c in page.Controls.Count > 0 ? page.Controls[page.Controls.Count - 1].Controls : page.Controls)
+            {
+                if (c is ScriptManager)
+                {
+                    typeof(ScriptManager).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { page, c });
+                }
+            }
+            return (T)page;
+        }
+
+        /// <summary>
+        /// A form posted as multipart/form-data.
+        /// </summary>
+        private class Upload
+        {
+            public readonly MemoryStream Body = new MemoryStream();
+
+            public Upload File(string name, string fileName, byte[] data)
+            {
+                Write("--b0\r\nContent-Disposition: form-data; name=\"" + name + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                Body.Write(data, 0, data.Length);
+                Write("\r\n");
+                return this;
+            }
+
+            public byte[] Bytes()
+            {
+                Write("--b0--\r\n");
+                return Body.ToArray();
+            }
+
+            private void Write(string s)
+            {
+                byte[] b = Encoding.UTF8.GetBytes(s);
+                Body.Write(b, 0, b.Length);
+            }
+        }
+
+        private class Worker : SimpleWorkerRequest
+        {
+            private readonly string path;
+            private readonly byte[] body;
+
+            public Worker(string path, string query, Upload upload) : base(path.TrimStart('/'), query, new StringWriter())
+            {
+                this.path = path;
+                body = upload == null ? null : upload.Bytes();
+            }
+
+            public override string GetFilePath() { return path; }
+            public override string GetUriPath() { return path; }
+            public override string GetPathInfo() { return ""; }
+            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (body != null && index == HeaderContentType)
+                {
+                    return "multipart/form-data; boundary=b0";
+                }
+                if (body != null && index == HeaderContentLength)
+                {
+                    return body.Length.ToString();
+                }
+                return base.GetKnownRequestHeader(index);
+            }
+        }
+
+        private static TC Field<TC>(object page, string name)
+        {
+            return (TC)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
+        }
+    }
+}
