@@ -30,9 +30,6 @@ new Thread(() =>
 
 var http = new HttpListener();
 http.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
-// Exchange asks for credentials; WeChat Work's endpoints take their token in the query.
-http.AuthenticationSchemeSelectorDelegate = r => r.Url.AbsolutePath.StartsWith("/EWS/", StringComparison.OrdinalIgnoreCase)
-    ? AuthenticationSchemes.Basic : AuthenticationSchemes.Anonymous;
 http.Start();
 Console.WriteLine("listening: smtp 127.0.0.1:" + smtpPort + ", http 127.0.0.1:" + httpPort + ", messages in " + box.Folder);
 var web = new WebEndpoints(box);
@@ -319,10 +316,18 @@ sealed class WebEndpoints
         {
             string path = request.Url.AbsolutePath.ToLowerInvariant();
             string text = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-            if (path.StartsWith("/ews/") && request.HttpMethod == "POST")
+            string user = BasicUser(request.Headers["Authorization"]);
+            if (path.StartsWith("/ews/") && user == null)
+            {
+                // Exchange asks for credentials; WeChat Work's endpoints take their token in the query.
+                status = 401;
+                answer = "";
+                response.AddHeader("WWW-Authenticate", "Basic realm=\"EWS\"");
+            }
+            else if (path.StartsWith("/ews/") && request.HttpMethod == "POST")
             {
                 type = "text/xml; charset=utf-8";
-                (status, answer) = CreateItem(text, context.User?.Identity?.Name ?? "");
+                (status, answer) = CreateItem(text, user);
             }
             else if (path == "/cgi-bin/gettoken")
             {
@@ -350,6 +355,19 @@ sealed class WebEndpoints
         response.ContentLength64 = bytes.Length;
         response.OutputStream.Write(bytes, 0, bytes.Length);
         response.Close();
+    }
+
+    /// <summary>
+    /// The user of a Basic Authorization header, or null.
+    /// </summary>
+    private static string BasicUser(string header)
+    {
+        if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+        {
+            return null;
+        }
+        string pair = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim()));
+        return pair.Split(':')[0];
     }
 
     private static string Envelope(string body)

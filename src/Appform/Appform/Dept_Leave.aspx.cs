@@ -283,7 +283,7 @@ public partial class Dept_Leave : System.Web.UI.Page
                         staffcode = users.Rows[i - 1]["staffcode"].ToString();
                         tmpfilter = "not (todate < #" + daystart.AddDays ( j-1).ToString () + "# or fromdate >= #" + daystart.AddDays ( j ).ToString () + "# ) ";
                         DataView dv = new DataView(leave);
-                        dv.RowFilter = " staffcode='" + staffcode + "' and  " + tmpfilter;
+                        dv.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + tmpfilter;
                         if (dv.Count > 0)
                         {
                             HtmlTableCell tc = new HtmlTableCell();

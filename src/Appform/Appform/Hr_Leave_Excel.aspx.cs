@@ -330,7 +330,7 @@ namespace Appform.Appform
                     // Matches this staff member and this date. The detail query groups by staff
                     // and day, so only the first match is used.
                     filename = "FromDate=#" + NowDate.ToString("yyyy-M-d") + "#" + " ";
-                    dvType.RowFilter = " staffcode='" + staffcode + "' and  " + filename;
+                    dvType.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + filename;
 
                     if (dvType.Count > 0)
                     {

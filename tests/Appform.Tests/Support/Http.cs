@@ -85,7 +85,23 @@ namespace Appform.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
+        /// <summary>
+        /// A GET is asked again while the site answers as it does when it restarts (after a test saved web.config).
+        /// </summary>
         private Http Send(string path, string body)
+        {
+            for (int i = 0; ; i++)
+            {
+                SendOnce(path, body);
+                if (body != null || i == 10 || (Status < 500 && !(Status == 200 && Html == "")))
+                {
+                    return this;
+                }
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        private void SendOnce(string path, string body)
         {
             Url = Site + path;
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
@@ -120,7 +136,6 @@ namespace Appform.Tests
                 Location = response.Headers["Location"];
                 Html = reader.ReadToEnd();
             }
-            return this;
         }
     }
 }
