@@ -1,18 +1,11 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Reflection;
-using System.Security.Principal;
 using System.Text;
 using System.Web;
-using System.Web.Compilation;
-using System.Web.Hosting;
-using System.Web.Security;
-using System.Web.SessionState;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Xunit;
 using A = Appform.Admin;
@@ -53,14 +46,14 @@ namespace Appform.Tests
                 int uid = Data.User(Dept());
                 DataRow u = Data.Row("select username, staffcode from users_users where uid=" + uid);
                 string row = u[0] + ";" + u[1] + ";";
-                A.Annual_Add page = Markup<A.Annual_Add>("/Appform/Admin/Add.aspx", Admin(), true,
+                A.Annual_Add page = Pages.Markup<A.Annual_Add>("/Appform/Admin/Add.aspx", Admin(), true,
                     new Upload().Field("hf_data", row + "2.5;x;2030!" + row + "1;0.5;2031!"));
-                Field<TextBox>(page, "txtyear").Text = "2030";
+                Pages.Field<TextBox>(page, "txtyear").Text = "2030";
                 Pages.Call(page, "btnSave_Click");
                 Assert.Equal("List.aspx", Pages.Location(page));
                 Assert.Equal("2030", page.Session["selyear"]);
                 // Days are stored as minutes (480 a day); what is not a number counts as 0; a second save updates.
-                page = Markup<A.Annual_Add>("/Appform/Admin/Add.aspx", Admin(), true, new Upload().Field("hf_data", row + "3;1;2030!"));
+                page = Pages.Markup<A.Annual_Add>("/Appform/Admin/Add.aspx", Admin(), true, new Upload().Field("hf_data", row + "3;1;2030!"));
                 Pages.Call(page, "btnSave_Click");
                 Assert.Equal("2030:1440:480,2031:480:240", Rows("select year, annualhours, sickhours from leave_data where staffcode='" + u[1] + "' order by year"));
             });
@@ -78,11 +71,11 @@ namespace Appform.Tests
                 DBHelper.Instance.ExeNonquery("insert into leave_data(username,staffcode,year,annualhours,sickhours) select username,staffcode," + year + ",2400,960 from users_users where uid=" + uid
                     + "; insert into appform_leavelists(fromdate,todate,totalhour,username,staffcode,app_annulleave,process,auditstatus) select '" + year + "-03-02 08:00','" + year
                     + "-03-02 17:00',480,username,staffcode,1,1,1 from users_users where uid=" + uid);
-                A.AnnualLeave_List page = Markup<A.AnnualLeave_List>("/Appform/Admin/List.aspx", Admin(), false);
+                A.AnnualLeave_List page = Pages.Markup<A.AnnualLeave_List>("/Appform/Admin/List.aspx", Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
+                Pages.Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
                 Pages.Call(page, "ddl_dept_SelectedIndexChanged");
-                ListView lv = Field<ListView>(page, "ListView1");
+                ListView lv = Pages.Field<ListView>(page, "ListView1");
                 Assert.Single(lv.Items);
                 Assert.Matches(code + "</td>.*5.00</td><td>2.00</td><td>4.00</td><td>" + year, System.Text.RegularExpressions.Regex.Replace(Render(lv.Parent), @"\s", ""));
 
@@ -115,8 +108,8 @@ namespace Appform.Tests
                 {
                     object[] row = { "生产部" + ext, "一组", "A", "装配", "王五", code, "男", "中国", "江苏", "苏州", "园区", "一路1号", "123", "1路", "站1", "D1",
                         new DateTime(2020, 3, 1), new DateTime(2020, 6, 1), "工人", "无" };
-                    A.ImportMember page = Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true,
-                        new Upload().File("fudExcel", "members" + ext, Book(ext, "员工模板", head, row)));
+                    A.ImportMember page = Pages.Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true,
+                        new Upload().File("fudExcel", "members" + ext, Data.Book(ext, "员工模板", head, row)));
                     Pages.Call(page, "btnUpload_Click");
                     Assert.Equal("导入成功", Pages.Messages(page)[0]);
                 }
@@ -132,8 +125,8 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string code = "U" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                A.ImportAnnual page = Markup<A.ImportAnnual>("/Appform/Admin/Importannual.aspx", Admin(), true, new Upload().File("fudExcel", "used.xlsx",
-                    Book(".xlsx", "年假模板", "员工号,姓名,事假,病假,年休假,婚假,工伤假,丧假,生育假,其它".Split(','), code, "赵六", null, 240, 960, null, null, null, null, 60)));
+                A.ImportAnnual page = Pages.Markup<A.ImportAnnual>("/Appform/Admin/Importannual.aspx", Admin(), true, new Upload().File("fudExcel", "used.xlsx",
+                    Data.Book(".xlsx", "年假模板", "员工号,姓名,事假,病假,年休假,婚假,工伤假,丧假,生育假,其它".Split(','), code, "赵六", null, 240, 960, null, null, null, null, 60)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("导入成功", Pages.Messages(page)[0]);
                 Assert.Equal("赵六:240:1:0:0:1:1,赵六:960:0:1:0:1:1,赵六:60:0:0:1:1:1",
@@ -147,8 +140,8 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string code = "Y" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                A.importAnnualdays page = Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", 0, true, new Upload().File("fudExcel", "days.xls",
-                    Book(".xls", "员工年休假", new string[] { "姓名", "员工号", "年份", "天数" }, "甲", code, 2030, 7)));
+                A.importAnnualdays page = Pages.Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", 0, true, new Upload().File("fudExcel", "days.xls",
+                    Data.Book(".xls", "员工年休假", new string[] { "姓名", "员工号", "年份", "天数" }, "甲", code, 2030, 7)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("导入成功", Pages.Messages(page)[0]);
                 Assert.Equal("甲:2030:7", Rows("select displayname, year, annualtotalhour from appform_annualdays where staffcode='" + code + "'"));
@@ -167,15 +160,15 @@ namespace Appform.Tests
                 Upload[] uploads =
                 {
                     new Upload().Field("x", "y"), new Upload().File("fudExcel", "a.csv", new byte[] { 1 }),
-                    new Upload().File("fudExcel", "a.xlsx", Book(".xlsx", "Sheet1", new string[] { "员工号" }, "1")),
-                    new Upload().File("fudExcel", "a.xls", Book(".xls", "Sheet1", new string[] { "员工号" }, "1")),
-                    new Upload().File("fudExcel", "a.xlsx", Book(".xlsx", "员工", new string[] { "员工号" }, "1"))
+                    new Upload().File("fudExcel", "a.xlsx", Data.Book(".xlsx", "Sheet1", new string[] { "员工号" }, "1")),
+                    new Upload().File("fudExcel", "a.xls", Data.Book(".xls", "Sheet1", new string[] { "员工号" }, "1")),
+                    new Upload().File("fudExcel", "a.xlsx", Data.Book(".xlsx", "员工", new string[] { "员工号" }, "1"))
                 };
                 for (int i = 0; i < messages.Length; i++)
                 {
-                    Page page = i == 3 ? Markup<A.ImportAnnual>("/Appform/Admin/Importannual.aspx", Admin(), true, uploads[i])
-                        : i == 4 ? (Page)Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", Admin(), true, uploads[i])
-                        : Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true, uploads[i]);
+                    Page page = i == 3 ? Pages.Markup<A.ImportAnnual>("/Appform/Admin/Importannual.aspx", Admin(), true, uploads[i])
+                        : i == 4 ? (Page)Pages.Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", Admin(), true, uploads[i])
+                        : Pages.Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true, uploads[i]);
                     Pages.Call(page, "btnUpload_Click");
                     Assert.Equal(messages[i], Pages.Messages(page)[0]);
                 }
@@ -228,13 +221,13 @@ namespace Appform.Tests
                 string code = Data.Row("select staffcode from users_users where uid=" + uid)[0].ToString();
                 DBHelper.Instance.ExeNonquery("insert into appform_leavelists(fromdate,todate,totalhour,username,staffcode,cnleavetype) select '2031-05-06 09:00','2031-05-06 17:00',420,username,staffcode,'病假' from users_users where uid=" + uid
                     + "; insert into appform_overtimelists(fromdate,todate,totalhour,username,staffcode,overtimetype) select '2031-05-08 18:00','2031-05-08 20:00',120,username,staffcode,'平时' from users_users where uid=" + uid);
-                A.AppformList page = Markup<A.AppformList>("/Appform/Admin/AppformList.aspx", Admin(), true);
-                Field<TextBox>(page, "txt_search").Text = code;
+                A.AppformList page = Pages.Markup<A.AppformList>("/Appform/Admin/AppformList.aspx", Admin(), true);
+                Pages.Field<TextBox>(page, "txt_search").Text = code;
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(2, Field<GridView>(page, "GridView1").Rows.Count);
-                Field<TextBox>(page, "txt_start").Text = "2031-05-07";
+                Assert.Equal(2, Pages.Field<GridView>(page, "GridView1").Rows.Count);
+                Pages.Field<TextBox>(page, "txt_start").Text = "2031-05-07";
                 Pages.Call(page, "Page_Load");
-                GridView gv = Field<GridView>(page, "GridView1");
+                GridView gv = Pages.Field<GridView>(page, "GridView1");
                 Assert.Equal("overtime:平时:120", gv.Rows[0].Cells[1].Text + ":" + gv.Rows[0].Cells[6].Text + ":" + gv.Rows[0].Cells[9].Text);
                 Assert.Single(gv.Rows);
             });
@@ -253,24 +246,24 @@ namespace Appform.Tests
                         + "; insert into appform_overtimelists(fromdate,todate,totalhour,username,staffcode,displayname,overtimetype,paytype) select '2031-06-03 18:00','2031-06-03 20:00',120,username,staffcode,displayname,'平时','调休' from users_users where uid=" + u);
                 }
                 string name = Data.Row("select displayname from users_users where uid=" + uid)[0].ToString();
-                A.Overtimelist ot = Markup<A.Overtimelist>("/Appform/Admin/overtimelist.aspx", Admin(), true);
-                Field<GridView>(ot, "GridView1").DataBind();
+                A.Overtimelist ot = Pages.Markup<A.Overtimelist>("/Appform/Admin/overtimelist.aspx", Admin(), true);
+                Pages.Field<GridView>(ot, "GridView1").DataBind();
                 Pages.Call(ot, "LinkButton1_Click");
                 ot.Response.Flush();
                 Assert.Contains("Content-Disposition: attachment;filename=overtimelist.xls", Worker.Headers);
                 Assert.Contains("<td>" + name + "</td>", Encoding.GetEncoding("GB2312").GetString(Worker.Output.ToArray()));
 
-                A.Report_Day day = Markup<A.Report_Day>("/Appform/Admin/reportday.aspx?st=2031-06-03&et=2031-06-03", Admin(), false);
+                A.Report_Day day = Pages.Markup<A.Report_Day>("/Appform/Admin/reportday.aspx?st=2031-06-03&et=2031-06-03", Admin(), false);
                 Pages.Call(day, "Page_Load");
-                Assert.True(Field<GridView>(day, "GridView1").Rows.Count >= 2);
-                Field<DropDownList>(day, "ddl_dept").SelectedValue = dept;
+                Assert.True(Pages.Field<GridView>(day, "GridView1").Rows.Count >= 2);
+                Pages.Field<DropDownList>(day, "ddl_dept").SelectedValue = dept;
                 Pages.Call(day, "Button1_Click", day.FindControl("btn_search"), EventArgs.Empty);
-                Assert.Single(Field<GridView>(day, "GridView1").Rows);
-                Field<TextBox>(day, "txt_username").Text = "没有这个人";
+                Assert.Single(Pages.Field<GridView>(day, "GridView1").Rows);
+                Pages.Field<TextBox>(day, "txt_username").Text = "没有这个人";
                 Pages.Call(day, "Button1_Click", day.FindControl("btn_next"), EventArgs.Empty);
-                Assert.Equal(new DateTime(2031, 6, 4), DateTime.Parse(Field<TextBox>(day, "txt_startdate").Text));
-                Assert.Empty(Field<GridView>(day, "GridView1").Rows);
-                Field<TextBox>(day, "txt_username").Text = "";
+                Assert.Equal(new DateTime(2031, 6, 4), DateTime.Parse(Pages.Field<TextBox>(day, "txt_startdate").Text));
+                Assert.Empty(Pages.Field<GridView>(day, "GridView1").Rows);
+                Pages.Field<TextBox>(day, "txt_username").Text = "";
                 Pages.Call(day, "Button1_Click", day.FindControl("btn_prev"), EventArgs.Empty);
                 Pages.Call(day, "Export_Click");
                 day.Response.Flush();
@@ -288,18 +281,18 @@ namespace Appform.Tests
             {
                 Keep(() =>
                 {
-                    A.Audit_Text page = Markup<A.Audit_Text>("/Appform/Admin/Audit_Text.aspx", Admin(), false);
+                    A.Audit_Text page = Pages.Markup<A.Audit_Text>("/Appform/Admin/Audit_Text.aspx", Admin(), false);
                     Pages.Call(page, "Page_Load");
-                    Assert.StartsWith("---- 本部门主管", Field<TextBox>(page, "txt_cn").Text);
-                    Field<TextBox>(page, "txt_cn").Text = "甲\r\n乙\r\n丙\r\n丁";
+                    Assert.StartsWith("---- 本部门主管", Pages.Field<TextBox>(page, "txt_cn").Text);
+                    Pages.Field<TextBox>(page, "txt_cn").Text = "甲\r\n乙\r\n丙\r\n丁";
                     Pages.Call(page, "Button1_Click");
                     Assert.Equal("操作成功", Pages.Messages(page)[0]);
                     Assert.Equal(new string[] { "甲", "乙", "丙", "丁" }, File.ReadAllLines(page.Server.MapPath("~/app_data/audit_text_cn.txt")));
 
-                    A.ruleconfig rule = Markup<A.ruleconfig>("/Appform/Admin/ruleconfig.aspx", Admin(), false);
+                    A.ruleconfig rule = Pages.Markup<A.ruleconfig>("/Appform/Admin/ruleconfig.aspx", Admin(), false);
                     Pages.Call(rule, "Page_Load");
-                    Assert.StartsWith("请假规定", Field<TextBox>(rule, "txt_rule").Text);
-                    Field<TextBox>(rule, "txt_rule").Text = "新的规定";
+                    Assert.StartsWith("请假规定", Pages.Field<TextBox>(rule, "txt_rule").Text);
+                    Pages.Field<TextBox>(rule, "txt_rule").Text = "新的规定";
                     Pages.Call(rule, "Button1_Click");
                     Assert.Equal("新的规定", File.ReadAllText(rule.Server.MapPath("~/app_data/rule.txt")));
                 }, "~/app_data/audit_text_cn.txt", "~/app_data/audit_text_en.txt", "~/app_data/rule.txt");
@@ -313,13 +306,13 @@ namespace Appform.Tests
             {
                 Keep(() =>
                 {
-                    A.Config_Email_EWS page = Markup<A.Config_Email_EWS>("/Appform/Admin/emailConfig.aspx", Admin(), false);
+                    A.Config_Email_EWS page = Pages.Markup<A.Config_Email_EWS>("/Appform/Admin/emailConfig.aspx", Admin(), false);
                     Pages.Call(page, "Page_Load");
-                    Assert.Equal("Exchange2010_SP2", Field<DropDownList>(page, "ddl_ews_exchangeversion").SelectedValue);
-                    Field<TextBox>(page, "txt_ews_username").Text = "mailer";
-                    Field<TextBox>(page, "txt_ews_mail").Text = "hr@example.com";
-                    Field<DropDownList>(page, "ddl_ews_exchangeversion").SelectedValue = "Exchange2013";
-                    Field<CheckBox>(page, "cb_issendmail").Checked = true;
+                    Assert.Equal("Exchange2010_SP2", Pages.Field<DropDownList>(page, "ddl_ews_exchangeversion").SelectedValue);
+                    Pages.Field<TextBox>(page, "txt_ews_username").Text = "mailer";
+                    Pages.Field<TextBox>(page, "txt_ews_mail").Text = "hr@example.com";
+                    Pages.Field<DropDownList>(page, "ddl_ews_exchangeversion").SelectedValue = "Exchange2013";
+                    Pages.Field<CheckBox>(page, "cb_issendmail").Checked = true;
                     Pages.Call(page, "Button1_Click");
                     Assert.Equal("保存成功", Pages.Messages(page)[0]);
                     DataTable dt = Helper.ReadConfigXml("~/app_data/email.xml");
@@ -329,7 +322,7 @@ namespace Appform.Tests
                     Assert.Contains("key=\"issendmail\" value=\"1\"", config);
                     Assert.Contains("key=\"isusenetsendmail\" value=\"0\"", config);
 
-                    Field<TextBox>(page, "txt_text").Text = "tester@example.com";
+                    Pages.Field<TextBox>(page, "txt_text").Text = "tester@example.com";
                     Pages.Call(page, "btn_test_Click");
                     Assert.Equal("请检查邮箱", Pages.Messages(page)[1]);
                 }, "~/app_data/email.xml", "~/web.config");
@@ -342,20 +335,20 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string flow = "staff-manager-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-                A.Workflow page = Markup<A.Workflow>("/Appform/Admin/Workflow.aspx", Admin(), false);
+                A.Workflow page = Pages.Markup<A.Workflow>("/Appform/Admin/Workflow.aspx", Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "rbl_types").SelectedValue = "overtime";
-                Field<DropDownList>(page, "cb_isforce").SelectedValue = "1";
-                Field<TextBox>(page, "txt_low").Text = "0";
-                Field<TextBox>(page, "txt_high").Text = "2.5";
-                Field<TextBox>(page, "txt_workflow").Text = flow;
+                Pages.Field<DropDownList>(page, "rbl_types").SelectedValue = "overtime";
+                Pages.Field<DropDownList>(page, "cb_isforce").SelectedValue = "1";
+                Pages.Field<TextBox>(page, "txt_low").Text = "0";
+                Pages.Field<TextBox>(page, "txt_high").Text = "2.5";
+                Pages.Field<TextBox>(page, "txt_workflow").Text = flow;
                 Pages.Call(page, "btnAdd_Click");
                 Assert.EndsWith("/Appform/Admin/workflow.aspx", Pages.Location(page));
                 Assert.Equal("overtime:2.50:staff:1", Rows("select types, high, orderrole, isforce from appform_workflow where workflow='" + flow + "'"));
                 Assert.Equal("overtime", page.Session["workflow_types"]);
 
                 // Editing: the flow is the text box of the 8th cell, the applicant's role its first part, the box isforce.
-                GridView gv = Field<GridView>(page, "GridView1");
+                GridView gv = Pages.Field<GridView>(page, "GridView1");
                 gv.DataBind();
                 int row = 0;
                 while (gv.Rows[row].Cells[7].Text != flow) row++;
@@ -368,14 +361,14 @@ namespace Appform.Tests
                 string id = Rows("select id from appform_workflow where workflow='worker-" + flow + "'");
                 Assert.Equal("worker:0", Rows("select orderrole, isforce from appform_workflow where id=" + id));
 
-                page = Markup<A.Workflow>("/Appform/Admin/Workflow.aspx", Admin(), true, new Upload().Field("hf_ids", id + ",x"));
+                page = Pages.Markup<A.Workflow>("/Appform/Admin/Workflow.aspx", Admin(), true, new Upload().Field("hf_ids", id + ",x"));
                 Pages.Call(page, "btn_del_Click");
                 Assert.EndsWith("/Appform/Admin/Workflow.aspx", Pages.Location(page));
                 Assert.Equal("", Rows("select id from appform_workflow where id=" + id));
 
                 Keep(() =>
                 {
-                    page = Markup<A.Workflow>("/Appform/Admin/Workflow.aspx?t=auto&v=1", Admin(), false);
+                    page = Pages.Markup<A.Workflow>("/Appform/Admin/Workflow.aspx?t=auto&v=1", Admin(), false);
                     Pages.Call(page, "Page_Load");
                     Assert.Contains("key=\"is_hr_auto_audit\" value=\"1\"", File.ReadAllText(page.Server.MapPath("~/web.config")));
                 }, "~/web.config");
@@ -394,13 +387,13 @@ namespace Appform.Tests
                     + "insert into appform_leavelists(fromdate,todate,totalhour,reason,createdate,app_workingoffleave,auditstatus) values(getdate(),getdate(),60,'" + tag + "',getdate()-500,1,1);"
                     + "insert into appform_overtimelists(fromdate,todate,totalhour,reason,createdate,paytype) values(getdate(),getdate(),60,'" + tag + "',getdate()-500,'加班费');"
                     + "insert into appform_overtimelists(fromdate,todate,totalhour,reason,createdate,paytype,auditstatus) values(getdate(),getdate(),60,'" + tag + "',getdate()-500,'调休',1)");
-                A.Youhua page = Markup<A.Youhua>("/Appform/Admin/Youhua.aspx", Admin(), false);
+                A.Youhua page = Pages.Markup<A.Youhua>("/Appform/Admin/Youhua.aspx", Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(Rows("select count(*) from appform_log"), Field<Label>(page, "lbl_logs").Text);
-                Assert.Equal("3", Field<TextBox>(page, "txt_year").Text);
+                Assert.Equal(Rows("select count(*) from appform_log"), Pages.Field<Label>(page, "lbl_logs").Text);
+                Assert.Equal("3", Pages.Field<TextBox>(page, "txt_year").Text);
                 Keep(() =>
                 {
-                    Field<TextBox>(page, "txt_year").Text = "5";
+                    Pages.Field<TextBox>(page, "txt_year").Text = "5";
                     Pages.Call(page, "btn_save_Click");
                     Assert.Contains("key=\"delete_log_year\" value=\"5\"", File.ReadAllText(page.Server.MapPath("~/web.config")));
                 }, "~/web.config");
@@ -408,11 +401,11 @@ namespace Appform.Tests
                 string[][] cases = { new[] { "txt_month", "6", "btn_clearlog_Click" }, new[] { "txt_month1", "12", "btn_clearleave_Click" }, new[] { "txt_month2", "12", "btn_clearovertime_Click" } };
                 foreach (string[] c in cases)
                 {
-                    page = Markup<A.Youhua>("/Appform/Admin/Youhua.aspx", Admin(), true);
-                    Field<TextBox>(page, c[0]).Text = c[1];
+                    page = Pages.Markup<A.Youhua>("/Appform/Admin/Youhua.aspx", Admin(), true);
+                    Pages.Field<TextBox>(page, c[0]).Text = c[1];
                     Pages.Call(page, c[2]);
                     Assert.StartsWith("月份必须大于" + c[1], Pages.Messages(page)[0]);
-                    Field<TextBox>(page, c[0]).Text = (int.Parse(c[1]) + 1).ToString();
+                    Pages.Field<TextBox>(page, c[0]).Text = (int.Parse(c[1]) + 1).ToString();
                     Pages.Call(page, c[2]);
                     Assert.Equal("操作成功", Pages.Messages(page)[1]);
                 }
@@ -447,13 +440,13 @@ namespace Appform.Tests
             {
                 string before = Rows("select id from appform_workcalendar where isdefault=1");
                 string id = DBHelper.Instance.ExeScalar("insert into appform_workcalendar(calname,dtfrom1,dtto1,dtfrom2,dtto2) values('新日历','09:00','12:00','13:00','18:00'); select scope_identity()").ToString();
-                A.WorkCalendar_List page = Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", id));
-                Field<GridView>(page, "GridView1").DataBind();
+                A.WorkCalendar_List page = Pages.Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", id));
+                Pages.Field<GridView>(page, "GridView1").DataBind();
                 Assert.Contains("value=\"" + id + "\"", Render(page.FindControl("form1")));
                 Pages.Call(page, "lb_setdefault_click");
                 Assert.Equal("/Appform/Admin/workcalendar_list.aspx", page.Response.RedirectLocation);
                 Assert.Equal(id, Rows("select id from appform_workcalendar where isdefault=1"));
-                Pages.Call(Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", before)), "lb_setdefault_click");
+                Pages.Call(Pages.Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", before)), "lb_setdefault_click");
                 DBHelper.Instance.ExeNonquery("delete from appform_workcalendar where id=" + id);
             });
         }
@@ -466,22 +459,22 @@ namespace Appform.Tests
                 string id = DBHelper.Instance.ExeScalar("insert into appform_workcalendar(calname,dtfrom1,dtto1,dtfrom2,dtto2) values('甲','08:30','12:00','13:00','17:30'); select scope_identity()").ToString();
                 int year = DateTime.Today.Year;
                 DBHelper.Instance.ExeNonquery("insert into appform_sday(sdate,isworkday,calid) values('" + year + "-01-07',0," + id + "); insert into appform_sday(sdate,isworkday,calid) values('" + year + "-01-10',1," + id + ")");
-                A.WorkCalendar_Edit2 page = Markup<A.WorkCalendar_Edit2>("/Appform/Admin/workcalendar_edit2.aspx?id=" + id, Admin(), false);
+                A.WorkCalendar_Edit2 page = Pages.Markup<A.WorkCalendar_Edit2>("/Appform/Admin/workcalendar_edit2.aspx?id=" + id, Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal("甲:08:30:17:30", Field<TextBox>(page, "txt_calname").Text + ":" + Field<DropDownList>(page, "ddl_from1").SelectedValue + ":" + Field<DropDownList>(page, "ddl_to2").SelectedValue);
-                Field<DropDownList>(page, "ddl_month").SelectedValue = "1";
+                Assert.Equal("甲:08:30:17:30", Pages.Field<TextBox>(page, "txt_calname").Text + ":" + Pages.Field<DropDownList>(page, "ddl_from1").SelectedValue + ":" + Pages.Field<DropDownList>(page, "ddl_to2").SelectedValue);
+                Pages.Field<DropDownList>(page, "ddl_month").SelectedValue = "1";
                 Pages.Call(page, "ddl_month_SelectedIndexChanged");
-                string grid = Field<Label>(page, "lbl_calendar").Text;
+                string grid = Pages.Field<Label>(page, "lbl_calendar").Text;
                 Assert.Contains("data-day=" + year + "-1-1><div id=_div1 class=tdrelative>", grid);
                 Assert.Contains("<span class=r>元旦</span>", grid);
                 Assert.Matches("id=_div7 [^>]*>.{0,4}<div class=xj>休</div>", grid);
                 Assert.Matches("id=_div10 [^>]*>.{0,4}<div class=sb>班</div>", grid);
                 Assert.DoesNotContain("id=_div8 class=tdrelative> <div", grid);
 
-                page = Markup<A.WorkCalendar_Edit2>("/Appform/Admin/workcalendar_edit2.aspx?id=" + id, Admin(), false);
+                page = Pages.Markup<A.WorkCalendar_Edit2>("/Appform/Admin/workcalendar_edit2.aspx?id=" + id, Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Field<TextBox>(page, "txt_calname").Text = "乙";
-                Field<DropDownList>(page, "ddl_to1").SelectedValue = "11:30";
+                Pages.Field<TextBox>(page, "txt_calname").Text = "乙";
+                Pages.Field<DropDownList>(page, "ddl_to1").SelectedValue = "11:30";
                 Pages.Call(page, "btnSave_Click");
                 Assert.Equal("操作成功", Pages.Messages(page)[0]);
                 Assert.Equal("乙:08:30:11:30", Rows("select calname, dtfrom1, dtto1 from appform_workcalendar where id=" + id));
@@ -524,19 +517,19 @@ namespace Appform.Tests
                 DBHelper.Instance.ExeNonquery("insert into appform_leavelists(fromdate,todate,totalhour,createdate) values(getdate(),getdate(),60,'" + y + "-07-01 10:00');"
                     + "insert into appform_leavelists(fromdate,todate,totalhour,createdate) values(getdate(),getdate(),60,'" + y + "-07-01 11:00');"
                     + "insert into appform_overtimelists(fromdate,todate,totalhour,createdate) values(getdate(),getdate(),60,'" + y + "-07-02 11:00')");
-                A.Report_Compare compare = Markup<A.Report_Compare>("/Appform/Admin/report_compare.aspx", Admin(), true);
-                Field<TextBox>(compare, "txt_start").Text = y + "-07-01";
-                Field<TextBox>(compare, "txt_end").Text = y + "-07-03";
-                Field<RadioButtonList>(compare, "RadioButtonList1").SelectedValue = "Spline";
+                A.Report_Compare compare = Pages.Markup<A.Report_Compare>("/Appform/Admin/report_compare.aspx", Admin(), true);
+                Pages.Field<TextBox>(compare, "txt_start").Text = y + "-07-01";
+                Pages.Field<TextBox>(compare, "txt_end").Text = y + "-07-03";
+                Pages.Field<RadioButtonList>(compare, "RadioButtonList1").SelectedValue = "Spline";
                 Pages.Call(compare, "RadioButtonList1_SelectedIndexChanged");
                 string html = Render(compare.FindControl("form1"));
                 Assert.Contains("<caption>请假 (Spline)</caption><tr><th>X</th><th>Y</th></tr><tr><td>" + y + "-07-01</td><td>2</td></tr></table>", html);
                 Assert.Contains("<caption>加班 (Spline)</caption><tr><th>X</th><th>Y</th></tr><tr><td>" + y + "-07-02</td><td>1</td></tr></table>", html);
 
-                A.Report_TreadLeave tread = Markup<A.Report_TreadLeave>("/Appform/Admin/report_treadleave.aspx", Admin(), true);
-                Field<TextBox>(tread, "txt_start").Text = y + "-06-30";
-                Field<TextBox>(tread, "txt_end").Text = y + "-07-03";
-                Field<RadioButtonList>(tread, "rbl_charttype").SelectedValue = "line";
+                A.Report_TreadLeave tread = Pages.Markup<A.Report_TreadLeave>("/Appform/Admin/report_treadleave.aspx", Admin(), true);
+                Pages.Field<TextBox>(tread, "txt_start").Text = y + "-06-30";
+                Pages.Field<TextBox>(tread, "txt_end").Text = y + "-07-03";
+                Pages.Field<RadioButtonList>(tread, "rbl_charttype").SelectedValue = "line";
                 Pages.Call(tread, "Button2_Click");
                 Assert.Contains("<caption>请假 (Line)</caption><tr><th>X</th><th>Y</th></tr><tr><td>" + y + "-07-01</td><td>2</td></tr></table>", Render(tread.FindControl("form1")));
             });
@@ -549,8 +542,8 @@ namespace Appform.Tests
             {
                 Keep(() =>
                 {
-                    A.AlwaysSendTo page = Markup<A.AlwaysSendTo>("/Appform/Admin/AlwaysSendTo.aspx", Admin(), true);
-                    Control items = Field<Control>(page, "PItemsControl1");
+                    A.AlwaysSendTo page = Pages.Markup<A.AlwaysSendTo>("/Appform/Admin/AlwaysSendTo.aspx", Admin(), true);
+                    Control items = Pages.Field<Control>(page, "PItemsControl1");
                     ((TextBox)items.FindControl("txt_1")).Text = "boss@example.com;hr@example.com";
                     typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(items.FindControl("btn_save"), new object[] { EventArgs.Empty });
                     Assert.Equal("保存成功", Pages.Messages(page)[0]);
@@ -565,165 +558,20 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                SimlpeUploadFile page = Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true,
+                SimlpeUploadFile page = Pages.Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true,
                     new Upload().File("f", "说明.PDF", Encoding.UTF8.GetBytes("%PDF-1")));
                 Pages.Call(page, "Button1_Click");
-                string script = Scripts(page);
+                string script = Pages.Scripts(page);
                 System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(script, @"parent\.AddAttach\('c1','div_\d+','(/Appform/upload/\d{6}/\w+\.pdf)','说明\.PDF'\); parent\.layer\.closeAll\(\);");
                 Assert.True(m.Success, script);
                 Assert.Equal("%PDF-1", File.ReadAllText(page.Server.MapPath(m.Groups[1].Value)));
                 File.Delete(page.Server.MapPath(m.Groups[1].Value));
 
-                page = Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true, new Upload().File("f", "run.exe", new byte[] { 77, 90 }));
+                page = Pages.Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true, new Upload().File("f", "run.exe", new byte[] { 77, 90 }));
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal("禁止上传.exe类型的文件", Pages.Messages(page)[0]);
-                Assert.DoesNotContain("AddAttach", Scripts(page));
+                Assert.DoesNotContain("AddAttach", Pages.Scripts(page));
             });
-        }
-
-        // ---------------------------------------------------------------- the page from its markup
-
-        /// <summary>
-        /// The page compiled from its markup, made by uid, with the controls of its main content built into a form (the
-        /// master is not applied); a body (multipart when it holds files) makes the request a POST.
-        /// </summary>
-        private static T Markup<T>(string url, int uid, bool postBack, Upload body = null) where T : Page
-        {
-            HttpContext context = Context(url, uid, body);
-            Directory.CreateDirectory(HttpRuntime.CodegenDir);
-            Page page = (Page)BuildManager.CreateInstanceFromVirtualPath("~" + url.Split('?')[0], typeof(Page));
-            BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            typeof(Page).GetField("_context", f).SetValue(page, context);
-            typeof(Page).GetField("_request", f).SetValue(page, context.Request);
-            typeof(Page).GetField("_response", f).SetValue(page, context.Response);
-            typeof(Page).GetField("isPostBack", f).SetValue(page, postBack);
-            context.Handler = page;
-            page.GetType().GetMethod("FrameworkInitialize", f).Invoke(page, null);
-            Hashtable templates = (Hashtable)typeof(Page).GetField("contentTemplates", f).GetValue(page);
-            if (templates != null)
-            {
-                HtmlForm form = new HtmlForm();
-                form.ID = "form1";
-                page.Controls.Add(form);
-                ((ITemplate)templates["ContentPlaceHolder1"]).InstantiateIn(form);
-            }
-            return (T)page;
-        }
-
-        private static HttpContext Context(string url, int uid, Upload body)
-        {
-            string[] parts = url.Split(new char[] { '?' }, 2);
-            HttpContext context = new HttpContext(new Worker(parts[0], parts.Length > 1 ? parts[1] : "", body));
-            IIdentity identity = uid > 0
-                ? (IIdentity)new FormsIdentity(new FormsAuthenticationTicket(uid.ToString(), true, 60))
-                : new GenericIdentity("");
-            context.User = new GenericPrincipal(identity, new string[0]);
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            HttpContext.Current = context;
-            return context;
-        }
-
-        /// <summary>
-        /// A form posted with fields and files (multipart/form-data).
-        /// </summary>
-        private class Upload
-        {
-            public readonly string Boundary = "----admintests";
-            public readonly MemoryStream Body = new MemoryStream();
-
-            public Upload Field(string name, string value)
-            {
-                Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
-                return this;
-            }
-
-            public Upload File(string name, string fileName, byte[] data)
-            {
-                Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"; filename=\"" + fileName
-                    + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-                Body.Write(data, 0, data.Length);
-                Write("\r\n");
-                return this;
-            }
-
-            public byte[] Bytes()
-            {
-                Write("--" + Boundary + "--\r\n");
-                return Body.ToArray();
-            }
-
-            private void Write(string s)
-            {
-                byte[] b = Encoding.UTF8.GetBytes(s);
-                Body.Write(b, 0, b.Length);
-            }
-        }
-
-        /// <summary>
-        /// The request for the page's path, a POST when a body is given; what the page sends back is kept in Output.
-        /// </summary>
-        private class Worker : SimpleWorkerRequest
-        {
-            private readonly string path;
-            private readonly byte[] body;
-            private readonly string contentType;
-            public static MemoryStream Output;
-            public static List<string> Headers;
-
-            public Worker(string path, string query, Upload upload) : base(path.TrimStart('/'), query, new StringWriter())
-            {
-                this.path = path;
-                if (upload != null)
-                {
-                    body = upload.Bytes();
-                    contentType = "multipart/form-data; boundary=" + upload.Boundary;
-                }
-                Output = new MemoryStream();
-                Headers = new List<string>();
-            }
-
-            public override string GetFilePath() { return path; }
-            public override string GetUriPath() { return path; }
-            public override string GetPathInfo() { return ""; }
-            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
-            public override byte[] GetPreloadedEntityBody() { return body; }
-            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (body != null && index == HeaderContentType)
-                {
-                    return contentType;
-                }
-                if (body != null && index == HeaderContentLength)
-                {
-                    return body.Length.ToString();
-                }
-                return base.GetKnownRequestHeader(index);
-            }
-
-            public override void SendResponseFromMemory(byte[] data, int length)
-            {
-                Output.Write(data, 0, length);
-            }
-
-            public override void SendResponseFromMemory(IntPtr data, int length)
-            {
-                byte[] b = new byte[length];
-                System.Runtime.InteropServices.Marshal.Copy(data, b, 0, length);
-                Output.Write(b, 0, length);
-            }
-
-            public override void SendKnownResponseHeader(int index, string value)
-            {
-                Headers.Add(GetKnownResponseHeaderName(index) + ": " + value);
-            }
-
-            public override void SendUnknownResponseHeader(string name, string value)
-            {
-                Headers.Add(name + ": " + value);
-            }
         }
 
         private static int admin;
@@ -764,38 +612,6 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// A workbook of one sheet: the head row, then the rows (null leaves a cell blank).
-        /// </summary>
-        private static byte[] Book(string ext, string sheet, string[] head, params object[] values)
-        {
-            NPOI.SS.UserModel.IWorkbook book = ext == ".xls" ? (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook() : new NPOI.XSSF.UserModel.XSSFWorkbook();
-            NPOI.SS.UserModel.ISheet s = book.CreateSheet(sheet);
-            NPOI.SS.UserModel.ICellStyle date = book.CreateCellStyle();
-            date.DataFormat = book.CreateDataFormat().GetFormat("yyyy-mm-dd");
-            for (int i = 0; i < head.Length + values.Length; i++)
-            {
-                object v = i < head.Length ? head[i] : values[i - head.Length];
-                NPOI.SS.UserModel.IRow row = s.GetRow(i / head.Length) ?? s.CreateRow(i / head.Length);
-                if (v is DateTime)
-                {
-                    row.CreateCell(i % head.Length).SetCellValue((DateTime)v);
-                    row.GetCell(i % head.Length).CellStyle = date;
-                }
-                else if (v is int)
-                {
-                    row.CreateCell(i % head.Length).SetCellValue((int)v);
-                }
-                else if (v != null)
-                {
-                    row.CreateCell(i % head.Length).SetCellValue(v.ToString());
-                }
-            }
-            MemoryStream m = new MemoryStream();
-            book.Write(m);
-            return m.ToArray();
-        }
-
-        /// <summary>
         /// Runs the action and puts the files back as they were, web.config's settings too.
         /// </summary>
         private static void Keep(Action action, params string[] files)
@@ -819,15 +635,12 @@ namespace Appform.Tests
                     File.WriteAllBytes(HttpRuntime.AppDomainAppPath + f.Substring(2), kept[f]);
                 }
                 System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+                if (Array.IndexOf(files, "~/web.config") >= 0)
+                {
+                    // The started site restarts on the change: the next test's requests wait until it has.
+                    System.Threading.Thread.Sleep(4000);
+                }
             }
-        }
-
-        private static string Scripts(Page page)
-        {
-            StringWriter text = new StringWriter();
-            typeof(ClientScriptManager).GetMethod("WriteStartupScriptBlocks", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(page.ClientScript, new object[] { new HtmlTextWriter(text) });
-            return text.ToString();
         }
 
         private static string Render(Control c)
@@ -836,11 +649,6 @@ namespace Appform.Tests
             typeof(Page).GetField("_eventValidation", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(c.Page, false);
             c.RenderControl(new HtmlTextWriter(w));
             return w.ToString();
-        }
-
-        private static T Field<T>(object page, string name)
-        {
-            return (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
         }
     }
 }

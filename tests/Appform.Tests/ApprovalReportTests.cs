@@ -49,8 +49,8 @@ namespace Appform.Tests
                 P.AuditingList page = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx", mgr);
                 Lists(page, "lv_leave", "lv_overtime");
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(2, Field<ListView>(page, "lv_leave").Items.Count);
-                Assert.Equal(1, Field<ListView>(page, "lv_overtime").Items.Count);
+                Assert.Equal(2, Pages.Field<ListView>(page, "lv_leave").Items.Count);
+                Assert.Equal(1, Pages.Field<ListView>(page, "lv_overtime").Items.Count);
 
                 // Deny one leave form and pass the overtime form on to the next step.
                 page = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx?theids=" + l1, mgr, true);
@@ -71,8 +71,8 @@ namespace Appform.Tests
                 page = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx", mgr);
                 Lists(page, "lv_leave", "lv_overtime");
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(1, Field<ListView>(page, "lv_leave").Items.Count);
-                Assert.Equal(0, Field<ListView>(page, "lv_overtime").Items.Count);
+                Assert.Equal(1, Pages.Field<ListView>(page, "lv_leave").Items.Count);
+                Assert.Equal(0, Pages.Field<ListView>(page, "lv_overtime").Items.Count);
                 Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + l3)[0].ToString());
             });
         }
@@ -89,9 +89,9 @@ namespace Appform.Tests
                 // To the next approver: the form list and its choices come from Page_Load.
                 P.appform_nextsteps page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1 + "%2C" + l2, mgr);
                 Pages.Call(page, "Page_Load");
-                Assert.True(Field<RadioButton>(page, "rbl_audit").Checked);
-                Assert.NotNull(Field<DropDownList>(page, "ddl_audit").Items.FindByValue(gm.ToString()));
-                Field<DropDownList>(page, "ddl_audit").SelectedValue = gm.ToString();
+                Assert.True(Pages.Field<RadioButton>(page, "rbl_audit").Checked);
+                Assert.NotNull(Pages.Field<DropDownList>(page, "ddl_audit").Items.FindByValue(gm.ToString()));
+                Pages.Field<DropDownList>(page, "ddl_audit").SelectedValue = gm.ToString();
                 Pages.Call(page, "btn_submit_Click");
                 Assert.Contains("操作成功", Pages.Messages(page));
                 Assert.Equal("AuditingList.aspx", Pages.Location(page));
@@ -100,16 +100,16 @@ namespace Appform.Tests
                 // No one chosen: nothing is written.
                 page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1, gm);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "ddl_audit").SelectedIndex = 0;
+                Pages.Field<DropDownList>(page, "ddl_audit").SelectedIndex = 0;
                 Pages.Call(page, "btn_submit_Click");
                 Assert.Contains("请选择下一步操作人员", Pages.Messages(page));
 
                 // To HR: the HR operator's batch pass completes them.
                 page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1 + "," + l2, gm);
                 Pages.Call(page, "Page_Load");
-                Field<RadioButton>(page, "rbl_audit").Checked = false;
-                Field<RadioButton>(page, "rbl_hr").Checked = true;
-                Field<DropDownList>(page, "ddl_hr").SelectedValue = hr.ToString();
+                Pages.Field<RadioButton>(page, "rbl_audit").Checked = false;
+                Pages.Field<RadioButton>(page, "rbl_hr").Checked = true;
+                Pages.Field<DropDownList>(page, "ddl_hr").SelectedValue = hr.ToString();
                 Pages.Call(page, "btn_submit_Click");
                 Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + l1)[0].ToString());
                 Assert.Equal("转交归档", Data.Row("select title from appform_log where apptype='leave' and appid=" + l2 + " and toid=" + hr)[0]);
@@ -134,11 +134,11 @@ namespace Appform.Tests
 
                 P.Auditing page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal("1.5", Field<Label>(page, "lbl_total").Text);
-                Assert.Equal("年休假", Field<Label>(page, "lbl_apptext").Text);
+                Assert.Equal("1.5", Pages.Field<Label>(page, "lbl_total").Text);
+                Assert.Equal("年休假", Pages.Field<Label>(page, "lbl_apptext").Text);
                 Assert.Empty(Pages.Messages(page));
 
-                Field<TextBox>(page, "txt_auidtnote").Text = "可以";
+                Pages.Field<TextBox>(page, "txt_auidtnote").Text = "可以";
                 Pages.Call(page, "pass_Click");
                 Assert.Equal("appform_nextstep.aspx?id=" + l1, Pages.Location(page));
                 Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + l1)[0].ToString());
@@ -160,8 +160,8 @@ namespace Appform.Tests
                 int o1 = Overtime(emp, Day(0, 18), 150, "调休", mgr);
                 page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?t=o&id=" + o1, mgr);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal("2.5", Field<Label>(page, "lbl_total").Text);
-                Assert.Equal("平常加班 调休", Field<Label>(page, "lbl_apptext").Text);
+                Assert.Equal("2.5", Pages.Field<Label>(page, "lbl_total").Text);
+                Assert.Equal("平常加班 调休", Pages.Field<Label>(page, "lbl_apptext").Text);
                 Pages.Call(page, "pass_Click");
                 Assert.Equal("appform_nextstep.aspx?t=o&id=" + o1, Pages.Location(page));
             });
@@ -180,13 +180,13 @@ namespace Appform.Tests
                 P.Auditing page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr2);
                 Pages.Call(page, "Page_Load");
                 Assert.Contains("您无权审批本假单", Pages.Messages(page));
-                Assert.False(Field<Button>(page, "pass").Enabled);
-                Assert.False(Field<Button>(page, "deny").Enabled);
+                Assert.False(Pages.Field<Button>(page, "pass").Enabled);
+                Assert.False(Pages.Field<Button>(page, "deny").Enabled);
 
                 page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr);
                 Pages.Call(page, "Page_Load");
                 Assert.Empty(Pages.Messages(page));
-                Field<TextBox>(page, "txt_auidtnote").Text = "人手不足";
+                Pages.Field<TextBox>(page, "txt_auidtnote").Text = "人手不足";
                 Pages.Call(page, "deny_Click");
                 Assert.EndsWith("/Appform/Appform/AuditingList.aspx", page.Response.RedirectLocation);
                 Assert.Equal("-1", Data.Row("select auditstatus from appform_leavelists where id=" + l1)[0].ToString());
@@ -206,10 +206,10 @@ namespace Appform.Tests
 
                 P.AuditResult page = Pages.Open<P.AuditResult>("/Appform/Appform/AuditResult.aspx", mgr);
                 Lists(page, "lv_lists");
-                Field<ListView>(page, "lv_lists").ItemDataBound += (s, e) => Pages.Call(page, "lv_lists_ItemDataBound", s, e);
+                Pages.Field<ListView>(page, "lv_lists").ItemDataBound += (s, e) => Pages.Call(page, "lv_lists_ItemDataBound", s, e);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "Page_PreRender");
-                ListView lv = Field<ListView>(page, "lv_lists");
+                ListView lv = Pages.Field<ListView>(page, "lv_lists");
                 Assert.Equal(3, lv.Items.Count);
                 Assert.Contains("拒绝", ((Label)lv.Items[1].FindControl("lbl_auditstatus")).Text);
                 Assert.Contains("auditing.aspx?id=" + l3, ((Button)lv.Items[0].FindControl("btn_audit")).OnClientClick);
@@ -217,14 +217,14 @@ namespace Appform.Tests
                 // The pager's second page: the ListView shows the rows from there on.
                 page = Pages.Open<P.AuditResult>("/Appform/Appform/AuditResult.aspx", mgr, true);
                 Lists(page, "lv_lists");
-                DataPager pager = Field<DataPager>(page, "DataPager2");
+                DataPager pager = Pages.Field<DataPager>(page, "DataPager2");
                 pager.PagedControlID = "lv_lists";
                 pager.PageSize = 2;
                 typeof(DataPager).GetMethod("OnInit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pager, new object[] { EventArgs.Empty });
-                Field<ListView>(page, "lv_lists").ItemDataBound += (s, e) => Pages.Call(page, "lv_lists_ItemDataBound", s, e);
+                Pages.Field<ListView>(page, "lv_lists").ItemDataBound += (s, e) => Pages.Call(page, "lv_lists_ItemDataBound", s, e);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "lv_lists_PagePropertiesChanging", page, new PagePropertiesChangingEventArgs(2, 2));
-                lv = Field<ListView>(page, "lv_lists");
+                lv = Pages.Field<ListView>(page, "lv_lists");
                 Assert.Equal(1, lv.Items.Count);
                 Assert.Contains("Leave_Detail.aspx?id=" + l1, ((Button)lv.Items[0].FindControl("btn_view")).OnClientClick);
             });
@@ -268,14 +268,14 @@ namespace Appform.Tests
                 Leave(emp, Day(1, 9), 90, 1, boss);
 
                 P.Dept_Leave page = Pages.Open<P.Dept_Leave>("/Appform/Appform/Dept_Leave.aspx", emp);
-                RadioButtonList types = Field<RadioButtonList>(page, "rbl_types");
+                RadioButtonList types = Pages.Field<RadioButtonList>(page, "rbl_types");
                 types.Items.Add(new ListItem("请假", "leave") { Selected = true });
                 types.Items.Add(new ListItem("加班", "overtime"));
                 Pages.Call(page, "Page_Load");
                 // A staff member sees their own department only.
-                Assert.Equal(dept, Field<DropDownList>(page, "ddl_dept").SelectedValue);
-                Assert.False(Field<DropDownList>(page, "ddl_dept").Enabled);
-                HtmlTable cal = Field<HtmlTable>(page, "tbl_cal");
+                Assert.Equal(dept, Pages.Field<DropDownList>(page, "ddl_dept").SelectedValue);
+                Assert.False(Pages.Field<DropDownList>(page, "ddl_dept").Enabled);
+                HtmlTable cal = Pages.Field<HtmlTable>(page, "tbl_cal");
                 Assert.Equal(3, cal.Rows.Count);
                 HtmlTableRow row = Text(cal.Rows[1].Cells[0]) == Name(emp) ? cal.Rows[1] : cal.Rows[2];
                 Assert.Equal(Name(emp), Text(row.Cells[0]));
@@ -320,15 +320,15 @@ namespace Appform.Tests
                 Leave(stranger, Day(0, 9), 480, 1, boss);
 
                 P.MydeptList page = Pages.Open<P.MydeptList>("/Appform/Appform/mydeptlist.aspx", boss);
-                RadioButtonList types = Field<RadioButtonList>(page, "rbl_types");
+                RadioButtonList types = Pages.Field<RadioButtonList>(page, "rbl_types");
                 types.Items.Add(new ListItem("请假", "1"));
                 types.Items.Add(new ListItem("加班", "0"));
                 types.Items.Add(new ListItem("请假和加班", "2") { Selected = true });
-                DayPilot.Web.Ui.DayPilotCalendar dpc = Field<DayPilot.Web.Ui.DayPilotCalendar>(page, "dpc");
+                DayPilot.Web.Ui.DayPilotCalendar dpc = Pages.Field<DayPilot.Web.Ui.DayPilotCalendar>(page, "dpc");
                 dpc.DataTagFields = "types";
                 dpc.BeforeEventRender += (s, e) => Pages.Call(page, "DayPilotCalendar1_BeforeEventRender", s, e);
                 Pages.Call(page, "Page_Load");
-                Field<TextBox>(page, "txt_day").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_day").Text = Day(0, 0).ToString("yyyy-MM-dd");
                 Pages.Call(page, "txt_search_Click");
                 string html = Render(dpc);
                 Assert.Contains("#F520C5", html);
@@ -361,9 +361,9 @@ namespace Appform.Tests
                 Lists(page, "lv_lists");
                 Pages.Call(page, "Page_Load");
                 Assert.Empty(Pages.Messages(page));
-                Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
+                Pages.Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
                 Pages.Call(page, "Page_PreRender");
-                ListView lv = Field<ListView>(page, "lv_lists");
+                ListView lv = Pages.Field<ListView>(page, "lv_lists");
                 Assert.Equal(2, lv.Items.Count);
                 Assert.Equal(l2, (int)DataBinder.Eval(((ListViewDataItem)lv.Items[0]).DataItem, "ID"));
                 Assert.Equal("超过3天未审批", Regex.Replace(page.Exceed("1", "0", Data.Row("select convert(nvarchar(20),createdate,120) from appform_leavelists where id=" + l1)[0].ToString()), "<[^>]*>|[()]", ""));
@@ -371,8 +371,8 @@ namespace Appform.Tests
                 Assert.Equal("", page.Exceed("1", "1", "2000-01-01 00:00:00"));
 
                 // Overtime, by keyword.
-                Field<RadioButtonList>(page, "rbl_type").SelectedIndex = 1;
-                Field<TextBox>(page, "txt_key").Text = o1.ToString();
+                Pages.Field<RadioButtonList>(page, "rbl_type").SelectedIndex = 1;
+                Pages.Field<TextBox>(page, "txt_key").Text = o1.ToString();
                 Pages.Call(page, "postback_Click");
                 Assert.Equal(1, lv.Items.Count);
                 Assert.Equal("2.0", DataBinder.Eval(((ListViewDataItem)lv.Items[0]).DataItem, "Totalhour").ToString());
@@ -395,10 +395,10 @@ namespace Appform.Tests
                 DataRow u = Data.Row("select username, staffcode, displayname, email, department from users_users where uid=" + emp);
                 P.Pop2 page = Pages.Open<P.Pop2>("/Appform/Appform/Pop_Select.aspx", emp);
                 Pages.Call(page, "Page_Load");
-                Dotnetcms.Controls.xMover mover = Field<Dotnetcms.Controls.xMover>(page, "BhMover1");
+                Dotnetcms.Controls.xMover mover = Pages.Field<Dotnetcms.Controls.xMover>(page, "BhMover1");
                 Assert.NotNull(mover.LeftItems.FindByText(u["displayname"].ToString()));
 
-                Field<TextBox>(page, "txtAD").Text = u["staffcode"].ToString();
+                Pages.Field<TextBox>(page, "txtAD").Text = u["staffcode"].ToString();
                 Pages.Call(page, "Search_Click");
                 Assert.Equal(1, mover.LeftItems.Count);
                 mover.RightItems.Add(mover.LeftItems[0]);
@@ -423,23 +423,23 @@ namespace Appform.Tests
                 Overtime(emp, Day(0, 18), 960, "调休", boss);
 
                 P.Report_Export page = Pages.Open<P.Report_Export>("/Appform/Appform/Report_Export.aspx", boss, true);
-                Field<TextBox>(page, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
-                Field<TextBox>(page, "txt_end").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_end").Text = Day(0, 0).ToString("yyyy-MM-dd");
                 Pages.Call(page, "btn_leave_export_Click");
                 List<string> row = Sheet(page.Response.RedirectLocation, Name(emp));
                 Assert.Equal(new[] { Name(emp), dept, "年休假", "0.5" }, new[] { row[0], row[2], row[5], row[6] });
 
                 page = Pages.Open<P.Report_Export>("/Appform/Appform/Report_Export.aspx", boss, true);
-                Field<TextBox>(page, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
-                Field<TextBox>(page, "txt_end").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_end").Text = Day(0, 0).ToString("yyyy-MM-dd");
                 Pages.Call(page, "btn_overtime_export_Click");
                 row = Sheet(page.Response.RedirectLocation, Name(emp));
                 Assert.Equal(new[] { "平常加班", "调休", "2" }, new[] { row[5], row[6], row[7] });
 
                 // The day after the range is left out.
                 page = Pages.Open<P.Report_Export>("/Appform/Appform/Report_Export.aspx", boss, true);
-                Field<TextBox>(page, "txt_start").Text = Day(0, 0).AddDays(1).ToString("yyyy-MM-dd");
-                Field<TextBox>(page, "txt_end").Text = Day(0, 0).AddDays(1).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_start").Text = Day(0, 0).AddDays(1).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(page, "txt_end").Text = Day(0, 0).AddDays(1).ToString("yyyy-MM-dd");
                 Pages.Call(page, "btn_leave_export_Click");
                 Assert.Null(Sheet(page.Response.RedirectLocation, Name(emp)));
             });
@@ -458,9 +458,9 @@ namespace Appform.Tests
 
                 P.Report_chart page = Pages.Open<P.Report_chart>("/Appform/Appform/Report_chart.aspx", boss);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
+                Pages.Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
                 Pages.Call(page, "ddl_dept_SelectedIndexChanged");
-                string html = Field<Label>(page, "lbl_month").Text;
+                string html = Pages.Field<Label>(page, "lbl_month").Text;
                 List<string> leave = Row(html, "请假(天)"), overtime = Row(html, "加班(天)");
                 int m = Day(0, 0).Month;
                 Assert.Equal(1.5, double.Parse(leave[m]));
@@ -484,11 +484,11 @@ namespace Appform.Tests
 
                 P.Report_table_leave leave = Pages.Open<P.Report_table_leave>("/Appform/Appform/Report_table_leave.aspx", boss);
                 Pages.Call(leave, "Page_Load");
-                Field<DropDownList>(leave, "ddl_dept").SelectedValue = dept;
-                Field<TextBox>(leave, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
-                Field<TextBox>(leave, "txt_end").Text = Day(2, 0).ToString("yyyy-MM-dd");
+                Pages.Field<DropDownList>(leave, "ddl_dept").SelectedValue = dept;
+                Pages.Field<TextBox>(leave, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(leave, "txt_end").Text = Day(2, 0).ToString("yyyy-MM-dd");
                 Pages.Call(leave, "btn_search_Click");
-                DataTable t = ((DataSet)Field<GridView>(leave, "gv_leave_type").DataSource).Tables[0];
+                DataTable t = ((DataSet)Pages.Field<GridView>(leave, "gv_leave_type").DataSource).Tables[0];
                 Assert.Equal(1, t.Rows.Count);
                 Assert.Equal(9.5, Convert.ToDouble(t.Rows[0]["年休假"]));
                 Assert.Equal(2.0, Convert.ToDouble(t.Rows[0]["调休"]));
@@ -498,16 +498,16 @@ namespace Appform.Tests
 
                 P.Report_table_overtime ot = Pages.Open<P.Report_table_overtime>("/Appform/Appform/Report_table_overtime.aspx", boss);
                 Pages.Call(ot, "Page_Load");
-                Field<DropDownList>(ot, "ddl_dept").SelectedValue = dept;
-                Field<TextBox>(ot, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
-                Field<TextBox>(ot, "txt_end").Text = Day(1, 0).ToString("yyyy-MM-dd");
+                Pages.Field<DropDownList>(ot, "ddl_dept").SelectedValue = dept;
+                Pages.Field<TextBox>(ot, "txt_start").Text = Day(0, 0).ToString("yyyy-MM-dd");
+                Pages.Field<TextBox>(ot, "txt_end").Text = Day(1, 0).ToString("yyyy-MM-dd");
                 Pages.Call(ot, "btn_search_Click");
-                t = ((DataSet)Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
+                t = ((DataSet)Pages.Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
                 Assert.Equal(3.5, Convert.ToDouble(t.Rows[0]["平常加班"]));
                 // Paid overtime only.
-                Field<CheckBox>(ot, "cb_removetx").Checked = true;
+                Pages.Field<CheckBox>(ot, "cb_removetx").Checked = true;
                 Pages.Call(ot, "cb_removetx_CheckedChanged");
-                t = ((DataSet)Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
+                t = ((DataSet)Pages.Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
                 Assert.Equal(2.5, Convert.ToDouble(t.Rows[0]["平常加班"]));
             });
         }
@@ -524,13 +524,13 @@ namespace Appform.Tests
 
                 P.Reports_leave page = Pages.Open<P.Reports_leave>("/Appform/Appform/Reports_leave.aspx", boss);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
-                Field<DropDownList>(page, "ddl_year").SelectedValue = Day(0, 0).Year.ToString();
-                Field<DropDownList>(page, "ddl_month").SelectedValue = Day(0, 0).Month.ToString();
-                Field<HtmlTable>(page, "tbl_cal").Rows.Clear();
+                Pages.Field<DropDownList>(page, "ddl_dept").SelectedValue = dept;
+                Pages.Field<DropDownList>(page, "ddl_year").SelectedValue = Day(0, 0).Year.ToString();
+                Pages.Field<DropDownList>(page, "ddl_month").SelectedValue = Day(0, 0).Month.ToString();
+                Pages.Field<HtmlTable>(page, "tbl_cal").Rows.Clear();
                 Pages.Call(page, "btn_search_Click");
                 HtmlTableRow row = null;
-                foreach (HtmlTableRow r in Field<HtmlTable>(page, "tbl_cal").Rows)
+                foreach (HtmlTableRow r in Pages.Field<HtmlTable>(page, "tbl_cal").Rows)
                 {
                     if (Text(r.Cells[0]) == Data.Row("select username from users_users where uid=" + emp)[0].ToString()) row = r;
                 }
@@ -624,14 +624,14 @@ namespace Appform.Tests
                 page = Pages.Open<P.Workflow>("/Appform/Appform/workflow.aspx", admin, true);
                 Pages.Call(page, "Page_Init", new object[0]);
                 Assert.Null(page.Response.RedirectLocation);
-                RadioButtonList types = Field<RadioButtonList>(page, "rbl_types");
+                RadioButtonList types = Pages.Field<RadioButtonList>(page, "rbl_types");
                 types.Items.Add(new ListItem("请假", "leave"));
                 types.Items.Add(new ListItem("加班", "overtime") { Selected = true });
-                Field<TextBox>(page, "txt_low").Text = "0";
-                Field<TextBox>(page, "txt_high").Text = "3";
-                Field<TextBox>(page, "txt_workflow").Text = flow;
-                Field<TextBox>(page, "txt_description").Text = "三天以内";
-                Field<CheckBox>(page, "cb_isforce").Checked = true;
+                Pages.Field<TextBox>(page, "txt_low").Text = "0";
+                Pages.Field<TextBox>(page, "txt_high").Text = "3";
+                Pages.Field<TextBox>(page, "txt_workflow").Text = flow;
+                Pages.Field<TextBox>(page, "txt_description").Text = "三天以内";
+                Pages.Field<CheckBox>(page, "cb_isforce").Checked = true;
                 Pages.Call(page, "btnAdd_Click");
                 Assert.EndsWith("/Appform/Appform/workflow.aspx", page.Response.RedirectLocation);
                 DataRow r = Data.Row("select orderrole, types, isforce, low, high from appform_workflow where workflow='" + flow + "'");
@@ -717,17 +717,12 @@ namespace Appform.Tests
             return id;
         }
 
-        private static T Field<T>(Page page, string name)
-        {
-            return (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
-        }
-
         /// <summary>
         /// The page's button with the command name its markup gives it.
         /// </summary>
         private static Button Button(Page page, string name, string command)
         {
-            Button b = Field<Button>(page, name);
+            Button b = Pages.Field<Button>(page, name);
             b.CommandName = command;
             return b;
         }
@@ -739,7 +734,7 @@ namespace Appform.Tests
         {
             foreach (string name in names)
             {
-                ListView lv = Field<ListView>(page, name);
+                ListView lv = Pages.Field<ListView>(page, name);
                 lv.LayoutTemplate = new Template(c => c.Controls.Add(new PlaceHolder { ID = "itemPlaceholder" }));
                 lv.ItemTemplate = new Template(c =>
                 {
@@ -748,21 +743,6 @@ namespace Appform.Tests
                     c.Controls.Add(new Button { ID = "btn_view" });
                     c.Controls.Add(new Button { ID = "btn_audit" });
                 });
-            }
-        }
-
-        private class Template : ITemplate
-        {
-            private readonly Action<Control> build;
-
-            public Template(Action<Control> build)
-            {
-                this.build = build;
-            }
-
-            public void InstantiateIn(Control container)
-            {
-                build(container);
             }
         }
 

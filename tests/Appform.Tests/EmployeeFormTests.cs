@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Specialized;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net;
@@ -7,12 +7,8 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Configuration;
-using System.Web.Hosting;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
 using Xunit;
 using P = Appform.Appform;
 
@@ -35,7 +31,7 @@ namespace Appform.Tests
             {
                 int emp = Employee(Dept(), 5, "staff");
                 P.Leave_New page = NewLeave(emp, Day(1, 8), Day(2, 17), "16", 0);
-                Assert.Equal(11, Field<RadioButtonList>(page, "rbl_leavetypes").Items.Count);
+                Assert.Equal(11, Pages.Field<RadioButtonList>(page, "rbl_leavetypes").Items.Count);
                 int id = Id(Pages.Location(page), "appform_nextstep.aspx?id=", "&init=1");
                 DataRow r = Data.Row("select * from appform_leavelists where id=" + id);
                 Assert.Equal("年休假", r["cnleavetype"]);
@@ -84,7 +80,7 @@ namespace Appform.Tests
             {
                 int emp = Employee(Dept(), 0, "staff");
                 P.Overtime_new page = NewOvertime(emp, Day(1, 18), Day(1, 20), "2.5", 1, 0);
-                Assert.Equal(3, Field<RadioButtonList>(page, "rbl_type").Items.Count);
+                Assert.Equal(3, Pages.Field<RadioButtonList>(page, "rbl_type").Items.Count);
                 int id = Id(Pages.Location(page), "appform_nextstep.aspx?t=o&id=", "&init=1");
                 DataRow r = Data.Row("select * from appform_overtimelists where id=" + id);
                 Assert.Equal(new object[] { "周末加班", "调休", "150", Code(emp) }, new object[] { r["overtimetype"], r["paytype"], r["totalhour"].ToString(), r["staffcode"] });
@@ -111,18 +107,18 @@ namespace Appform.Tests
                 int id = Id(Pages.Location(NewLeave(emp, Day(1, 8), Day(1, 17), "8", 0)), "appform_nextstep.aspx?id=", "&init=1");
 
                 P.Appform_Nextstep page = NextStep("?id=" + id + "&init=1", emp);
-                Assert.True(Field<RadioButton>(page, "rbl_audit").Checked);
-                Assert.Equal(mgr.ToString(), Field<DropDownList>(page, "ddl_audit").SelectedValue);
-                Assert.Contains("员工-经理-HR", Field<Literal>(page, "lt_nexttip").Text);
+                Assert.True(Pages.Field<RadioButton>(page, "rbl_audit").Checked);
+                Assert.Equal(mgr.ToString(), Pages.Field<DropDownList>(page, "ddl_audit").SelectedValue);
+                Assert.Contains("员工-经理-HR", Pages.Field<Literal>(page, "lt_nexttip").Text);
 
                 // The rule forces a manager: another approver is refused.
-                Field<DropDownList>(page, "ddl_audit").SelectedValue = auditor.ToString();
+                Pages.Field<DropDownList>(page, "ddl_audit").SelectedValue = auditor.ToString();
                 Pages.Call(page, "btn_submit_Click");
                 Assert.Equal(new[] { "需要选择manager角色的人审批" }, Pages.Messages(page).ToArray());
                 Assert.Null(Data.Row("select id from appform_log where apptype='leave' and appid=" + id + " and toid>0"));
 
                 page = NextStep("?id=" + id + "&init=1", emp);
-                Field<TextBox>(page, "txt_msg").Text = "请批准";
+                Pages.Field<TextBox>(page, "txt_msg").Text = "请批准";
                 Pages.Call(page, "btn_submit_Click");
                 Assert.Equal("leave_detail.aspx?id=" + id, Pages.Location(page));
                 DataRow log = Data.Row("select * from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
@@ -138,8 +134,8 @@ namespace Appform.Tests
                 // The approver's home shows one form waiting.
                 P.Default home = Pages.Open<P.Default>("/Appform/Appform/Default.aspx", mgr);
                 Pages.Call(home, "Page_Load");
-                Assert.True(Field<EeekSoft.Web.PopupWin>(home, "popupWin").Visible);
-                Assert.Contains("<b style='color:red'>1</b>", Field<EeekSoft.Web.PopupWin>(home, "popupWin").Message);
+                Assert.True(Pages.Field<EeekSoft.Web.PopupWin>(home, "popupWin").Visible);
+                Assert.Contains("<b style='color:red'>1</b>", Pages.Field<EeekSoft.Web.PopupWin>(home, "popupWin").Message);
             });
         }
 
@@ -151,17 +147,17 @@ namespace Appform.Tests
                 int emp = Employee(Dept(), 0, "c" + Dept().GetHashCode().ToString("x")), hr = Data.User(Dept(), "hr operator");
                 int id = Id(Pages.Location(NewOvertime(emp, Day(1, 18), Day(1, 20), "2", 0, 1)), "appform_nextstep.aspx?t=o&id=", "&init=1");
                 P.Appform_Nextstep page = NextStep("?t=o&id=" + id + "&init=1", emp);
-                Assert.True(Field<RadioButton>(page, "rbl_hr").Checked);
-                Assert.False(Field<DropDownList>(page, "ddl_audit").Enabled);
-                Field<DropDownList>(page, "ddl_hr").SelectedValue = hr.ToString();
-                Setting("is_hr_auto_audit", "1");
+                Assert.True(Pages.Field<RadioButton>(page, "rbl_hr").Checked);
+                Assert.False(Pages.Field<DropDownList>(page, "ddl_audit").Enabled);
+                Pages.Field<DropDownList>(page, "ddl_hr").SelectedValue = hr.ToString();
+                Web.Setting("is_hr_auto_audit", "1");
                 try
                 {
                     Pages.Call(page, "btn_submit_Click");
                 }
                 finally
                 {
-                    Setting("is_hr_auto_audit", "0");
+                    Web.Setting("is_hr_auto_audit", "0");
                 }
                 Assert.Equal("AuditingList.aspx", Pages.Location(page));
                 Assert.Equal("1", Data.Row("select auditstatus from appform_overtimelists where id=" + id)[0].ToString());
@@ -186,7 +182,7 @@ namespace Appform.Tests
                 DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id=" + b);
 
                 P.Leave_My page = MyList<P.Leave_My>("Leave_My.aspx", emp);
-                ListView lv = Field<ListView>(page, "lv_lists");
+                ListView lv = Pages.Field<ListView>(page, "lv_lists");
                 Assert.Equal(2, lv.Items.Count);
                 Assert.Equal(new[] { "同意", "进行中" }, new[] { Text(lv.Items[0], "lbl_auditstatus"), Text(lv.Items[1], "lbl_auditstatus") });
                 Assert.Equal("8小时", Text(lv.Items[1], "lbl_totalhour"));
@@ -198,7 +194,7 @@ namespace Appform.Tests
                 Assert.Equal(new object[] { "2", "-2" }, Cells(Data.Row("select process, auditstatus from appform_leavelists where id=" + a)));
                 Assert.Equal("取消申请", Data.Row("select title from appform_log where apptype='leave' and appid=" + a + " and title='取消申请'")[0]);
                 Assert.Equal(1, lv.Items.Count);
-                Field<CheckBox>(page, "cb_hidecancel").Checked = false;
+                Pages.Field<CheckBox>(page, "cb_hidecancel").Checked = false;
                 Pages.Call(page, "cb_hidecancel_CheckedChanged");
                 Assert.Equal("已取消", Text(lv.Items[1], "lbl_process"));
                 Assert.False(((Button)lv.Items[1].FindControl("btn_del")).Enabled);
@@ -206,13 +202,13 @@ namespace Appform.Tests
                 // The two overtime lists.
                 int o = Id(Pages.Location(NewOvertime(emp, Day(1, 18), Day(1, 20), "2", 0, 1)), "appform_nextstep.aspx?t=o&id=", "&init=1");
                 P.MyOvertime mine = MyList<P.MyOvertime>("MyOvertime.aspx", emp);
-                ListView ov = Field<ListView>(mine, "lv_lists");
+                ListView ov = Pages.Field<ListView>(mine, "lv_lists");
                 Assert.Equal("2小时", Text(ov.Items[0], "lbl_totalhour"));
                 Pages.Call(mine, "lv_lists_ItemCommand", ov, new ListViewCommandEventArgs(ov.Items[0], ov, new CommandEventArgs("del", o)));
                 Assert.Equal("2", Data.Row("select process from appform_overtimelists where id=" + o)[0].ToString());
                 Assert.Equal(0, ov.Items.Count);
                 P.Overtime_My old = MyList<P.Overtime_My>("Overtime_My.aspx", emp);
-                Assert.Equal(0, Field<ListView>(old, "lv_lists").Items.Count);
+                Assert.Equal(0, Pages.Field<ListView>(old, "lv_lists").Items.Count);
             });
         }
 
@@ -227,10 +223,10 @@ namespace Appform.Tests
 
                 P.Leave_Detail page = Pages.Open<P.Leave_Detail>("/Appform/Appform/Leave_Detail.aspx?id=" + id, emp);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(new[] { "年休假", "8" }, new[] { Field<Label>(page, "lbl_apptext").Text, Field<Label>(page, "lbl_totalhour").Text });
-                Assert.Equal(1, Field<Repeater>(page, "rpt_log").Items.Count);
-                Field<TextBox>(page, "ddl_to").Text = Data.Row("select username from users_users where uid=" + mgr)[0].ToString();
-                Field<TextBox>(page, "txt_msg").Text = "请看";
+                Assert.Equal(new[] { "年休假", "8" }, new[] { Pages.Field<Label>(page, "lbl_apptext").Text, Pages.Field<Label>(page, "lbl_totalhour").Text });
+                Assert.Equal(1, Pages.Field<Repeater>(page, "rpt_log").Items.Count);
+                Pages.Field<TextBox>(page, "ddl_to").Text = Data.Row("select username from users_users where uid=" + mgr)[0].ToString();
+                Pages.Field<TextBox>(page, "txt_msg").Text = "请看";
                 Pages.Call(page, "btn_msg_Click");
                 Assert.Equal(new[] { "提交成功" }, Pages.Messages(page).ToArray());
                 Assert.Equal("提交审批", Data.Row("select title from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr)[0]);
@@ -238,15 +234,15 @@ namespace Appform.Tests
                 page = Pages.Open<P.Leave_Detail>("/Appform/Appform/Leave_Detail.aspx?id=" + id, other);
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(new[] { "无权查看其他用户的请假单" }, Pages.Messages(page).ToArray());
-                Assert.Equal("", Field<Label>(page, "txt_displayname").Text);
+                Assert.Equal("", Pages.Field<Label>(page, "txt_displayname").Text);
 
                 int o = Id(Pages.Location(NewOvertime(emp, Day(1, 18), Day(1, 20), "2", 2, 1)), "appform_nextstep.aspx?t=o&id=", "&init=1");
                 P.Overtime_detail ot = Pages.Open<P.Overtime_detail>("/Appform/Appform/overtime_detail.aspx?id=" + o, emp);
                 Pages.Call(ot, "Page_Load");
-                Assert.Equal(new[] { "节假日加班", "支付加班费", "2" }, new[] { Field<Label>(ot, "lbl_overtimetype").Text, Field<Label>(ot, "lbl_paytype").Text, Field<Label>(ot, "lbl_hours").Text });
+                Assert.Equal(new[] { "节假日加班", "支付加班费", "2" }, new[] { Pages.Field<Label>(ot, "lbl_overtimetype").Text, Pages.Field<Label>(ot, "lbl_paytype").Text, Pages.Field<Label>(ot, "lbl_hours").Text });
                 ot = Pages.Open<P.Overtime_detail>("/Appform/Appform/overtime_detail.aspx?id=" + o, other);
                 Pages.Call(ot, "Page_Load");
-                Assert.Equal("", Field<Label>(ot, "lbl_displayname").Text);
+                Assert.Equal("", Pages.Field<Label>(ot, "lbl_displayname").Text);
             });
         }
 
@@ -289,14 +285,14 @@ namespace Appform.Tests
                 P.leave_newbatch page = Pages.Open<P.leave_newbatch>("/Appform/Appform/leave_newbatch.aspx", emp);
                 Grid(page, "leave_newbatch.aspx");
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
+                Pages.Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
                 Upload(page, "c-leave.xlsx", Sheet(new[] { "员工号", "姓名", "请假开始时间", "请假结束时间", "请假共计小时", "请假原因", "请假类别" },
                     new[] { Code(emp), user, Day(1, 8), Day(1, 17), "8", "探亲", "年休假" },
                     new[] { Code(emp), user, Day(2, 8), Day(2, 12), "4", "看病", "病假" },
                     new[] { Code(emp), user, Day(3, 8), Day(3, 17), "8", "出游", "旅游假" },
                     new[] { Code(emp), user, Day(4, 8), Day(8, 17), "40", "长假", "年休假" }));
                 Pages.Call(page, "btnUpload_Click");
-                GridView gv = Field<GridView>(page, "gv_overtimelist");
+                GridView gv = Pages.Field<GridView>(page, "gv_overtimelist");
                 Assert.Equal(4, gv.Rows.Count);
                 Assert.Equal("假种检测失败", Text(gv.Rows[2], "lbl_leavetype"));
                 Assert.Equal("年休假不足", Text(gv.Rows[3], "lbl_isok"));
@@ -313,7 +309,7 @@ namespace Appform.Tests
                 // Only .xlsx sheets are taken.
                 page = Pages.Open<P.leave_newbatch>("/Appform/Appform/leave_newbatch.aspx", emp);
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
+                Pages.Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
                 Upload(page, "leave.csv", Encoding.UTF8.GetBytes("员工号"));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "上传文件扩展必须是(xlsx)文件！" }, Pages.Messages(page).ToArray());
@@ -332,12 +328,12 @@ namespace Appform.Tests
                 P.Batchovertime_new page = Pages.Open<P.Batchovertime_new>("/Appform/Appform/Batchovertime_new.aspx", emp);
                 Grid(page, "Batchovertime_new.aspx");
                 Pages.Call(page, "Page_Load");
-                Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
+                Pages.Field<DropDownList>(page, "rbl_audit").SelectedValue = mgr.ToString();
                 Upload(page, "c-ot.xlsx", Sheet(new[] { "员工号", "姓名", "加班开始时间", "加班结束时间", "加班共计小时", "加班原因", "加班类别", "结算方式" },
                     new[] { Code(emp), user, Day(1, 18), Day(1, 21), "3", "上线", "平常加班", "调休" },
                     new[] { Code(emp), user, Day(2, 18), Day(2, 19), "1.5", "值班", "节假日加班", "支付加班费" }));
                 Pages.Call(page, "btnUpload_Click");
-                Assert.Equal(2, Field<GridView>(page, "gv_overtimelist").Rows.Count);
+                Assert.Equal(2, Pages.Field<GridView>(page, "gv_overtimelist").Rows.Count);
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal("overtime_my.aspx", Pages.Location(page));
                 DataTable rows = DBHelper.Instance.ExeDataSet("select reason, totalhour, overtimetype, paytype from appform_overtimelists where staffcode='" + Code(emp) + "' order by fromdate").Tables[0];
@@ -434,7 +430,7 @@ namespace Appform.Tests
                 List(page, "MyOvertime.aspx");
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "Page_PreRender");
-                Assert.Equal("My Overtime Form Lists", Field<Label>(page, "lbl_bannertitle").Text);
+                Assert.Equal("My Overtime Form Lists", Pages.Field<Label>(page, "lbl_bannertitle").Text);
 
                 b.Get("/Appform/Appform/setlng.aspx?lng=cn");
                 Assert.Equal("cn", ((CookieContainer)typeof(Http).GetField("cookies", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b)).GetCookies(new Uri(Http.Site))["lng"].Value);
@@ -534,11 +530,11 @@ namespace Appform.Tests
         {
             P.Leave_New page = Pages.Open<P.Leave_New>("/Appform/Appform/Leave_New.aspx?hfatta_t123=", uid);
             Pages.Call(page, "Page_Load");
-            Assert.Equal(new[] { "08:00", "17:00" }, new[] { Field<DropDownList>(page, "ddl_starttime").SelectedValue, Field<DropDownList>(page, "ddl_endtime").SelectedValue });
+            Assert.Equal(new[] { "08:00", "17:00" }, new[] { Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue, Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue });
             Times(page, from, to);
-            Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
-            Field<TextBox>(page, "txt_hours").Text = hours;
-            Field<TextBox>(page, "txt_reason").Text = "事由";
+            Pages.Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
+            Pages.Field<TextBox>(page, "txt_hours").Text = hours;
+            Pages.Field<TextBox>(page, "txt_reason").Text = "事由";
             Pages.Call(page, "Button1_Click");
             return page;
         }
@@ -551,20 +547,20 @@ namespace Appform.Tests
             P.Overtime_new page = Pages.Open<P.Overtime_new>("/Appform/Appform/Overtime_new.aspx", uid);
             Pages.Call(page, "Page_Load");
             Times(page, from, to);
-            Field<RadioButtonList>(page, "rbl_type").SelectedIndex = type;
-            Field<RadioButtonList>(page, "rbl_pay").SelectedIndex = pay;
-            Field<TextBox>(page, "txt_hours").Text = hours;
-            Field<TextBox>(page, "txt_reason").Text = "事由";
+            Pages.Field<RadioButtonList>(page, "rbl_type").SelectedIndex = type;
+            Pages.Field<RadioButtonList>(page, "rbl_pay").SelectedIndex = pay;
+            Pages.Field<TextBox>(page, "txt_hours").Text = hours;
+            Pages.Field<TextBox>(page, "txt_reason").Text = "事由";
             Pages.Call(page, "Button1_Click");
             return page;
         }
 
         private static void Times(Page page, string from, string to)
         {
-            Field<TextBox>(page, "txt_startdate").Text = from.Substring(0, 10);
-            Field<DropDownList>(page, "ddl_starttime").SelectedValue = from.Substring(11);
-            Field<TextBox>(page, "txt_enddate").Text = to.Substring(0, 10);
-            Field<DropDownList>(page, "ddl_endtime").SelectedValue = to.Substring(11);
+            Pages.Field<TextBox>(page, "txt_startdate").Text = from.Substring(0, 10);
+            Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue = from.Substring(11);
+            Pages.Field<TextBox>(page, "txt_enddate").Text = to.Substring(0, 10);
+            Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue = to.Substring(11);
         }
 
         private static P.Appform_Nextstep NextStep(string query, int uid)
@@ -586,11 +582,6 @@ namespace Appform.Tests
             return page;
         }
 
-        private static T Field<T>(Page page, string name)
-        {
-            return (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
-        }
-
         private static string Text(Control item, string id)
         {
             return Regex.Replace(((Label)item.FindControl(id)).Text, "<[^>]*>", "").Trim();
@@ -601,18 +592,6 @@ namespace Appform.Tests
             object[] r = new object[row.ItemArray.Length];
             for (int i = 0; i < r.Length; i++) r[i] = row[i].ToString();
             return r;
-        }
-
-        /// <summary>
-        /// Sets a web.config appSetting in this domain only, as the site would read it after an edit.
-        /// </summary>
-        private static void Setting(string key, string value)
-        {
-            NameValueCollection settings = WebConfigurationManager.AppSettings;
-            PropertyInfo readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            readOnly.SetValue(settings, false);
-            settings[key] = value;
-            readOnly.SetValue(settings, true);
         }
 
         private static Http SignIn(string user)
@@ -661,7 +640,7 @@ namespace Appform.Tests
         /// </summary>
         private static T Wire<T>(Page page, string id, string file) where T : Control
         {
-            T control = Field<T>(page, id);
+            T control = Pages.Field<T>(page, id);
             string tag = Regex.Match(Markup(file), "<asp:\\w+ ID=\"" + id + "\"[^>]*>").Value;
             foreach (Match m in Regex.Matches(tag, "\\sOn(\\w+)=\"(\\w+)\""))
             {
@@ -691,59 +670,26 @@ namespace Appform.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        private class Template : ITemplate
-        {
-            private readonly Action<Control> build;
-
-            public Template(Action<Control> build)
-            {
-                this.build = build;
-            }
-
-            public void InstantiateIn(Control container)
-            {
-                build(container);
-            }
-        }
-
         // An upload: the page's request becomes a multipart POST carrying the file in its FileUpload fudExcel.
 
         private static byte[] Sheet(string[] header, params string[][] rows)
         {
-            IWorkbook book = new XSSFWorkbook();
-            ISheet sheet = book.CreateSheet("Sheet1");
-            string[][] all = new string[rows.Length + 1][];
-            all[0] = header;
-            rows.CopyTo(all, 1);
-            for (int r = 0; r < all.Length; r++)
+            List<object> values = new List<object>();
+            foreach (string[] row in rows)
             {
-                IRow row = sheet.CreateRow(r);
-                for (int c = 0; c < all[r].Length; c++) row.CreateCell(c).SetCellValue(all[r][c]);
+                values.AddRange(row);
             }
-            MemoryStream ms = new MemoryStream();
-            book.Write(ms);
-            return ms.ToArray();
+            return Data.Book(".xlsx", "Sheet1", header, values.ToArray());
         }
 
         private static void Upload(Page page, string fileName, byte[] content)
         {
-            string boundary = "----c" + Guid.NewGuid().ToString("N");
-            MemoryStream body = new MemoryStream();
-            byte[] head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"fudExcel\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-            byte[] tail = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
-            body.Write(head, 0, head.Length);
-            body.Write(content, 0, content.Length);
-            body.Write(tail, 0, tail.Length);
             HttpContext old = HttpContext.Current;
-            HttpContext context = new HttpContext(new PostRequest(page.Request.AppRelativeCurrentExecutionFilePath.TrimStart('~', '/'), body.ToArray(), boundary));
+            HttpContext context = new HttpContext(new Worker(page.Request.AppRelativeCurrentExecutionFilePath.TrimStart('~'), "",
+                new Upload().File("fudExcel", fileName, content)));
             context.User = old.User;
-            context.Handler = page;
             HttpContext.Current = context;
-            BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
-            typeof(Page).GetField("_context", f).SetValue(page, context);
-            typeof(Page).GetField("_request", f).SetValue(page, context.Request);
-            typeof(Page).GetField("_response", f).SetValue(page, context.Response);
-            typeof(Page).GetField("isPostBack", f).SetValue(page, true);
+            Pages.Attach(page, context, true);
         }
 
         /// <summary>
@@ -754,62 +700,6 @@ namespace Appform.Tests
             foreach (string file in Directory.GetFiles(HttpContext.Current.Server.MapPath(AppHelper.GetAppPath() + "temp/"), "*" + fileName))
             {
                 File.Delete(file);
-            }
-        }
-
-        private class PostRequest : SimpleWorkerRequest
-        {
-            private readonly byte[] body;
-            private readonly string boundary;
-            private readonly string path;
-
-            public PostRequest(string page, byte[] body, string boundary) : base(page, "", new StringWriter())
-            {
-                path = "/" + page;
-                this.body = body;
-                this.boundary = boundary;
-            }
-
-            public override string GetFilePath()
-            {
-                return path;
-            }
-
-            public override string GetUriPath()
-            {
-                return GetFilePath();
-            }
-
-            public override string GetPathInfo()
-            {
-                return "";
-            }
-
-            public override string GetHttpVerbName()
-            {
-                return "POST";
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (index == HeaderContentType) return "multipart/form-data; boundary=" + boundary;
-                if (index == HeaderContentLength) return body.Length.ToString();
-                return base.GetKnownRequestHeader(index);
-            }
-
-            public override byte[] GetPreloadedEntityBody()
-            {
-                return body;
-            }
-
-            public override int GetPreloadedEntityBodyLength()
-            {
-                return body.Length;
-            }
-
-            public override bool IsEntireEntityBodyIsPreloaded()
-            {
-                return true;
             }
         }
     }

@@ -1,18 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Reflection;
-using System.Security.Principal;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
-using System.Web.Compilation;
-using System.Web.Hosting;
-using System.Web.Security;
-using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -39,11 +31,11 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string t = Tag();
-                Upload sheet = new Upload().File("FileUpload1", "users.xlsx", Book(".xlsx", "Sheet1",
+                Upload sheet = new Upload().File("FileUpload1", "users.xlsx", Data.Book(".xlsx", "Sheet1",
                     new[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" },
                     "a" + t, "", "张三", "A" + t, "1", "", "a" + t + "@example.com", "职员", "导入部" + t, "", "男", "", "",
                     "b" + t, "secret" + t, "李四", "B" + t, "2", "", "b" + t + "@example.com", "经理", "导入部" + t, "", "女", "", ""));
-                Dotnet.Admin.UserImportData page = Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
+                Dotnet.Admin.UserImportData page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal(new[] { "操作成功，如果新用户未设置密码，系统将统一重置为123456" }, Pages.Messages(page).ToArray());
@@ -51,10 +43,10 @@ namespace Appform.Tests
                     Rows("select displayname, staffcode, department, password from users_users where username in ('a" + t + "','b" + t + "') order by username"));
 
                 // A second import updates the row by user name, and an empty password leaves the password as it is.
-                sheet = new Upload().File("FileUpload1", "users.xls", Book(".xls", "Sheet1",
+                sheet = new Upload().File("FileUpload1", "users.xls", Data.Book(".xls", "Sheet1",
                     new[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" },
                     "b" + t, "", "李四四", "B" + t, "2", "", "", "", "别部" + t, "", "", "", ""));
-                page = Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
+                page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal("李四四:别部" + t + ":" + Helper.Encrypt("secret" + t), Rows("select displayname, department, password from users_users where username='b" + t + "'"));
             });
@@ -453,10 +445,10 @@ namespace Appform.Tests
                 Assert.StartsWith("员工", Data.Row("select contents from appform_log where apptype='leave' and appid=" + id)[0].ToString());
 
                 // Hours that are no number are refused, and nothing is stored.
-                L.ApplyNew page = Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=", emp, false);
+                L.ApplyNew page = Pages.Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=", emp, false);
                 Pages.Call(page, "Page_Load");
-                Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = 0;
-                Field<TextBox>(page, "txt_hours").Text = "x";
+                Pages.Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = 0;
+                Pages.Field<TextBox>(page, "txt_hours").Text = "x";
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal(new[] { "请假小时数必须是0.5倍小数或者整数" }, Pages.Messages(page).ToArray());
                 Assert.Equal("1", Data.Row("select count(*) from appform_leavelists where staffcode=(select staffcode from users_users where uid=" + emp + ")")[0].ToString());
@@ -472,15 +464,15 @@ namespace Appform.Tests
                 int emp = Data.User(dept, "staff");
                 int mgr = Data.User(dept, "manager");
                 int id = Apply(emp, 0, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "8");
-                L.AppLeaveView page = Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
+                L.AppLeaveView page = Pages.Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(id.ToString(), Field<Label>(page, "lbl_id").Text);
+                Assert.Equal(id.ToString(), Pages.Field<Label>(page, "lbl_id").Text);
                 Assert.Equal("年休假", Data.Row("select cnleavetype from appform_leavelists where id=" + id)[0]);
-                Assert.Equal(1, Field<Repeater>(page, "rpt_log").Items.Count);
-                DropDownList to = Field<DropDownList>(page, "ddl_to");
+                Assert.Equal(1, Pages.Field<Repeater>(page, "rpt_log").Items.Count);
+                DropDownList to = Pages.Field<DropDownList>(page, "ddl_to");
                 Assert.Equal(dept + "-" + Data.Row("select displayname from users_users where uid=" + mgr)[0], to.Items[1].Text);
                 to.SelectedValue = mgr.ToString();
-                Field<TextBox>(page, "txt_msg").Text = "请批";
+                Pages.Field<TextBox>(page, "txt_msg").Text = "请批";
                 Pages.Call(page, "btn_msg_Click");
                 Assert.Equal("leave_detail.aspx?id=" + id, Pages.Location(page));
                 DataRow log = Data.Row("select * from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
@@ -488,7 +480,7 @@ namespace Appform.Tests
                 Assert.EndsWith("留言：请批", log["contents"].ToString());
 
                 // Without a choice nothing is sent.
-                page = Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
+                page = Pages.Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "btn_msg_Click");
                 Assert.Equal(new[] { "请选择人员" }, Pages.Messages(page).ToArray());
@@ -507,26 +499,26 @@ namespace Appform.Tests
                 int id = Apply(emp, 0, DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "8");
 
                 // Only the user the form was sent to may approve it.
-                L.Auditing page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
+                L.Auditing page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(new[] { "您无权审批本假单" }, Pages.Messages(page).ToArray());
-                Assert.False(Field<Button>(page, "pass").Enabled);
+                Assert.False(Pages.Field<Button>(page, "pass").Enabled);
 
                 LogHelper.InsertLog(id.ToString(), "", "", "提交审批", emp.ToString(), mgr.ToString(), AppType.leave);
-                page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
+                page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
                 Pages.Call(page, "Page_Load");
                 Assert.Empty(Pages.Messages(page));
-                Assert.Equal(Data.Row("select displayname from users_users where uid=" + emp)[0], Field<Label>(page, "lbl_username").Text);
-                Assert.True(Field<HtmlTableRow>(page, "tr_apptext").Visible);
+                Assert.Equal(Data.Row("select displayname from users_users where uid=" + emp)[0], Pages.Field<Label>(page, "lbl_username").Text);
+                Assert.True(Pages.Field<HtmlTableRow>(page, "tr_apptext").Visible);
                 string[] before = Mails();
-                Setting("issendmail", "1");
+                Web.Setting("issendmail", "1");
                 try
                 {
                     Pages.Call(page, "pass_Click");
                 }
                 finally
                 {
-                    Setting("issendmail", "0");
+                    Web.Setting("issendmail", "0");
                 }
                 Assert.Equal("appform_nextstep.aspx?id=" + id, Pages.Location(page));
                 Assert.Equal("1", Data.Row("select isprocess from appform_log where appid=" + id + " and apptype='leave' and toid=" + mgr + " and title='提交审批'")[0].ToString());
@@ -536,7 +528,7 @@ namespace Appform.Tests
                 Assert.Contains("Subject: 请假单审批结果通知", mail);
 
                 LogHelper.InsertLog(id.ToString(), "", "", "提交审批", mgr.ToString(), hr.ToString(), AppType.leave);
-                page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, hr, false);
+                page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, hr, false);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "pass_Click");
                 Assert.Equal("1", Data.Row("select auditstatus from appform_leavelists where id=" + id)[0].ToString());
@@ -556,11 +548,11 @@ namespace Appform.Tests
                 int id = AppformHelper.AddNewOvertime(dept, u["username"].ToString(), u["displayname"].ToString(), u["email"].ToString(), u["staffcode"].ToString(),
                     DateTime.Today.AddHours(18), DateTime.Today.AddHours(20), 120, "赶工", "1", emp, u["username"].ToString(), u["email"].ToString(), u["staffcode"].ToString(), "平时加班", "加班费");
                 LogHelper.InsertLog(id.ToString(), "", "", "提交审批", emp.ToString(), mgr.ToString(), AppType.overtime);
-                L.Auditing page = Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?t=o&id=" + id, mgr, false);
+                L.Auditing page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?t=o&id=" + id, mgr, false);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal("加班单", Field<Label>(page, "lbl_type").Text);
-                Assert.False(Field<HtmlTableRow>(page, "tr_apptext").Visible);
-                Field<TextBox>(page, "txt_auidtnote").Text = "不需要";
+                Assert.Equal("加班单", Pages.Field<Label>(page, "lbl_type").Text);
+                Assert.False(Pages.Field<HtmlTableRow>(page, "tr_apptext").Visible);
+                Pages.Field<TextBox>(page, "txt_auidtnote").Text = "不需要";
                 Pages.Call(page, "deny_Click");
                 Assert.EndsWith("AuditingList.aspx", Pages.Location(page));
                 Assert.Equal("-1", Data.Row("select auditstatus from appform_overtimelists where id=" + id)[0].ToString());
@@ -577,10 +569,10 @@ namespace Appform.Tests
                 int open = Apply(emp, 4, DateTime.Today.AddDays(4).ToString("yyyy-MM-dd"), "2.5");
                 int done = Apply(emp, 4, DateTime.Today.AddDays(5).ToString("yyyy-MM-dd"), "1");
                 DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id=" + done);
-                L.MyLeave page = Markup<L.MyLeave>("/Appleave/AppLeave/MyLeave.aspx", emp, false);
+                L.MyLeave page = Pages.Markup<L.MyLeave>("/Appleave/AppLeave/MyLeave.aspx", emp, false);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "Page_PreRender");
-                ListView list = Field<ListView>(page, "lv_lists");
+                ListView list = Pages.Field<ListView>(page, "lv_lists");
                 Assert.Equal(2, list.Items.Count);
                 Assert.Equal("1小时", ((Label)list.Items[0].FindControl("lbl_totalhour")).Text);
                 Assert.Equal("2.5小时", ((Label)list.Items[1].FindControl("lbl_totalhour")).Text);
@@ -621,20 +613,20 @@ namespace Appform.Tests
             {
                 string t = Tag();
                 string[] head = { "登录名", "员工号", "所属年份", "年休假天数", "带薪病假天数" };
-                L.ImportData page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
-                    new Upload().File("fudExcel", "days.xlsx", Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, 2031, 5, 2.5, "", "X" + t, 2031, 1, 1)));
+                L.ImportData page = Pages.Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xlsx", Data.Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, 2031, 5, 2.5, "", "X" + t, 2031, 1, 1)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
                 Assert.Equal("2400:1200", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
                 Assert.Equal("", Rows("select id from leave_data where staffcode='X" + t + "'"));
 
-                page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
-                    new Upload().File("fudExcel", "days.xlsx", Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, "2031", "6", "0")));
+                page = Pages.Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xlsx", Data.Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, "2031", "6", "0")));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
 
-                page = Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
-                    new Upload().File("fudExcel", "days.xls", Book(".xls", "Sheet1", head, "u" + t, "S" + t, 2031, 9, 9)));
+                page = Pages.Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
+                    new Upload().File("fudExcel", "days.xls", Data.Book(".xls", "Sheet1", head, "u" + t, "S" + t, 2031, 9, 9)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "上传文件扩展必须是(xlsx)文件！" }, Pages.Messages(page).ToArray());
                 Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
@@ -650,11 +642,11 @@ namespace Appform.Tests
                 string a = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','甲','A" + t + "','80','n'); select scope_identity()");
                 string b = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','乙','B" + t + "','40',''); select scope_identity()");
                 string[] head = { "deptname", "groupname", "username", "staffcode", "sex", "totalhour", "note" };
-                L.LeaveDataProcess page = Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
-                    new Upload().File("fudExcel", "annual.xlsx", Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "")));
+                L.LeaveDataProcess page = Pages.Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
+                    new Upload().File("fudExcel", "annual.xlsx", Data.Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "")));
                 page.FillDataSource();
                 Pages.Call(page, "btnUpload_Click");
-                GridView grid = Field<GridView>(page, "gv_leavedata");
+                GridView grid = Pages.Field<GridView>(page, "gv_leavedata");
                 Assert.Equal("有更新:96:n2", Cells(grid, "A" + t, 0, 7, 9));
                 Assert.Equal("未更改::", Cells(grid, "B" + t, 0, 7, 9));
                 Assert.Equal("新增:8:", Cells(grid, "C" + t, 0, 7, 9));
@@ -675,8 +667,8 @@ namespace Appform.Tests
                 Assert.Equal("已更新:100", Cells(grid, "A" + t, 0, 6));
 
                 // A workbook without the template sheet is refused.
-                page = Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
-                    new Upload().File("fudExcel", "other.xls", Book(".xls", "Sheet1", head, "部", "", "甲", "A" + t, "", "1", "")));
+                page = Pages.Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
+                    new Upload().File("fudExcel", "other.xls", Data.Book(".xls", "Sheet1", head, "部", "", "甲", "A" + t, "", "1", "")));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "没有找到《模板工作表》工作表!" }, Pages.Messages(page).ToArray());
             });
@@ -720,15 +712,15 @@ namespace Appform.Tests
         /// </summary>
         private static int Apply(int uid, int type, string day, string hours)
         {
-            L.ApplyNew page = Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=a.pdf", uid, false);
+            L.ApplyNew page = Pages.Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=a.pdf", uid, false);
             Pages.Call(page, "Page_Load");
-            Assert.Equal("08:00", Field<DropDownList>(page, "ddl_starttime").SelectedValue);
-            Assert.Equal("17:00", Field<DropDownList>(page, "ddl_endtime").SelectedValue);
-            Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
-            Field<TextBox>(page, "txt_startdate").Text = day;
-            Field<TextBox>(page, "txt_enddate").Text = day;
-            Field<TextBox>(page, "txt_hours").Text = hours;
-            Field<TextBox>(page, "txt_reason").Text = "家事";
+            Assert.Equal("08:00", Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue);
+            Assert.Equal("17:00", Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue);
+            Pages.Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
+            Pages.Field<TextBox>(page, "txt_startdate").Text = day;
+            Pages.Field<TextBox>(page, "txt_enddate").Text = day;
+            Pages.Field<TextBox>(page, "txt_hours").Text = hours;
+            Pages.Field<TextBox>(page, "txt_reason").Text = "家事";
             Pages.Call(page, "Button1_Click");
             Match m = Regex.Match(Pages.Location(page) ?? "", "^appform_nextstep.aspx\\?id=(\\d+)&init=1$");
             Assert.True(m.Success, Pages.Location(page));
@@ -740,19 +732,19 @@ namespace Appform.Tests
         /// </summary>
         private static string Search(string key, string id, string from, string to, string status)
         {
-            L.Search page = Markup<L.Search>("/Appleave/AppLeave/search.aspx", 1, false);
+            L.Search page = Pages.Markup<L.Search>("/Appleave/AppLeave/search.aspx", 1, false);
             Pages.Call(page, "Page_Load");
-            Field<TextBox>(page, "username").Text = key;
-            Field<TextBox>(page, "txt_id").Text = id;
-            Field<HtmlInputText>(page, "txt_startdate").Value = from;
-            Field<HtmlInputText>(page, "txt_enddate").Value = to;
-            foreach (ListItem item in Field<CheckBoxList>(page, "cbl_status").Items)
+            Pages.Field<TextBox>(page, "username").Text = key;
+            Pages.Field<TextBox>(page, "txt_id").Text = id;
+            Pages.Field<HtmlInputText>(page, "txt_startdate").Value = from;
+            Pages.Field<HtmlInputText>(page, "txt_enddate").Value = to;
+            foreach (ListItem item in Pages.Field<CheckBoxList>(page, "cbl_status").Items)
             {
                 item.Selected = item.Value == status;
             }
             Pages.Call(page, "Button3_Click");
             List<string> ids = new List<string>();
-            foreach (ListViewDataItem item in Field<ListView>(page, "lv_lists").Items)
+            foreach (ListViewDataItem item in Pages.Field<ListView>(page, "lv_lists").Items)
             {
                 ids.Add(((DataRowView)item.DataItem)["id"].ToString());
             }
@@ -790,18 +782,6 @@ namespace Appform.Tests
                 texts.Add(HttpUtility.HtmlDecode(text).Replace("\u00a0", "").Trim());
             }
             return string.Join(":", texts.ToArray());
-        }
-
-        /// <summary>
-        /// Sets a web.config appSetting in the site's domain only, as read under the current request's path.
-        /// </summary>
-        private static void Setting(string key, string value)
-        {
-            System.Collections.Specialized.NameValueCollection settings = System.Web.Configuration.WebConfigurationManager.AppSettings;
-            PropertyInfo readOnly = typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            readOnly.SetValue(settings, false);
-            settings[key] = value;
-            readOnly.SetValue(settings, true);
         }
 
         /// <summary>
@@ -872,9 +852,9 @@ namespace Appform.Tests
         {
             string value = Regex.Match(File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")), "key=\"allow_batch_leave\" value=\"(\\d)\"").Groups[1].Value;
             F.Leave_New page = Pages.Open<F.Leave_New>("/Appform/Appform/Leave_New.aspx", 1);
-            Setting("allow_batch_leave", value);
+            Web.Setting("allow_batch_leave", value);
             Pages.Call(page, "Page_Load");
-            return Field<PlaceHolder>(page, "pnl_batch_cn").Visible;
+            return Pages.Field<PlaceHolder>(page, "pnl_batch_cn").Visible;
         }
 
         private static string Display(int uid)
@@ -930,142 +910,6 @@ namespace Appform.Tests
         private static void Run(string sql)
         {
             Rows(sql);
-        }
-
-        /// <summary>
-        /// A workbook of one sheet: the head row, then the values row by row.
-        /// </summary>
-        private static byte[] Book(string ext, string sheet, string[] head, params object[] values)
-        {
-            NPOI.SS.UserModel.IWorkbook book = ext == ".xls" ? (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook() : new NPOI.XSSF.UserModel.XSSFWorkbook();
-            NPOI.SS.UserModel.ISheet s = book.CreateSheet(sheet);
-            for (int i = 0; i < head.Length + values.Length; i++)
-            {
-                object v = i < head.Length ? head[i] : values[i - head.Length];
-                NPOI.SS.UserModel.IRow row = s.GetRow(i / head.Length) ?? s.CreateRow(i / head.Length);
-                if (v is int || v is double)
-                {
-                    row.CreateCell(i % head.Length).SetCellValue(Convert.ToDouble(v));
-                }
-                else if (v != null)
-                {
-                    row.CreateCell(i % head.Length).SetCellValue(v.ToString());
-                }
-            }
-            MemoryStream m = new MemoryStream();
-            book.Write(m);
-            return m.ToArray();
-        }
-
-        /// <summary>
-        /// The page compiled from its markup, made by uid, with its controls (a content page's content built into a
-        /// form, without the master); a body makes the request a POST of that form.
-        /// </summary>
-        private static T Markup<T>(string url, int uid, bool postBack, Upload body = null) where T : Page
-        {
-            string[] parts = url.Split(new char[] { '?' }, 2);
-            HttpContext context = new HttpContext(new Worker(parts[0], parts.Length > 1 ? parts[1] : "", body));
-            context.User = new GenericPrincipal(uid > 0 ? (IIdentity)new FormsIdentity(new FormsAuthenticationTicket(uid.ToString(), true, 60))
-                : new GenericIdentity(""), new string[0]);
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            // The .ashx beside the Appform master are compiled with it; their parser asks the application.
-            context.ApplicationInstance = new HttpApplication();
-            HttpContext.Current = context;
-            Directory.CreateDirectory(HttpRuntime.CodegenDir);
-            Page page = (Page)BuildManager.CreateInstanceFromVirtualPath("~" + parts[0], typeof(Page));
-            BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            typeof(Page).GetField("_context", f).SetValue(page, context);
-            typeof(Page).GetField("_request", f).SetValue(page, context.Request);
-            typeof(Page).GetField("_response", f).SetValue(page, context.Response);
-            typeof(Page).GetField("isPostBack", f).SetValue(page, postBack);
-            context.Handler = page;
-            page.GetType().GetMethod("FrameworkInitialize", f).Invoke(page, null);
-            Hashtable templates = (Hashtable)typeof(Page).GetField("contentTemplates", f).GetValue(page);
-            if (templates != null)
-            {
-                HtmlForm form = new HtmlForm();
-                form.ID = "form1";
-                page.Controls.Add(form);
-                foreach (DictionaryEntry t in templates)
-                {
-                    ((ITemplate)t.Value).InstantiateIn(form);
-                }
-            }
-            // What the ScriptManager's Init does, so that its messages are registered.
-            foreach (Control c in page.Controls.Count > 0 ? page.Controls[page.Controls.Count - 1].Controls : page.Controls)
-            {
-                if (c is ScriptManager)
-                {
-                    typeof(ScriptManager).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { page, c });
-                }
-            }
-            return (T)page;
-        }
-
-        /// <summary>
-        /// A form posted as multipart/form-data.
-        /// </summary>
-        private class Upload
-        {
-            public readonly MemoryStream Body = new MemoryStream();
-
-            public Upload File(string name, string fileName, byte[] data)
-            {
-                Write("--b0\r\nContent-Disposition: form-data; name=\"" + name + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-                Body.Write(data, 0, data.Length);
-                Write("\r\n");
-                return this;
-            }
-
-            public byte[] Bytes()
-            {
-                Write("--b0--\r\n");
-                return Body.ToArray();
-            }
-
-            private void Write(string s)
-            {
-                byte[] b = Encoding.UTF8.GetBytes(s);
-                Body.Write(b, 0, b.Length);
-            }
-        }
-
-        private class Worker : SimpleWorkerRequest
-        {
-            private readonly string path;
-            private readonly byte[] body;
-
-            public Worker(string path, string query, Upload upload) : base(path.TrimStart('/'), query, new StringWriter())
-            {
-                this.path = path;
-                body = upload == null ? null : upload.Bytes();
-            }
-
-            public override string GetFilePath() { return path; }
-            public override string GetUriPath() { return path; }
-            public override string GetPathInfo() { return ""; }
-            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
-            public override byte[] GetPreloadedEntityBody() { return body; }
-            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (body != null && index == HeaderContentType)
-                {
-                    return "multipart/form-data; boundary=b0";
-                }
-                if (body != null && index == HeaderContentLength)
-                {
-                    return body.Length.ToString();
-                }
-                return base.GetKnownRequestHeader(index);
-            }
-        }
-
-        private static TC Field<TC>(object page, string name)
-        {
-            return (TC)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
         }
     }
 }

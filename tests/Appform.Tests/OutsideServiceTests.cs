@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using System.Web;
-using System.Web.Configuration;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -55,19 +53,19 @@ namespace Appform.Tests
                 LogHelper.InsertLog(id.ToString(), "", "提交了申请", "提交审批", emp.ToString(), mgr.ToString(), AppType.leave);
                 string[] before = Files();
                 P.Auditing page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + id, mgr);
-                Setting("issendmail", "1");
-                Setting("isusenetsendmail", "0");
+                Web.Setting("issendmail", "1");
+                Web.Setting("isusenetsendmail", "0");
                 try
                 {
                     Pages.Call(page, "Page_Load");
-                    Field<TextBox>(page, "txt_auidtnote").Text = "人手不足";
+                    Pages.Field<TextBox>(page, "txt_auidtnote").Text = "人手不足";
                     Pages.Call(page, "deny_Click");
                     Assert.EndsWith("/AuditingList.aspx", page.Response.RedirectLocation);
                 }
                 finally
                 {
-                    Setting("issendmail", "0");
-                    Setting("isusenetsendmail", "1");
+                    Web.Setting("issendmail", "0");
+                    Web.Setting("isusenetsendmail", "1");
                 }
                 // The applicant's address is on the form twice (appemail and email): it is sent one mail.
                 Message m = Single(before, Email(emp));
@@ -107,12 +105,12 @@ namespace Appform.Tests
                     // Exchange (Appform/Admin/emailConfig.aspx): the page saves its fields, then sends.
                     string[] before = Files();
                     global::Appform.Admin.Config_Email_EWS ews = Pages.Open<global::Appform.Admin.Config_Email_EWS>("/Appform/Admin/emailConfig.aspx", 1);
-                    DropDownList version = Field<DropDownList>(ews, "ddl_ews_exchangeversion");
+                    DropDownList version = Pages.Field<DropDownList>(ews, "ddl_ews_exchangeversion");
                     version.Items.Add("Exchange2007_SP1");
                     version.Items.Add("Exchange2010_SP2");
                     Pages.Call(ews, "Page_Load");
                     Assert.Equal("Exchange2010_SP2", version.SelectedValue);
-                    Field<TextBox>(ews, "txt_text").Text = "ews1@example.com；ews2@example.com";
+                    Pages.Field<TextBox>(ews, "txt_text").Text = "ews1@example.com；ews2@example.com";
                     Pages.Call(ews, "btn_test_Click");
                     Assert.Equal(new[] { "请检查邮箱" }, Pages.Messages(ews).ToArray());
                     Message m = Single(before, "ews1@example.com");
@@ -124,8 +122,8 @@ namespace Appform.Tests
                     before = Files();
                     Helpdesk.Admin.Config_Email smtp = Pages.Open<Helpdesk.Admin.Config_Email>("/Helpdesk/Admin/EmailConfig.aspx", 1);
                     Pages.Call(smtp, "Page_Load");
-                    Assert.Equal("2525", Field<TextBox>(smtp, "txt_port").Text);
-                    Field<TextBox>(smtp, "txt_testemail").Text = "smtp1@example.com, smtp2@example.com;smtp1@example.com";
+                    Assert.Equal("2525", Pages.Field<TextBox>(smtp, "txt_port").Text);
+                    Pages.Field<TextBox>(smtp, "txt_testemail").Text = "smtp1@example.com, smtp2@example.com;smtp1@example.com";
                     Pages.Call(smtp, "test_Click");
                     Assert.Equal(new[] { "系统已经发送邮件，请检测收件箱" }, Pages.Messages(smtp).ToArray());
                     m = Single(before, "smtp1@example.com");
@@ -156,8 +154,8 @@ namespace Appform.Tests
                 string[] before = Files();
                 helpdesk.admin.Qywx_Setting page = Pages.Open<helpdesk.admin.Qywx_Setting>("/Helpdesk/Admin/Qywx_Setting.aspx", 1);
                 Pages.Call(page, "Page_Load");
-                Assert.Contains("<apiurl>http://127.0.0.1:2580</apiurl>", Field<TextBox>(page, "txt_wx_config").Text);
-                Field<TextBox>(page, "txt_toUser").Text = "zhangsan|lisi";
+                Assert.Contains("<apiurl>http://127.0.0.1:2580</apiurl>", Pages.Field<TextBox>(page, "txt_wx_config").Text);
+                Pages.Field<TextBox>(page, "txt_toUser").Text = "zhangsan|lisi";
                 Pages.Call(page, "btn_test_Click");
                 Assert.Equal(new[] { "请查看企业微信里通知" }, Pages.Messages(page).ToArray());
                 Message m = Single(before, "zhangsan");
@@ -167,7 +165,7 @@ namespace Appform.Tests
 
                 // A notice to nobody is refused by the service, and the page is not told it was sent.
                 page = Pages.Open<helpdesk.admin.Qywx_Setting>("/Helpdesk/Admin/Qywx_Setting.aspx", 1);
-                Field<TextBox>(page, "txt_toUser").Text = "";
+                Pages.Field<TextBox>(page, "txt_toUser").Text = "";
                 Assert.Contains("invalid user list", Assert.ThrowsAny<Exception>(() => Pages.Call(page, "btn_test_Click")).Message);
                 Assert.Empty(Pages.Messages(page));
             });
@@ -234,14 +232,14 @@ namespace Appform.Tests
                 context.User = new GenericPrincipal(new GenericIdentity(@"EXAMPLE\adworklog"), new string[0]);
                 Worklog.Global app = new Worklog.Global();
                 typeof(HttpApplication).GetField("context", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(app, context);
-                Setting("isusead", "1");
+                Web.Setting("isusead", "1");
                 try
                 {
                     Pages.Call(app, "Session_Start");
                 }
                 finally
                 {
-                    Setting("isusead", "0");
+                    Web.Setting("isusead", "0");
                 }
                 Assert.Equal(1, context.Session["islogin"]);
                 HttpCookie cookie = context.Response.Cookies[FormsAuthentication.FormsCookieName];
@@ -257,19 +255,19 @@ namespace Appform.Tests
         private static P.Login AdLogin(string user, string password, string adPath)
         {
             P.Login page = Pages.Open<P.Login>("/Appform/login.aspx", 0, true);
-            Field<TextBox>(page, "txt_username").Text = user;
-            Field<TextBox>(page, "txt_pwd").Text = password;
+            Pages.Field<TextBox>(page, "txt_username").Text = user;
+            Pages.Field<TextBox>(page, "txt_pwd").Text = password;
             string path = Helper.GetWebconfig("ad_path");
-            Setting("isusead", "1");
-            Setting("ad_path", adPath ?? path);
+            Web.Setting("isusead", "1");
+            Web.Setting("ad_path", adPath ?? path);
             try
             {
                 Pages.Call(page, "Button1_Click");
             }
             finally
             {
-                Setting("isusead", "0");
-                Setting("ad_path", path);
+                Web.Setting("isusead", "0");
+                Web.Setting("ad_path", path);
             }
             return page;
         }
@@ -292,19 +290,19 @@ namespace Appform.Tests
         private static Page SubmitTo(int id, int emp, int approver, string issendmail)
         {
             P.Appform_Nextstep page = Pages.Open<P.Appform_Nextstep>("/Appform/Appform/appform_nextstep.aspx?id=" + id + "&init=1", emp);
-            Setting("issendmail", issendmail);
-            Setting("isusenetsendmail", "1");
+            Web.Setting("issendmail", issendmail);
+            Web.Setting("isusenetsendmail", "1");
             try
             {
                 Pages.Call(page, "Page_Load");
-                Field<RadioButton>(page, "rbl_audit").Checked = true;
-                Field<RadioButton>(page, "rbl_hr").Checked = false;
-                Field<DropDownList>(page, "ddl_audit").SelectedValue = approver.ToString();
+                Pages.Field<RadioButton>(page, "rbl_audit").Checked = true;
+                Pages.Field<RadioButton>(page, "rbl_hr").Checked = false;
+                Pages.Field<DropDownList>(page, "ddl_audit").SelectedValue = approver.ToString();
                 Pages.Call(page, "btn_submit_Click");
             }
             finally
             {
-                Setting("issendmail", "0");
+                Web.Setting("issendmail", "0");
             }
             return page;
         }
@@ -329,24 +327,6 @@ namespace Appform.Tests
         private static string DisplayName(int uid)
         {
             return Data.Row("select displayname from users_users where uid=" + uid)[0].ToString();
-        }
-
-        /// <summary>
-        /// Sets a web.config appSetting in this domain only, as the site would read it after an edit; for the request
-        /// made last (Mono keeps the settings by the request's path).
-        /// </summary>
-        private static void Setting(string key, string value)
-        {
-            NameValueCollection settings = WebConfigurationManager.AppSettings;
-            PropertyInfo readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            readOnly.SetValue(settings, false);
-            settings[key] = value;
-            readOnly.SetValue(settings, true);
-        }
-
-        private static T Field<T>(object page, string name)
-        {
-            return (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
         }
 
         // The messages the mail stand-in wrote into .run/mail/, one file each.

@@ -1,11 +1,13 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 
 namespace Appform.Tests
 {
     /// <summary>
-    /// Rows the tests start from, written with the program's own DBHelper in the site's domain.
+    /// Rows the tests start from, written with the program's own DBHelper in the site's domain, and workbooks of rows
+    /// for the pages that import them.
     /// </summary>
     public static class Data
     {
@@ -35,6 +37,38 @@ namespace Appform.Tests
         {
             DataTable dt = DBHelper.Instance.ExeDataSet(sql).Tables[0];
             return dt.Rows.Count > 0 ? dt.Rows[0] : null;
+        }
+
+        /// <summary>
+        /// A workbook of one sheet: the head row, then the values row by row (null leaves a cell blank).
+        /// </summary>
+        public static byte[] Book(string ext, string sheet, string[] head, params object[] values)
+        {
+            NPOI.SS.UserModel.IWorkbook book = ext == ".xls" ? (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook() : new NPOI.XSSF.UserModel.XSSFWorkbook();
+            NPOI.SS.UserModel.ISheet s = book.CreateSheet(sheet);
+            NPOI.SS.UserModel.ICellStyle date = book.CreateCellStyle();
+            date.DataFormat = book.CreateDataFormat().GetFormat("yyyy-mm-dd");
+            for (int i = 0; i < head.Length + values.Length; i++)
+            {
+                object v = i < head.Length ? head[i] : values[i - head.Length];
+                NPOI.SS.UserModel.IRow row = s.GetRow(i / head.Length) ?? s.CreateRow(i / head.Length);
+                if (v is DateTime)
+                {
+                    row.CreateCell(i % head.Length).SetCellValue((DateTime)v);
+                    row.GetCell(i % head.Length).CellStyle = date;
+                }
+                else if (v is int || v is double)
+                {
+                    row.CreateCell(i % head.Length).SetCellValue(Convert.ToDouble(v));
+                }
+                else if (v != null)
+                {
+                    row.CreateCell(i % head.Length).SetCellValue(v.ToString());
+                }
+            }
+            MemoryStream m = new MemoryStream();
+            book.Write(m);
+            return m.ToArray();
         }
     }
 }

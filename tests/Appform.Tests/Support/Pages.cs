@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -6,7 +7,7 @@ using System.Security.Principal;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
-using System.Web.Hosting;
+using System.Web.Compilation;
 using System.Web.Security;
 using System.Web.SessionState;
 using System.Web.UI;
@@ -16,19 +17,21 @@ namespace Appform.Tests
 {
     /// <summary>
     /// Pages run in the site's domain from behind the master's licence check: the page's class with the controls
-    /// its markup declares, a request, a session and a signed-in user, and the page's own handlers.
+    /// its markup declares (or the page compiled from its markup), a request, a session and a signed-in user, and the
+    /// page's own handlers.
     /// </summary>
     public static class Pages
     {
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
         /// <summary>
-        /// A request for the url (with its query) made by uid, 0 for a visitor not signed in.
+        /// A request for the url (with its query) made by uid, 0 for a visitor not signed in; a body (multipart when it
+        /// holds files) makes it a POST.
         /// </summary>
-        public static HttpContext Request(string url, int uid)
+        public static HttpContext Request(string url, int uid, Upload body = null)
         {
             string[] parts = url.Split(new char[] { '?' }, 2);
-            HttpContext context = new HttpContext(new Worker("/" + parts[0].TrimStart('/'), parts.Length > 1 ? parts[1] : ""));
+            HttpContext context = new HttpContext(new Worker(parts[0], parts.Length > 1 ? parts[1] : "", body));
             IIdentity identity = uid > 0
                 ? (IIdentity)new FormsIdentity(new FormsAuthenticationTicket(uid.ToString(), true, 60))
                 : new GenericIdentity("");
@@ -40,31 +43,15 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// A request for the page's path: Mono's SimpleWorkerRequest would take all after the first folder as path info.
+        /// Gives the page the context's request and response, posted back or not, and makes it the context's handler.
         /// </summary>
-        private class Worker : SimpleWorkerRequest
+        public static void Attach(Page page, HttpContext context, bool postBack)
         {
-            private readonly string path;
-
-            public Worker(string path, string query) : base(path.TrimStart('/'), query, new StringWriter())
-            {
-                this.path = path;
-            }
-
-            public override string GetFilePath()
-            {
-                return path;
-            }
-
-            public override string GetUriPath()
-            {
-                return path;
-            }
-
-            public override string GetPathInfo()
-            {
-                return "";
-            }
+            typeof(Page).GetField("_context", Fields).SetValue(page, context);
+            typeof(Page).GetField("_request", Fields).SetValue(page, context.Request);
+            typeof(Page).GetField("_response", Fields).SetValue(page, context.Response);
+            typeof(Page).GetField("isPostBack", Fields).SetValue(page, postBack);
+            context.Handler = page;
         }
 
         public static T Open<T>(string url, int uid) where T : Page, new()
@@ -79,11 +66,7 @@ namespace Appform.Tests
         {
             HttpContext context = Request(url, uid);
             T page = new T();
-            typeof(Page).GetField("_context", Fields).SetValue(page, context);
-            typeof(Page).GetField("_request", Fields).SetValue(page, context.Request);
-            typeof(Page).GetField("_response", Fields).SetValue(page, context.Response);
-            typeof(Page).GetField("isPostBack", Fields).SetValue(page, postBack);
-            context.Handler = page;
+            Attach(page, context, postBack);
             HtmlForm form = new HtmlForm();
             form.ID = "form1";
             page.Controls.Add(form);
@@ -103,6 +86,46 @@ namespace Appform.Tests
                 }
             }
             return page;
+        }
+
+        /// <summary>
+        /// The page compiled from its markup, made by uid, with the controls of its main content built into a form (the
+        /// master is not applied); a body (multipart when it holds files) makes the request a POST of that form.
+        /// </summary>
+        public static T Markup<T>(string url, int uid, bool postBack, Upload body = null) where T : Page
+        {
+            HttpContext context = Request(url, uid, body);
+            // The .ashx beside the Appform master are compiled with it; their parser asks the application.
+            context.ApplicationInstance = new HttpApplication();
+            Directory.CreateDirectory(HttpRuntime.CodegenDir);
+            Page page = (Page)BuildManager.CreateInstanceFromVirtualPath("~" + url.Split('?')[0], typeof(Page));
+            Attach(page, context, postBack);
+            page.GetType().GetMethod("FrameworkInitialize", Fields).Invoke(page, null);
+            Hashtable templates = (Hashtable)typeof(Page).GetField("contentTemplates", Fields).GetValue(page);
+            if (templates != null)
+            {
+                HtmlForm form = new HtmlForm();
+                form.ID = "form1";
+                page.Controls.Add(form);
+                ((ITemplate)templates["ContentPlaceHolder1"]).InstantiateIn(form);
+            }
+            // What the ScriptManager's Init does, so that its messages are registered.
+            foreach (Control c in page.Controls.Count > 0 ? page.Controls[page.Controls.Count - 1].Controls : page.Controls)
+            {
+                if (c is ScriptManager)
+                {
+                    typeof(ScriptManager).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { page, c });
+                }
+            }
+            return (T)page;
+        }
+
+        /// <summary>
+        /// A field of the page (or of another object) by name: a control of its markup, or a value its code keeps.
+        /// </summary>
+        public static T Field<T>(object page, string name)
+        {
+            return (T)page.GetType().GetField(name, Fields).GetValue(page);
         }
 
         /// <summary>
@@ -158,11 +181,37 @@ namespace Appform.Tests
             {
                 return page.Response.RedirectLocation;
             }
+            Match m = Regex.Match(Scripts(page), @"location\.href='(.*?)'");
+            return m.Success ? Regex.Unescape(m.Groups[1].Value) : null;
+        }
+
+        /// <summary>
+        /// The startup scripts the page will send.
+        /// </summary>
+        public static string Scripts(Page page)
+        {
             StringWriter text = new StringWriter();
             typeof(ClientScriptManager).GetMethod("WriteStartupScriptBlocks", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(page.ClientScript, new object[] { new HtmlTextWriter(text) });
-            Match m = Regex.Match(text.ToString(), @"location\.href='(.*?)'");
-            return m.Success ? Regex.Unescape(m.Groups[1].Value) : null;
+            return text.ToString();
+        }
+    }
+
+    /// <summary>
+    /// A template of a ListView or GridView that builds its controls into the container.
+    /// </summary>
+    public class Template : ITemplate
+    {
+        private readonly Action<Control> build;
+
+        public Template(Action<Control> build)
+        {
+            this.build = build;
+        }
+
+        public void InstantiateIn(Control container)
+        {
+            build(container);
         }
     }
 }

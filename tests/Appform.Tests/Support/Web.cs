@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Hosting;
 
 namespace Appform.Tests
@@ -67,6 +69,19 @@ namespace Appform.Tests
         public static void Run(Action action)
         {
             Domain.Run(action);
+        }
+
+        /// <summary>
+        /// Sets a web.config appSetting in the site's domain only, as the site would read it after an edit; for the
+        /// request made last (Mono keeps the settings by the request's path).
+        /// </summary>
+        public static void Setting(string key, string value)
+        {
+            NameValueCollection settings = WebConfigurationManager.AppSettings;
+            PropertyInfo readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
+            readOnly.SetValue(settings, false);
+            settings[key] = value;
+            readOnly.SetValue(settings, true);
         }
     }
 
