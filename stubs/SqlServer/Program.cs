@@ -59,7 +59,7 @@ while (true)
 // The results of --init scripts are not shown.
 sealed class DiscardResults : IResults
 {
-    public void ResultSet(List<ResultColumn> cols, List<object[]> rows)
+    public void ResultSet(List<Col> cols, List<object[]> rows)
     {
     }
 

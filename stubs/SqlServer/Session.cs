@@ -27,21 +27,9 @@ sealed class Frame
     public object ReturnValue;
 }
 
-sealed class ResultColumn
-{
-    public readonly string Name;
-    public readonly SqlType Type;
-
-    public ResultColumn(string name, SqlType type)
-    {
-        Name = name;
-        Type = type;
-    }
-}
-
 interface IResults
 {
-    void ResultSet(List<ResultColumn> cols, List<object[]> rows);
+    void ResultSet(List<Col> cols, List<object[]> rows);
 
     // count < 0: the statement reports no row count (SET NOCOUNT ON).
     void Done(ushort curCmd, long count);
@@ -359,7 +347,7 @@ sealed class Session : IDisposable
         var rows = new List<object[]>();
         Run(q.Sql, rows.Add, out string[] names, out string[] decl);
         bool mine = q.Cols.Count == names.Length;
-        var cols = new List<ResultColumn>();
+        var cols = new List<Col>();
         for (int i = 0; i < names.Length; i++)
         {
             SqlType t = mine ? q.Cols[i].Type : null;
@@ -368,7 +356,7 @@ sealed class Session : IDisposable
                 t = decl[i].Equals("REAL", StringComparison.OrdinalIgnoreCase) ? SqlType.Float : SqlType.Parse(decl[i]);
             }
             t = ClientType(t ?? StorageType(rows, i), rows, i);
-            cols.Add(new ResultColumn(mine ? q.Cols[i].Name : names[i], t));
+            cols.Add(new Col(mine ? q.Cols[i].Name : names[i], t));
         }
         var output = new List<object[]>(rows.Count);
         foreach (var row in rows)

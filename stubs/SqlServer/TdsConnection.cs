@@ -378,7 +378,7 @@ sealed class TdsConnection : IResults
         WriteDone(inRpc ? (byte)0xFF : (byte)0xFD, (ushort)(DoneMore | (count >= 0 ? DoneCount : 0)), curCmd, Math.Max(count, 0));
     }
 
-    public void ResultSet(List<ResultColumn> cols, List<object[]> rows)
+    public void ResultSet(List<Col> cols, List<object[]> rows)
     {
         var max = new bool[cols.Count];
         for (int i = 0; i < cols.Count; i++)

@@ -441,41 +441,11 @@ sealed class Translator
             case CastCall cc:
                 return ConvertTo(CastType(cc.DataType), Expr(cc.Parameter, s), 0);
             case SearchedCaseExpression sc:
-            {
-                var sb = new StringBuilder("CASE");
-                SqlType type = null;
-                foreach (var w in sc.WhenClauses)
-                {
-                    var then = Expr(w.ThenExpression, s);
-                    type = SqlType.Higher(type, then.Type);
-                    sb.Append(" WHEN ").Append(Bool(w.WhenExpression, s)).Append(" THEN ").Append(then.Sql);
-                }
-                if (sc.ElseExpression != null)
-                {
-                    var el = Expr(sc.ElseExpression, s);
-                    type = SqlType.Higher(type, el.Type);
-                    sb.Append(" ELSE ").Append(el.Sql);
-                }
-                return new Ex(sb.Append(" END").ToString(), type);
-            }
+                return Case(sc.WhenClauses.Select(w => (Bool(w.WhenExpression, s), w.ThenExpression)), sc.ElseExpression, s);
             case SimpleCaseExpression sc:
             {
                 var input = Expr(sc.InputExpression, s);
-                var sb = new StringBuilder("CASE");
-                SqlType type = null;
-                foreach (var w in sc.WhenClauses)
-                {
-                    var then = Expr(w.ThenExpression, s);
-                    type = SqlType.Higher(type, then.Type);
-                    sb.Append(" WHEN ").Append(Compare(input, Expr(w.WhenExpression, s), "=")).Append(" THEN ").Append(then.Sql);
-                }
-                if (sc.ElseExpression != null)
-                {
-                    var el = Expr(sc.ElseExpression, s);
-                    type = SqlType.Higher(type, el.Type);
-                    sb.Append(" ELSE ").Append(el.Sql);
-                }
-                return new Ex(sb.Append(" END").ToString(), type);
+                return Case(sc.WhenClauses.Select(w => (Compare(input, Expr(w.WhenExpression, s), "="), w.ThenExpression)), sc.ElseExpression, s);
             }
             case ScalarSubquery sq:
             {
@@ -596,6 +566,28 @@ sealed class Translator
         }
         var t = SqlType.Higher(a, b);
         return t.Name == "bit" || t.Name == "tinyint" || t.Name == "smallint" ? SqlType.Int : t;
+    }
+
+    /// <summary>
+    /// CASE WHEN cond THEN x ... [ELSE y] END; its type is the highest of the branches'.
+    /// </summary>
+    Ex Case(IEnumerable<(string When, ScalarExpression Then)> whens, ScalarExpression elseExpression, Scope s)
+    {
+        var sb = new StringBuilder("CASE");
+        SqlType type = null;
+        foreach (var w in whens)
+        {
+            var then = Expr(w.Then, s);
+            type = SqlType.Higher(type, then.Type);
+            sb.Append(" WHEN ").Append(w.When).Append(" THEN ").Append(then.Sql);
+        }
+        if (elseExpression != null)
+        {
+            var el = Expr(elseExpression, s);
+            type = SqlType.Higher(type, el.Type);
+            sb.Append(" ELSE ").Append(el.Sql);
+        }
+        return new Ex(sb.Append(" END").ToString(), type);
     }
 
     Ex Column(ColumnReferenceExpression c, Scope scope)
