@@ -61,6 +61,11 @@ http {
     server {
         listen 127.0.0.1:$PORT;
         location / {
+            # A folder without its closing slash: redirected here, with the port (Mono's server would drop it).
+            root $ROOT/src;
+            if (-d \$request_filename) {
+                rewrite [^/]\$ \$uri/ permanent;
+            }
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
             fastcgi_param SCRIPT_FILENAME $ROOT/src\$fastcgi_script_name;

@@ -8,7 +8,7 @@ public class AdmBase : System.Web.UI.Page
 {
     /// <summary>
     /// Runs before Page_Load; non-admins are sent to deny.aspx one folder up, and the redirect ends
-    /// the request.
+    /// the request; after that the licence check.
     /// </summary>
     public void Page_Init()
     {
@@ -16,5 +16,7 @@ public class AdmBase : System.Web.UI.Page
         {
             Response.Redirect("../deny.aspx");
         }
+
+        CopyRight.Check(this);
     }
 }

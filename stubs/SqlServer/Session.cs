@@ -59,6 +59,9 @@ sealed class Session : IDisposable
         conn.Open();
         db = conn.Handle;
         raw.sqlite3_busy_timeout(db, 30000);
+        // No double-quoted string literals (SQLITE_DBCONFIG_DQS_DML and _DDL): an unknown quoted name is an unknown column.
+        raw.sqlite3_db_config(db, 1013, 0, out _);
+        raw.sqlite3_db_config(db, 1014, 0, out _);
         translator = new Translator(this);
         Catalog = new Catalog(this);
         RegisterFunctions();

@@ -24,7 +24,8 @@ static class Errors
     {
         Match m;
         if ((m = Regex.Match(msg, @"^no such table: (?:\w+\.)?(.+)$")).Success) { return new TsqlException("Invalid object name '" + m.Groups[1].Value + "'.", 208); }
-        if ((m = Regex.Match(msg, @"^no such column: (?:.+\.)?(.+)$")).Success) { return new TsqlException("Invalid column name '" + m.Groups[1].Value + "'.", 207); }
+        // A double-quoted unknown name comes quoted, with SQLite's hint after it.
+        if ((m = Regex.Match(msg, @"^no such column: (?:.+\.)?""?(.+?)""?(?: - should this be a string literal in single-quotes\?)?$")).Success) { return new TsqlException("Invalid column name '" + m.Groups[1].Value + "'.", 207); }
         if ((m = Regex.Match(msg, @"^ambiguous column name: (?:.+\.)?(.+)$")).Success) { return new TsqlException("Ambiguous column name '" + m.Groups[1].Value + "'.", 209); }
         if ((m = Regex.Match(msg, @"^(?:UNIQUE|PRIMARY KEY) constraint failed: (\w+)\.")).Success)
         {

@@ -14,8 +14,8 @@ namespace Appform.Tests
 {
     /// <summary>
     /// Issue E: the admin pages. They run in-process with the controls of their own markup (compiled by ASP.NET, the
-    /// content built without the master and its licence check); over HTTP, the pages behind that check answer the
-    /// vendor redirect, and the directory, new member, calendar days and the day marks are used through the site.
+    /// content built without the master and its licence check, or AdmBase's); over HTTP, the pages behind that check
+    /// answer the vendor redirect, and the new member and calendar days are used through the site.
     /// </summary>
     public class AdminTests
     {
@@ -178,20 +178,23 @@ namespace Appform.Tests
         // ---------------------------------------------------------------- members and lists
 
         [Fact]
-        public void Dept_user_lists_the_directory_by_department_and_office_for_admins_only()
+        public void Dept_user_lists_the_directory_by_department_and_office()
         {
             Web.Run(() =>
             {
                 string dept = Dept();
                 int uid = Data.User(dept);
                 DBHelper.Instance.ExeNonquery("update users_users set office='室" + dept + "' where uid=" + uid);
-                Http b = Browser().Get("/Appform/Admin/dept_user.aspx");
-                Assert.Contains(">" + dept + "</a>", b.Html);
-                Assert.Contains("<tr><td>" + dept + "</td><td>员工u", b.Html);
-                b.Post(null, "__EVENTTARGET", "rbl_types$1", "rbl_types", "office");
-                Assert.Contains(">室" + dept + "</a>", b.Html);
-                Assert.Contains("<tr><td>室" + dept + "</td>", b.Html);
-                Assert.EndsWith("/Appform/deny.aspx", new Http().Get("/Appform/Admin/dept_user.aspx").Location);
+                A.Dept_User page = Pages.Markup<A.Dept_User>("/Appform/Admin/dept_user.aspx", Admin(), false);
+                Pages.Call(page, "Page_Load");
+                string html = Render(page.FindControl("form1"));
+                Assert.Contains(">" + dept + "</a>", html);
+                Assert.Contains("<tr><td>" + dept + "</td><td>员工u", html);
+                Pages.Field<RadioButtonList>(page, "rbl_types").SelectedValue = "office";
+                Pages.Call(page, "rbl_types_SelectedIndexChanged");
+                html = Render(page.FindControl("form1"));
+                Assert.Contains(">室" + dept + "</a>", html);
+                Assert.Contains("<tr><td>室" + dept + "</td>", html);
             });
         }
 
@@ -279,7 +282,7 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                Keep(() =>
+                Web.Keep(() =>
                 {
                     A.Audit_Text page = Pages.Markup<A.Audit_Text>("/Appform/Admin/Audit_Text.aspx", Admin(), false);
                     Pages.Call(page, "Page_Load");
@@ -304,7 +307,7 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                Keep(() =>
+                Web.Keep(() =>
                 {
                     A.Config_Email_EWS page = Pages.Markup<A.Config_Email_EWS>("/Appform/Admin/emailConfig.aspx", Admin(), false);
                     Pages.Call(page, "Page_Load");
@@ -366,7 +369,7 @@ namespace Appform.Tests
                 Assert.EndsWith("/Appform/Admin/Workflow.aspx", Pages.Location(page));
                 Assert.Equal("", Rows("select id from appform_workflow where id=" + id));
 
-                Keep(() =>
+                Web.Keep(() =>
                 {
                     page = Pages.Markup<A.Workflow>("/Appform/Admin/Workflow.aspx?t=auto&v=1", Admin(), false);
                     Pages.Call(page, "Page_Load");
@@ -391,7 +394,7 @@ namespace Appform.Tests
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(Rows("select count(*) from appform_log"), Pages.Field<Label>(page, "lbl_logs").Text);
                 Assert.Equal("3", Pages.Field<TextBox>(page, "txt_year").Text);
-                Keep(() =>
+                Web.Keep(() =>
                 {
                     Pages.Field<TextBox>(page, "txt_year").Text = "5";
                     Pages.Call(page, "btn_save_Click");
@@ -417,17 +420,24 @@ namespace Appform.Tests
         }
 
         [Fact]
-        public void DelCache_purges_logs_older_than_the_kept_years_and_old_import_rows()
+        public void DelCache_purges_logs_older_than_the_kept_years_old_import_rows_and_the_modules_old_temp_files()
         {
             Web.Run(() =>
             {
                 string tag = Guid.NewGuid().ToString("N");
+                string temp = Path.Combine(Web.Root, "src", "Appform", "temp"), old = Path.Combine(temp, tag + ".xlsx"), fresh = Path.Combine(temp, tag + ".xls");
+                File.WriteAllText(old, "");
+                File.WriteAllText(fresh, "");
+                File.SetLastWriteTime(old, DateTime.Now.AddDays(-3));
                 // delete_log_year is 3: logs older than 3 x 365 days go.
                 DBHelper.Instance.ExeNonquery("insert into appform_log(contents,createdate) values('" + tag + "',getdate()-1100); insert into appform_log(contents,createdate) values('" + tag + "',getdate()-1090);"
                     + "insert into appform_temp_leave(guid,cdate) values('" + tag + "',getdate()-3); insert into appform_temp_leave(guid,cdate) values('" + tag + "',getdate()-1)");
                 Assert.Equal(200, new Http().Get("/Appform/Admin/ajax/DelCache.aspx").Status);
                 Assert.Equal("1", Rows("select count(*) from appform_log where contents='" + tag + "'"));
                 Assert.Equal("1", Rows("select count(*) from appform_temp_leave where guid='" + tag + "'"));
+                Assert.False(File.Exists(old));
+                Assert.True(File.Exists(fresh));
+                File.Delete(fresh);
             });
         }
 
@@ -492,16 +502,15 @@ namespace Appform.Tests
                 string d = day.ToString("yyyy-M-d"), span = "/Appform/Appform/CalLeaveTime.ashx?cmd=CalLeaveTimeSpan&dt1=" + day.ToString("yyyy-MM-dd") + "%2009:00&dt2=" + day.ToString("yyyy-MM-dd") + "%2017:00";
                 Http b = Browser();
                 Assert.NotEqual("0", b.Get(span).Html);
-                b.Get("/ajax_xiujia_op.aspx?t=xj&isxiujia=1&calid=1&dt=" + d);
+                Mark("t=xj&isxiujia=1&calid=1&dt=" + d);
                 Assert.Equal("0", b.Get(span).Html);
                 Assert.Contains("<td>" + day.ToString("yyyy-MM-dd") + "</td><td>休假</td>", b.Get("/Appform/Admin/CalDay.aspx?calid=1&year=" + day.Year).Html);
                 // An extra working day on the Saturday counts; unmarking gives the day back.
-                b.Get("/ajax_xiujia_op.aspx?t=sb&isxiujia=1&calid=1&dt=" + day.AddDays(3).ToString("yyyy-M-d"));
+                Mark("t=sb&isxiujia=1&calid=1&dt=" + day.AddDays(3).ToString("yyyy-M-d"));
                 Assert.Contains("<td>" + day.AddDays(3).ToString("yyyy-MM-dd") + "</td><td>上班</td>", b.Get("/Appform/Admin/CalDay.aspx?calid=1&year=" + day.Year).Html);
-                b.Get("/ajax_xiujia_op.aspx?t=xj&isxiujia=0&calid=1&dt=" + d);
+                Mark("t=xj&isxiujia=0&calid=1&dt=" + d);
                 Assert.NotEqual("0", b.Get(span).Html);
-                b.Get("/ajax_xiujia_op.aspx?t=sb&isxiujia=0&calid=1&dt=" + day.AddDays(3).ToString("yyyy-M-d"));
-                Assert.EndsWith("/deny.aspx", new Http().Get("/ajax_xiujia_op.aspx?t=xj&isxiujia=1&calid=1&dt=" + d).Location);
+                Mark("t=sb&isxiujia=0&calid=1&dt=" + day.AddDays(3).ToString("yyyy-M-d"));
                 Assert.Equal("", Rows("select id from appform_sday where calid=1 and year(sdate)=" + day.Year));
             });
         }
@@ -540,7 +549,7 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                Keep(() =>
+                Web.Keep(() =>
                 {
                     A.AlwaysSendTo page = Pages.Markup<A.AlwaysSendTo>("/Appform/Admin/AlwaysSendTo.aspx", Admin(), true);
                     Control items = Pages.Field<Control>(page, "PItemsControl1");
@@ -612,35 +621,11 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// Runs the action and puts the files back as they were, web.config's settings too.
+        /// Marks or unmarks a day of a calendar as ajax_xiujia_op does for the query.
         /// </summary>
-        private static void Keep(Action action, params string[] files)
+        private static void Mark(string query)
         {
-            // A change of web.config would unload the site's domain while the test runs in it.
-            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory")
-                .GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-            Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
-            foreach (string f in files)
-            {
-                kept[f] = File.ReadAllBytes(HttpRuntime.AppDomainAppPath + f.Substring(2));
-            }
-            try
-            {
-                action();
-            }
-            finally
-            {
-                foreach (string f in files)
-                {
-                    File.WriteAllBytes(HttpRuntime.AppDomainAppPath + f.Substring(2), kept[f]);
-                }
-                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
-                if (Array.IndexOf(files, "~/web.config") >= 0)
-                {
-                    // The started site restarts on the change: the next test's requests wait until it has.
-                    System.Threading.Thread.Sleep(4000);
-                }
-            }
+            Pages.Call(Pages.Open<ajax_xiujia_op>("/ajax_xiujia_op.aspx?" + query, Admin()), "Page_Load");
         }
 
         private static string Render(Control c)

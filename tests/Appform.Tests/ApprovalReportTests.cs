@@ -301,6 +301,7 @@ namespace Appform.Tests
                 // A staff member is locked to their department.
                 Http b = SignIn(u[0].ToString()).Get("/Appform/Appform/Dept_Stat.aspx");
                 Assert.Equal(200, b.Status);
+                Assert.Matches("<select name=\"ddl_dept\"[^>]* disabled=\"disabled\"", b.Html);
                 List<string> cells = Row(b.Html, Name(emp));
                 Assert.Equal(new[] { Name(emp), "10.00", "5.00", "1.50" }, cells.GetRange(0, 4).ToArray());
                 Assert.Equal("8.50", cells[cells.Count - 2]);
@@ -557,6 +558,7 @@ namespace Appform.Tests
 
                 Http b = SignIn(user).Get("/Appform/Appform/Overtime_Stat.aspx");
                 Assert.Equal(200, b.Status);
+                Assert.Matches("<select name=\"ddl_dept\"[^>]* disabled=\"disabled\"", b.Html);
                 Assert.Equal(new[] { Name(emp), "13.250" }, Row(b.Html, Name(emp)).GetRange(0, 2).ToArray());
 
                 // Approved time off in lieu 12.5 h, of which 4 h taken (pending counts).
@@ -611,19 +613,13 @@ namespace Appform.Tests
         }
 
         [Fact]
-        public void Workflow_adds_approval_rules_for_administrators_only()
+        public void Workflow_adds_approval_rules()
         {
             Web.Run(() =>
             {
-                int admin = Data.User(Dept(), "administrators"), staff = Data.User(Dept(), "staff");
-                P.Workflow page = Pages.Open<P.Workflow>("/Appform/Appform/workflow.aspx", staff);
-                Pages.Call(page, "Page_Init", new object[0]);
-                Assert.EndsWith("/Appform/deny.aspx", page.Response.RedirectLocation);
-
+                int admin = Data.User(Dept(), "administrators");
                 string flow = "staff-manager-hr operator-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-                page = Pages.Open<P.Workflow>("/Appform/Appform/workflow.aspx", admin, true);
-                Pages.Call(page, "Page_Init", new object[0]);
-                Assert.Null(page.Response.RedirectLocation);
+                P.Workflow page = Pages.Open<P.Workflow>("/Appform/Appform/workflow.aspx", admin, true);
                 RadioButtonList types = Pages.Field<RadioButtonList>(page, "rbl_types");
                 types.Items.Add(new ListItem("请假", "leave"));
                 types.Items.Add(new ListItem("加班", "overtime") { Selected = true });

@@ -97,6 +97,14 @@ namespace Appform.Tests
             {
                 SqlException e = Assert.Throws<SqlException>(() => DBHelper.Instance.ExeNonquery("update no_such_table set x=1"));
                 Assert.Contains("no_such_table", e.Message);
+
+                // A mistyped column is no text: SQL Server's error 207, quoted or not, in the select list or the filter.
+                foreach (string sql in new[] { "select nosuchcol from users_users", "select \"nosuchcol\" from users_users", "select uid from users_users where nosuchcol='x'" })
+                {
+                    e = Assert.Throws<SqlException>(() => DBHelper.Instance.ExeDataSet(sql));
+                    Assert.Equal(207, e.Number);
+                    Assert.Equal("Invalid column name 'nosuchcol'.", e.Errors[0].Message);
+                }
             });
         }
     }

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using Dotnetcms.Controls;
 using Xunit;
 using F = Appform.Appform;
 using L = Appleave.AppLeave;
@@ -15,10 +17,10 @@ using L = Appleave.AppLeave;
 namespace Appform.Tests
 {
     /// <summary>
-    /// Issue G: the other modules. The Appleave pages sit behind the Appform master's licence check and run in-process
-    /// with the controls of their own markup (compiled by ASP.NET, the content built without the master); ImportData
-    /// and UserImportData take their upload in-process too; the other user, role, department and settings pages of
-    /// Book, Dotnet, Helpdesk, Vote and Worklog go over HTTP to the started site. The settings pages save web.config,
+    /// Issue G: the other modules. The Appleave pages sit behind the Appform master's licence check, and the admin pages
+    /// deriving from AdmBase behind its own: they run in-process with the controls of their own markup (compiled by
+    /// ASP.NET, the content built without the master), uploads too; the other role, user, department and settings pages
+    /// of Book, Dotnet, Helpdesk and Worklog go over HTTP to the started site. The settings pages save web.config,
     /// which restarts the site: those tests wait for it and put the files back as they were.
     /// </summary>
     public class ModuleTests
@@ -55,113 +57,129 @@ namespace Appform.Tests
         [Fact]
         public void Users_SetRight_sets_one_users_roles_and_adds_or_resets_roles_of_many()
         {
-            Http b = Admin();
-            int[] u = Users(2);
-            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[0]);
-            Assert.Contains(Display(u[0]), b.Html);
-            b.Post("Button1", "ctlRoles", "staff=staff&manager=manager");
-            Assert.Contains("操作成功", b.Html);
-            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[0]);
-            Assert.Equal("staff,manager", string.Join(",", Right(b.Html)));
+            Web.Run(() =>
+            {
+                int[] u = Users(2);
+                Dotnet.Admin.Users_SetRight page = SetRight("?id=" + u[0], "Button1_Click", "staff", "manager");
+                Assert.Equal(Display(u[0]), Pages.Field<Label>(page, "lbl_username").Text);
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
+                page = SetRight("?id=" + u[0], null);
+                Assert.Equal("staff,manager", string.Join(",", Pages.Field<xMover>(page, "ctlRoles").RightItems.Cast<ListItem>().Select(i => i.Value)));
 
-            // Many users: the button adds the roles to those they have, the reset replaces them.
-            string uids = u[0] + "," + u[1] + ",x";
-            b.Get("/Dotnet/Admin/Users_SetRight.aspx?uids=" + uids).Post("Button1", "ctlRoles", "supervisor=supervisor&manager=manager");
-            Assert.Equal("staff;manager;supervisor;", Roles(u[0]));
-            Assert.Equal("supervisor;manager;", Roles(u[1]));
-            b.Get("/Dotnet/Admin/Users_SetRight.aspx?uids=" + uids).Post("reset", "ctlRoles", "worker=worker");
-            Assert.Equal("worker;", Roles(u[0]));
-            Assert.Equal("worker;", Roles(u[1]));
+                // Many users: the button adds the roles to those they have, the reset replaces them.
+                string uids = "?uids=" + u[0] + "," + u[1] + ",x";
+                SetRight(uids, "Button1_Click", "supervisor", "manager");
+                Assert.Equal("staff;manager;supervisor;", Roles(u[0]));
+                Assert.Equal("supervisor;manager;", Roles(u[1]));
+                SetRight(uids, "reset_Click", "worker");
+                Assert.Equal("worker;", Roles(u[0]));
+                Assert.Equal("worker;", Roles(u[1]));
 
-            // Taking every role away leaves none.
-            b.Get("/Dotnet/Admin/Users_SetRight.aspx?id=" + u[1]).Post("Button1", "ctlRoles", "");
-            Assert.Equal("", Roles(u[1]));
+                // Taking every role away leaves none.
+                SetRight("?id=" + u[1], "Button1_Click");
+                Assert.Equal("", Roles(u[1]));
+            });
         }
 
         [Fact]
         public void User_MoveDept_moves_users_and_Users_Dept_Reset_rebuilds_the_departments_from_them()
         {
-            Http b = Admin();
-            int[] u = Users(2);
-            string to = "移入部" + Tag();
-            Run("update users_users set department=N'" + to + "' where uid=" + u[1]);
-            b.Get("/Dotnet/Admin/Users_Dept_Reset.aspx").Post("Button2");
-            Assert.Contains("操作成功", b.Html);
-            Assert.Equal("1", Rows("select count(*) from users_dept where catname=N'" + to + "'"));
-            Assert.Equal("0", Rows("select count(*) from users_dept where catname not in (select department from users_users)"));
+            Web.Run(() =>
+            {
+                int[] u = Users(2);
+                string to = "移入部" + Tag();
+                Run("update users_users set department=N'" + to + "' where uid=" + u[1]);
+                Dotnet.Admin.Users_Dept_Reset reset = Pages.Markup<Dotnet.Admin.Users_Dept_Reset>("/Dotnet/Admin/Users_Dept_Reset.aspx", 1, true);
+                Pages.Call(reset, "Button1_Click");
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(reset).ToArray());
+                Assert.Equal("1", Rows("select count(*) from users_dept where catname=N'" + to + "'"));
+                Assert.Equal("0", Rows("select count(*) from users_dept where catname not in (select department from users_users)"));
 
-            b.Get("/Dotnet/Admin/User_MoveDept.aspx?uids=" + u[0] + ",x");
-            Assert.Contains(">" + to + "</option>", b.Html);
-            b.Post("Button1", "ddl_dept", to);
-            Assert.Contains("操作成功", b.Html);
-            Assert.Equal(to, Rows("select department from users_users where uid=" + u[0]));
+                Dotnet.Admin.User_MoveDept move = Pages.Markup<Dotnet.Admin.User_MoveDept>("/Dotnet/Admin/User_MoveDept.aspx?uids=" + u[0] + ",x", 1, false);
+                Pages.Call(move, "Page_Load");
+                Pages.Field<DropDownList>(move, "ddl_dept").SelectedValue = to;
+                Pages.Call(move, "update_Click");
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(move).ToArray());
+                Assert.Equal(to, Rows("select department from users_users where uid=" + u[0]));
 
-            // The user picker lists the department's users.
-            b.Get("/Dotnet/Common/Pop_Users.aspx").Post(null, "__EVENTTARGET", "ddl_dept", "ddl_dept", to);
-            Assert.Contains(Display(u[0]), b.Html);
-            Assert.Contains(Display(u[1]), b.Html);
-            Assert.Equal(2, Regex.Matches(b.Html, "<tr>").Count - 1);
+                // The user picker lists the department's users.
+                Http b = Admin().Get("/Dotnet/Common/Pop_Users.aspx").Post(null, "__EVENTTARGET", "ddl_dept", "ddl_dept", to);
+                Assert.Contains(Display(u[0]), b.Html);
+                Assert.Contains(Display(u[1]), b.Html);
+                Assert.Equal(2, Regex.Matches(b.Html, "<tr>").Count - 1);
+            });
         }
 
         [Fact]
         public void Users_Xfpinyin_recomputes_the_pinyin_initials_of_every_display_name()
         {
-            int[] u = Users(3);
-            Run("update users_users set displayname=N'张三', pinyin='' where uid=" + u[0]);
-            Run("update users_users set displayname=N'欧阳锋', pinyin='X' where uid=" + u[1]);
-            Run("update users_users set displayname=N'Tom 李-2', pinyin=null where uid=" + u[2]);
-            Http b = Admin().Get("/Dotnet/Admin/Users_Xfpinyin.aspx").Post("btn_fix_pin");
-            Assert.Contains("操作成功", b.Html);
-            Assert.Equal("ZS,OYF,TOML2", Rows("select pinyin from users_users where uid in (" + u[0] + "," + u[1] + "," + u[2] + ") order by uid"));
+            Web.Run(() =>
+            {
+                int[] u = Users(3);
+                Run("update users_users set displayname=N'张三', pinyin='' where uid=" + u[0]);
+                Run("update users_users set displayname=N'欧阳锋', pinyin='X' where uid=" + u[1]);
+                Run("update users_users set displayname=N'Tom 李-2', pinyin=null where uid=" + u[2]);
+                Dotnet.Admin.Users_Xfpinyin page = Pages.Markup<Dotnet.Admin.Users_Xfpinyin>("/Dotnet/Admin/Users_Xfpinyin.aspx", 1, true);
+                Pages.Call(page, "btn_fix_pin_Click");
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
+                Assert.Equal("ZS,OYF,TOML2", Rows("select pinyin from users_users where uid in (" + u[0] + "," + u[1] + "," + u[2] + ") order by uid"));
+            });
         }
 
         [Fact]
         public void UserQuery_lists_a_roles_members_and_removes_one()
         {
-            int[] u = Users(2);
-            string role = "查询角色" + Tag();
-            Run("insert into users_roles(rolename) values(N'" + role + "')");
-            Run("insert into users_usersinroles(uid,rolename) values(" + u[0] + ",N'" + role + "'); insert into users_usersinroles(uid,rolename) values(" + u[1] + ",N'" + role + "')");
-            Http b = Admin().Get("/Dotnet/Admin/UserQuery.aspx?name=" + Uri.EscapeDataString(role));
-            Assert.Contains("共 2 人", b.Html);
-            Assert.Contains("selected=\"selected\" value=\"" + role + "\"", b.Html);
-            string id = Rows("select id from users_usersinroles where uid=" + u[0]);
-            Assert.Contains("UserQuery.aspx?t=del&amp;id=" + id + "'", b.Html);
+            Web.Run(() =>
+            {
+                int[] u = Users(2);
+                string role = "查询角色" + Tag();
+                Run("insert into users_roles(rolename) values(N'" + role + "')");
+                Run("insert into users_usersinroles(uid,rolename) values(" + u[0] + ",N'" + role + "'); insert into users_usersinroles(uid,rolename) values(" + u[1] + ",N'" + role + "')");
+                string id = Rows("select id from users_usersinroles where uid=" + u[0]);
+                Dotnet.Admin.UserQuery page = Members(role);
+                Assert.Equal(role, Pages.Field<ListBox>(page, "lb_lists").SelectedValue);
+                Assert.Equal("2", Pages.Field<Literal>(page, "lt_number").Text);
+                StringWriter html = new StringWriter();
+                Pages.Field<GridView>(page, "GridView1").RenderControl(new HtmlTextWriter(html));
+                Assert.Contains("UserQuery.aspx?t=del&amp;id=" + id + "'", html.ToString());
 
-            b.Get("/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id);
-            Assert.Equal(200, b.Status);
-            b.Get("/Dotnet/Admin/UserQuery.aspx?name=" + Uri.EscapeDataString(role));
-            Assert.Contains("共 1 人", b.Html);
-            Assert.Equal("", Roles(u[0]));
-            Assert.Equal(role + ";", Roles(u[1]));
+                Pages.Call(Pages.Markup<Dotnet.Admin.UserQuery>("/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id, 1, false), "Page_Load");
+                Assert.Equal("1", Pages.Field<Literal>(Members(role), "lt_number").Text);
+                Assert.Equal("", Roles(u[0]));
+                Assert.Equal(role + ";", Roles(u[1]));
+            });
         }
 
         [Fact]
-        public void Module_admin_pages_send_others_to_deny_and_are_not_behind_the_licence_check()
+        public void Module_admin_pages_send_others_to_deny_and_admins_of_AdmBase_pages_to_the_vendor()
         {
             int emp = Users(1)[0];
             Run("insert into users_usersinroles(uid,rolename) values(" + emp + ",'staff')");
             string id = Rows("select id from users_usersinroles where uid=" + emp);
             Http e = new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", Rows("select username from users_users where uid=" + emp), "txt_pwd", "123456");
             Http a = Admin();
+            // The page, where others are sent, and whether it is an AdmBase page, behind the licence check.
             string[][] pages =
             {
-                new[] { "/Dotnet/Admin/Intro.aspx", "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/UserImportData.aspx?types=users", "/Dotnet/deny.aspx" },
-                new[] { "/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id, "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/User_MoveDept.aspx?uids=1", "/Dotnet/deny.aspx" },
-                new[] { "/Dotnet/Admin/Users_Dept_Reset.aspx", "/Dotnet/deny.aspx" }, new[] { "/Dotnet/Admin/Users_SetRight.aspx?id=1", "/Dotnet/deny.aspx" },
-                new[] { "/Dotnet/Admin/Users_Xfpinyin.aspx", "/Dotnet/deny.aspx" }, new[] { "/Helpdesk/Admin/EmailConfig.aspx", "/Helpdesk/deny.aspx" },
-                new[] { "/Helpdesk/Admin/Qywx_Setting.aspx", "/Helpdesk/deny.aspx" }, new[] { "/Vote/Admin/default.aspx", "/Vote/deny.aspx" },
-                new[] { "/Worklog/Settings/deptmgr.aspx", "/Worklog/deny.aspx" }, new[] { "/Appleave/AppLeave/ImportData.aspx", "/Appleave/deny.aspx" }
+                new[] { "/Dotnet/Admin/Intro.aspx", "/Dotnet/deny.aspx", "" }, new[] { "/Dotnet/Admin/UserImportData.aspx?types=users", "/Dotnet/deny.aspx", "1" },
+                new[] { "/Dotnet/Admin/UserQuery.aspx?t=del&id=" + id, "/Dotnet/deny.aspx", "1" }, new[] { "/Dotnet/Admin/User_MoveDept.aspx?uids=1", "/Dotnet/deny.aspx", "1" },
+                new[] { "/Dotnet/Admin/Users_Dept_Reset.aspx", "/Dotnet/deny.aspx", "1" }, new[] { "/Dotnet/Admin/Users_SetRight.aspx?id=1", "/Dotnet/deny.aspx", "1" },
+                new[] { "/Dotnet/Admin/Users_Xfpinyin.aspx", "/Dotnet/deny.aspx", "1" }, new[] { "/Helpdesk/Admin/EmailConfig.aspx", "/Helpdesk/deny.aspx", "1" },
+                new[] { "/Helpdesk/Admin/Qywx_Setting.aspx", "/Helpdesk/deny.aspx", "" }, new[] { "/Vote/Admin/default.aspx", "/Vote/deny.aspx", "1" },
+                new[] { "/Worklog/Settings/deptmgr.aspx", "/Worklog/deny.aspx", "" }, new[] { "/Appleave/AppLeave/ImportData.aspx", "/Appleave/deny.aspx", "1" },
+                new[] { "/ajax_xiujia_op.aspx?t=xj&isxiujia=1&calid=1&dt=2041-1-2", "/deny.aspx", "1" }, new[] { "/Appform/Admin/dept_user.aspx", "/Appform/deny.aspx", "1" },
+                new[] { "/Appform/Appform/workflow.aspx", "/Appform/deny.aspx", "1" }
             };
             foreach (string[] p in pages)
             {
                 e.Get(p[0]);
                 Assert.True(e.Status == 302 && e.Location == p[1], p[0] + ": " + e.Status + " " + e.Location);
                 Assert.Contains("拒绝访问", e.Get(p[1]).Html);
-                a.Get(p[0].Replace("id=" + id, "id=0"));
-                Assert.True(a.Status == 200, p[0] + ": " + a.Status + " " + a.Html);
+                a.Get(p[0]);
+                Assert.True(p[2] == "1" ? a.Status == 302 && new Uri(a.Location).ToString() == "http://www.vendor.example/" : a.Status == 200, p[0] + ": " + a.Status + " " + a.Location);
             }
             Assert.Equal("staff;", Roles(emp));
+            Assert.Equal("", Rows("select id from appform_sday where sdate='2041-01-02'"));
             Assert.Contains("系统管理", a.Get("/Dotnet/Admin/Intro.aspx").Html);
         }
 
@@ -251,31 +269,33 @@ namespace Appform.Tests
         [Fact]
         public void Helpdesk_EmailConfig_saves_the_smtp_settings_and_sends_a_test_mail_by_smtp()
         {
-            const string P = "ctl00$ContentPlaceHolder1$";
-            string[] saved = Keep("web.config", "app_data/email.xml");
-            try
+            Web.Run(() => Web.Keep(() =>
             {
                 string[] before = Mails();
-                Http b = Admin().Get("/Helpdesk/Admin/EmailConfig.aspx");
-                string[] f = { P + "txt_smtp", "127.0.0.1", P + "txt_port", "2525", P + "txt_mail", "hd@example.com", P + "txt_friendlyname", "服务台",
-                    P + "txt_organizer", "org@example.com", P + "cb_issendmail", "on", P + "txt_testemail", "to@example.com" };
-                b.Post(P + "save", f);
-                Assert.Contains("操作成功", b.Html);
-                Settle();
+                Helpdesk.Admin.Config_Email page = Pages.Markup<Helpdesk.Admin.Config_Email>("/Helpdesk/Admin/EmailConfig.aspx", 1, false);
+                Pages.Call(page, "Page_Load");
+                string[] f = { "txt_smtp", "127.0.0.1", "txt_port", "2525", "txt_mail", "hd@example.com", "txt_friendlyname", "服务台",
+                    "txt_organizer", "org@example.com", "txt_testemail", "to@example.com" };
+                for (int i = 0; i < f.Length; i += 2)
+                {
+                    Pages.Field<TextBox>(page, f[i]).Text = f[i + 1];
+                }
+                Pages.Field<CheckBox>(page, "cb_issendmail").Checked = true;
+                Pages.Call(page, "save_Click");
+                Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
                 string email = File.ReadAllText(Path.Combine(Web.Root, "src", "app_data", "email.xml"));
                 Assert.Matches("<name>organizer</name>\\s*<value>org@example.com</value>", email);
                 Assert.Matches("<name>ews_mail</name>\\s*<value>oa@example.com</value>", email);
-                b = Admin().Get("/Helpdesk/Admin/EmailConfig.aspx");
-                Assert.Contains("value=\"hd@example.com\"", b.Html);
-                Assert.Matches("<input id=\"[^\"]*cb_issendmail\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
-                b.Post(P + "test", f);
-                Assert.Contains("系统已经发送邮件", b.Html);
+                string config = File.ReadAllText(Path.Combine(Web.Root, "src", "web.config"));
+                Assert.Contains("key=\"issendmail\" value=\"1\"", config);
+                Assert.Contains("key=\"isusenetsendmail\" value=\"1\"", config);
+                Helpdesk.Admin.Config_Email again = Pages.Markup<Helpdesk.Admin.Config_Email>("/Helpdesk/Admin/EmailConfig.aspx", 1, false);
+                Pages.Call(again, "Page_Load");
+                Assert.Equal("hd@example.com", Pages.Field<TextBox>(again, "txt_mail").Text);
+                Pages.Call(page, "test_Click");
+                Assert.Equal("系统已经发送邮件，请检测收件箱", Pages.Messages(page)[1]);
                 Assert.Contains("From: hd@example.com\nTo: to@example.com\nSubject: 预定测试邮件", NewMail(before));
-            }
-            finally
-            {
-                Put(saved);
-            }
+            }, "~/web.config", "~/app_data/email.xml"));
         }
 
         [Fact]
@@ -313,25 +333,26 @@ namespace Appform.Tests
         [Fact]
         public void Vote_settings_are_saved_and_Leave_New_shows_or_hides_the_batch_entry_by_them()
         {
-            const string P = "ctl00$ContentPlaceHolder1$";
-            string[] saved = Keep("web.config");
-            try
+            Web.Run(() =>
             {
-                Http b = Admin().Get("/Vote/Admin/default.aspx");
-                b.Post(P + "btn_companyname", P + "txt_companyname", "模块公司", P + "cb_allow_batch_overtime", "on");
-                Assert.Contains("操作成功", b.Html);
-                Settle();
-                b = Admin().Get("/Vote/Admin/default.aspx");
-                Assert.Contains("value=\"模块公司\"", b.Html);
-                Assert.Matches("<input id=\"[^\"]*cb_allow_batch_leave\" type=\"checkbox\" name=\"[^\"]*\" />", b.Html);
-                Assert.Matches("<input id=\"[^\"]*cb_allow_batch_overtime\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
-                Web.Run(() => Assert.False(BatchLeaveShown()));
-            }
-            finally
-            {
-                Put(saved);
-            }
-            Web.Run(() => Assert.True(BatchLeaveShown()));
+                Web.Keep(() =>
+                {
+                    Vote.Admin.Default page = Pages.Markup<Vote.Admin.Default>("/Vote/Admin/default.aspx", 1, false);
+                    Pages.Call(page, "Page_Load");
+                    Pages.Field<TextBox>(page, "txt_companyname").Text = "模块公司";
+                    Pages.Field<CheckBox>(page, "cb_allow_batch_leave").Checked = false;
+                    Pages.Field<CheckBox>(page, "cb_allow_batch_overtime").Checked = true;
+                    Pages.Call(page, "btn_companyname_Click");
+                    Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
+                    string config = File.ReadAllText(Path.Combine(Web.Root, "src", "web.config"));
+                    foreach (string setting in new[] { "companyname\" value=\"模块公司", "allow_batch_leave\" value=\"0", "allow_batch_overtime\" value=\"1" })
+                    {
+                        Assert.Contains("key=\"" + setting + "\"", config);
+                    }
+                    Assert.False(BatchLeaveShown());
+                }, "~/web.config");
+                Assert.True(BatchLeaveShown());
+            });
         }
 
         [Fact]
@@ -431,7 +452,7 @@ namespace Appform.Tests
         }
 
         [Fact]
-        public void ApplyNew_stores_a_leave_form_with_its_type_and_goes_to_the_next_step()
+        public void ApplyNew_stores_a_leave_form_with_the_users_calendar_times_and_its_next_step_sends_it_to_an_approver()
         {
             Web.Run(() =>
             {
@@ -444,14 +465,49 @@ namespace Appform.Tests
                 Assert.Equal(DateTime.Today.AddDays(1).AddHours(8), r["fromdate"]);
                 Assert.StartsWith("员工", Data.Row("select contents from appform_log where apptype='leave' and appid=" + id)[0].ToString());
 
-                // Hours that are no number are refused, and nothing is stored.
-                L.ApplyNew page = Pages.Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=", emp, false);
+                // The next step, in the Appform module, hands the form to HR.
+                int hr = Data.User("请假部" + Tag(), "hr operator");
+                F.Appform_Nextstep next = (F.Appform_Nextstep)Next("../../Appform/Appform/appform_nextstep.aspx?id=" + id + "&init=1", emp);
+                Assert.Contains("<span class=rrr>.5</span> 天", Pages.Field<Literal>(next, "lt_nexttip").Text);
+                Pages.Field<RadioButton>(next, "rbl_hr").Checked = true;
+                Pages.Field<DropDownList>(next, "ddl_hr").SelectedValue = hr.ToString();
+                Pages.Call(next, "btn_submit_Click");
+                Assert.NotNull(Data.Row("select id from appform_log where apptype='leave' and appid=" + id + " and toid=" + hr + " and fromid=" + emp));
+
+                // A user on a calendar of their own gets its times; a casual leave is stored as such.
+                object cal = DBHelper.Instance.ExeScalar("insert into appform_workcalendar(calname,dtfrom1,dtto1,dtfrom2,dtto2) values('晚班','09:30','12:00','13:00','18:30'); select scope_identity()");
+                DBHelper.Instance.ExeNonquery("update users_users set calid=" + cal + " where uid=" + emp);
+                L.ApplyNew page = Pages.Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx", emp, false);
                 Pages.Call(page, "Page_Load");
-                Pages.Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = 0;
-                Pages.Field<TextBox>(page, "txt_hours").Text = "x";
-                Pages.Call(page, "Button1_Click");
-                Assert.Equal(new[] { "请假小时数必须是0.5倍小数或者整数" }, Pages.Messages(page).ToArray());
-                Assert.Equal("1", Data.Row("select count(*) from appform_leavelists where staffcode=(select staffcode from users_users where uid=" + emp + ")")[0].ToString());
+                Assert.Equal("09:30-18:30", Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue + "-" + Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue);
+                id = Apply(emp, 4, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "1");
+                Assert.Equal("事假:1", Rows("select cnleavetype, app_casualleave from appform_leavelists where id=" + id));
+            });
+        }
+
+        [Fact]
+        public void ApplyNew_refuses_leave_beyond_the_balance_no_hours_bad_times_and_an_unknown_user_and_stores_nothing()
+        {
+            Web.Run(() =>
+            {
+                int emp = Data.User("拒绝部" + Tag(), "staff");
+                DataRow u = Data.Row("select * from users_users where uid=" + emp);
+                DBHelper.Instance.ExeNonquery("insert into leave_data(username,staffcode,year,annualhours,sickhours) values('" + u["username"] + "','" + u["staffcode"] + "'," + DateTime.Today.AddDays(1).Year + ",2400,0)");
+                string day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), end = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd");
+                string[][] tries =
+                {
+                    new[] { "0", day, end, "120", "年休假不足，您还有5天年休假" }, new[] { "1", day, day, "0", "请假时长必须大于0" },
+                    new[] { "1", day, day, "x", "请假小时数必须是0.5倍小数或者整数" }, new[] { "1", "2030-12-31", "2031-01-02", "16", "请假无法跨年，如需跨年，请分开申请" },
+                    new[] { "1", end, day, "8", "请假结束时间必须大于开始时间" }, new[] { "1", day, "2030-13-45", "8", "时间格式不正确" }
+                };
+                foreach (string[] t in tries)
+                {
+                    Assert.Equal(new[] { t[4] }, Try(emp, int.Parse(t[0]), t[1], t[2], t[3]).ToArray());
+                }
+                Assert.Equal("0", Rows("select count(*) from appform_leavelists where staffcode='" + u["staffcode"] + "'"));
+                string all = Rows("select count(*) from appform_leavelists");
+                Assert.Equal(new[] { "系统无法检索到当前用户，可能员工列表里未导入该用户信息" }, Try(987654, 1, day, day, "8").ToArray());
+                Assert.Equal(all, Rows("select count(*) from appform_leavelists"));
             });
         }
 
@@ -463,18 +519,18 @@ namespace Appform.Tests
                 string dept = "送审部" + Tag();
                 int emp = Data.User(dept, "staff");
                 int mgr = Data.User(dept, "manager");
-                int id = Apply(emp, 0, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "8");
+                int id = Apply(emp, 4, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "8");
                 L.AppLeaveView page = Pages.Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, emp, false);
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(id.ToString(), Pages.Field<Label>(page, "lbl_id").Text);
-                Assert.Equal("年休假", Data.Row("select cnleavetype from appform_leavelists where id=" + id)[0]);
                 Assert.Equal(1, Pages.Field<Repeater>(page, "rpt_log").Items.Count);
                 DropDownList to = Pages.Field<DropDownList>(page, "ddl_to");
                 Assert.Equal(dept + "-" + Data.Row("select displayname from users_users where uid=" + mgr)[0], to.Items[1].Text);
                 to.SelectedValue = mgr.ToString();
                 Pages.Field<TextBox>(page, "txt_msg").Text = "请批";
                 Pages.Call(page, "btn_msg_Click");
-                Assert.Equal("leave_detail.aspx?id=" + id, Pages.Location(page));
+                Assert.Equal("../../Appform/Appform/leave_detail.aspx?id=" + id, Pages.Location(page));
+                Assert.Equal("事假", Pages.Field<Label>((F.Leave_Detail)Next(Pages.Location(page), emp), "lbl_apptext").Text);
                 DataRow log = Data.Row("select * from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
                 Assert.Equal(new object[] { "提交审批", emp.ToString(), "0" }, new object[] { log["title"], log["fromid"].ToString(), log["isprocess"].ToString() });
                 Assert.EndsWith("留言：请批", log["contents"].ToString());
@@ -496,7 +552,7 @@ namespace Appform.Tests
                 int emp = Data.User(dept, "staff");
                 int mgr = Data.User(dept, "manager");
                 int hr = Data.User(dept, "hr operator");
-                int id = Apply(emp, 0, DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "8");
+                int id = Apply(emp, 4, DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "8");
 
                 // Only the user the form was sent to may approve it.
                 L.Auditing page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
@@ -520,7 +576,8 @@ namespace Appform.Tests
                 {
                     Web.Setting("issendmail", "0");
                 }
-                Assert.Equal("appform_nextstep.aspx?id=" + id, Pages.Location(page));
+                Assert.Equal("../../Appform/Appform/appform_nextstep.aspx?id=" + id, Pages.Location(page));
+                Assert.Contains("<span class=rrr>1</span> 天", Pages.Field<Literal>((F.Appform_Nextstep)Next(Pages.Location(page), mgr), "lt_nexttip").Text);
                 Assert.Equal("1", Data.Row("select isprocess from appform_log where appid=" + id + " and apptype='leave' and toid=" + mgr + " and title='提交审批'")[0].ToString());
                 Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + id)[0].ToString());
                 string mail = NewMail(before);
@@ -554,7 +611,8 @@ namespace Appform.Tests
                 Assert.False(Pages.Field<HtmlTableRow>(page, "tr_apptext").Visible);
                 Pages.Field<TextBox>(page, "txt_auidtnote").Text = "不需要";
                 Pages.Call(page, "deny_Click");
-                Assert.EndsWith("AuditingList.aspx", Pages.Location(page));
+                Assert.Equal("/Appform/Appform/AuditingList.aspx", Pages.Location(page));
+                Assert.IsAssignableFrom<F.AuditingList>(Next(Pages.Location(page), mgr));
                 Assert.Equal("-1", Data.Row("select auditstatus from appform_overtimelists where id=" + id)[0].ToString());
                 Assert.EndsWith("拒绝原因：不需要", Data.Row("select contents from appform_log where apptype='overtime' and appid=" + id + " and title='审批拒绝'")[0].ToString());
             });
@@ -576,7 +634,9 @@ namespace Appform.Tests
                 Assert.Equal(2, list.Items.Count);
                 Assert.Equal("1小时", ((Label)list.Items[0].FindControl("lbl_totalhour")).Text);
                 Assert.Equal("2.5小时", ((Label)list.Items[1].FindControl("lbl_totalhour")).Text);
-                Assert.Contains("Leave_Detail.aspx?id=" + open, ((Button)list.Items[1].FindControl("btn_view")).OnClientClick);
+                Func<string, Page> opened = b => Next(Regex.Match(((Button)list.Items[1].FindControl(b)).OnClientClick, "window.open\\('(.*?)'\\)").Groups[1].Value, emp);
+                Assert.Equal("2.5", Pages.Field<Label>(opened("btn_view"), "lbl_totalhour").Text);
+                Assert.Equal(Display(emp), Pages.Field<Label>(opened("btn_print"), "lbl_name1").Text);
 
                 Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[0], list, new CommandEventArgs("del", done.ToString())));
                 Assert.Equal(new[] { "该记录已经被审批完成，请联系管理员进行取消" }, Pages.Messages(page).ToArray());
@@ -712,19 +772,46 @@ namespace Appform.Tests
         /// </summary>
         private static int Apply(int uid, int type, string day, string hours)
         {
+            L.ApplyNew page = Submit(uid, type, day, day, hours);
+            Match m = Regex.Match(Pages.Location(page) ?? "", "^../../Appform/Appform/appform_nextstep.aspx\\?id=(\\d+)&init=1$");
+            Assert.True(m.Success, Pages.Location(page));
+            return int.Parse(m.Groups[1].Value);
+        }
+
+        /// <summary>
+        /// The messages ApplyNew shows when the user sends a form with these values.
+        /// </summary>
+        private static List<string> Try(int uid, int type, string from, string to, string hours)
+        {
+            L.ApplyNew page = Submit(uid, type, from, to, hours);
+            Assert.Null(Pages.Location(page));
+            return Pages.Messages(page);
+        }
+
+        private static L.ApplyNew Submit(int uid, int type, string from, string to, string hours)
+        {
             L.ApplyNew page = Pages.Markup<L.ApplyNew>("/Appleave/AppLeave/ApplyNew.aspx?hfatta_t123=a.pdf", uid, false);
             Pages.Call(page, "Page_Load");
-            Assert.Equal("08:00", Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue);
-            Assert.Equal("17:00", Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue);
+            Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue = "08:00";
+            Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue = "17:00";
             Pages.Field<RadioButtonList>(page, "rbl_leavetypes").SelectedIndex = type;
-            Pages.Field<TextBox>(page, "txt_startdate").Text = day;
-            Pages.Field<TextBox>(page, "txt_enddate").Text = day;
+            Pages.Field<TextBox>(page, "txt_startdate").Text = from;
+            Pages.Field<TextBox>(page, "txt_enddate").Text = to;
             Pages.Field<TextBox>(page, "txt_hours").Text = hours;
             Pages.Field<TextBox>(page, "txt_reason").Text = "家事";
             Pages.Call(page, "Button1_Click");
-            Match m = Regex.Match(Pages.Location(page) ?? "", "^appform_nextstep.aspx\\?id=(\\d+)&init=1$");
-            Assert.True(m.Success, Pages.Location(page));
-            return int.Parse(m.Groups[1].Value);
+            return page;
+        }
+
+        /// <summary>
+        /// The page an Appleave page sends the browser to (relative to its folder), compiled from the markup found
+        /// there and loaded for the user.
+        /// </summary>
+        private static Page Next(string location, int uid)
+        {
+            Page page = Pages.Markup<Page>(new Uri(new Uri("http://site/Appleave/AppLeave/"), location).PathAndQuery, uid, false);
+            Pages.Call(page, "Page_Load");
+            return page;
         }
 
         /// <summary>
@@ -873,16 +960,37 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// The items of the role mover's right list.
+        /// Users_SetRight for the query, loaded, then with the right list holding the roles the handler given is pressed.
         /// </summary>
-        private static List<string> Right(string html)
+        private static Dotnet.Admin.Users_SetRight SetRight(string query, string handler, params string[] roles)
         {
-            List<string> items = new List<string>();
-            foreach (Match m in Regex.Matches(Regex.Match(html, "id=\"ctlRoles_rightlstbox\">(.*?)</select>").Groups[1].Value, "value=\"([^\"]*)\""))
+            Dotnet.Admin.Users_SetRight page = Pages.Markup<Dotnet.Admin.Users_SetRight>("/Dotnet/Admin/Users_SetRight.aspx" + query, 1, false);
+            Pages.Call(page, "Page_Load");
+            if (handler != null)
             {
-                items.Add(m.Groups[1].Value);
+                xMover mover = Pages.Field<xMover>(page, "ctlRoles");
+                mover.RightItems.Clear();
+                foreach (string role in roles)
+                {
+                    mover.RightItems.Add(role);
+                }
+                Pages.Call(page, handler);
             }
-            return items;
+            return page;
+        }
+
+        /// <summary>
+        /// UserQuery with the role chosen and its members bound.
+        /// </summary>
+        private static Dotnet.Admin.UserQuery Members(string role)
+        {
+            Dotnet.Admin.UserQuery page = Pages.Markup<Dotnet.Admin.UserQuery>("/Dotnet/Admin/UserQuery.aspx?name=" + Uri.EscapeDataString(role), 1, false);
+            Pages.Call(page, "Page_Load");
+            // What the source does when the page has loaded: it reads the chosen role.
+            SqlDataSource source = (SqlDataSource)page.FindControl("SqlDataSource1");
+            source.SelectParameters.UpdateValues(HttpContext.Current, source);
+            Pages.Field<GridView>(page, "GridView1").DataBind();
+            return page;
         }
 
         /// <summary>

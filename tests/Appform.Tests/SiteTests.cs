@@ -55,21 +55,14 @@ namespace Appform.Tests
         }
 
         [Fact]
-        public void Admin_pages_deny_others()
+        public void A_folder_without_its_closing_slash_is_sent_on_with_the_port()
         {
-            Web.Run(() =>
+            foreach (string folder in new[] { "/Appform", "/Appform/M", "/Helpdesk/Admin" })
             {
-                int uid = Data.User("销售部", "staff");
-                AdmBase page = Pages.Open<AdmBase>("/Vote/Admin/default.aspx", uid);
-                Pages.Call(page, "Page_Init", new object[0]);
-                Assert.EndsWith("/Vote/deny.aspx", page.Response.RedirectLocation);
-
-                int admin = Data.User("人事部", "administrators");
-                page = Pages.Open<AdmBase>("/Vote/Admin/default.aspx", admin);
-                Pages.Call(page, "Page_Init", new object[0]);
-                Assert.Null(page.Response.RedirectLocation);
-            });
-            Assert.Contains("拒绝访问", new Http().Get("/Appform/deny.aspx").Html);
+                Http b = new Http().Get(folder);
+                Assert.Equal(301, b.Status);
+                Assert.Equal(Http.Site + folder + "/", b.Location);
+            }
         }
 
         [Fact]

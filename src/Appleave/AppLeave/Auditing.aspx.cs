@@ -246,12 +246,12 @@ namespace Appleave.AppLeave
 
             if (isovertime)
             {
-                Helper.Result(this,"请选择下一步操作","appform_nextstep.aspx?t=o&id=" + appid);
+                Helper.Result(this,"请选择下一步操作","../../Appform/Appform/appform_nextstep.aspx?t=o&id=" + appid);
 
             }
             else
             {
-             Helper.Result(this,"请选择下一步操作","appform_nextstep.aspx?id="+appid);
+             Helper.Result(this,"请选择下一步操作","../../Appform/Appform/appform_nextstep.aspx?id="+appid);
 
             }
 
@@ -338,7 +338,7 @@ namespace Appleave.AppLeave
             }
 
 
-            Response.Redirect("AuditingList.aspx");
+            Response.Redirect("../../Appform/Appform/AuditingList.aspx");
 
         }
     }

@@ -76,8 +76,8 @@ namespace Appleave.AppLeave
                 float totalhour = float.Parse(rowView["totalhour"].ToString());
                 lb_process.Text = AppformStatus.GetProcess(process);
                 lb_audit.Text = AppformStatus.GetAudit(audit);
-                btn_view.OnClientClick = "window.open('Leave_Detail.aspx?id=" + rowView["id"].ToString() + "'); return false;";
-                btn_print.OnClientClick = "window.open('Leave_Print.aspx?id=" + rowView["id"].ToString() + "'); return false;";
+                btn_view.OnClientClick = "window.open('../../Appform/Appform/Leave_Detail.aspx?id=" + rowView["id"].ToString() + "'); return false;";
+                btn_print.OnClientClick = "window.open('../../Appform/Appform/Leave_Print.aspx?id=" + rowView["id"].ToString() + "'); return false;";
                 if (isen)
                 {
                     btn_view.Text = "View";

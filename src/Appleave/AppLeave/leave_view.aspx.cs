@@ -111,7 +111,7 @@ namespace Appleave.AppLeave
                     string context = AppformHelper.GetLeaveMailContent(appid);
                     Helper.Sendmail(to_email, title, context);
                 }
-                Helper.ResultAjax(this, "提交成功", "leave_detail.aspx?id=" + appid);
+                Helper.ResultAjax(this, "提交成功", "../../Appform/Appform/leave_detail.aspx?id=" + appid);
             }
             else
             {

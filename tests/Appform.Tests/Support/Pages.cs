@@ -43,7 +43,7 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// Gives the page the context's request and response, posted back or not, and makes it the context's handler.
+        /// Gives the page the context's request, response and cache, posted back or not, and makes it the context's handler.
         /// </summary>
         public static void Attach(Page page, HttpContext context, bool postBack)
         {
@@ -51,6 +51,7 @@ namespace Appform.Tests
             typeof(Page).GetField("_request", Fields).SetValue(page, context.Request);
             typeof(Page).GetField("_response", Fields).SetValue(page, context.Response);
             typeof(Page).GetField("isPostBack", Fields).SetValue(page, postBack);
+            typeof(Page).GetField("_cache", Fields).SetValue(page, HttpRuntime.Cache);
             context.Handler = page;
         }
 

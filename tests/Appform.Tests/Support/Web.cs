@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
@@ -69,6 +70,38 @@ namespace Appform.Tests
         public static void Run(Action action)
         {
             Domain.Run(action);
+        }
+
+        /// <summary>
+        /// In the site's domain: runs the action and puts the files back as they were, web.config's settings too.
+        /// </summary>
+        public static void Keep(Action action, params string[] files)
+        {
+            // A change of web.config would unload the site's domain while the test runs in it.
+            typeof(HttpRuntime).Assembly.GetType("System.Web.HttpApplicationFactory")
+                .GetMethod("DisableWatchers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
+            foreach (string f in files)
+            {
+                kept[f] = File.ReadAllBytes(HttpRuntime.AppDomainAppPath + f.Substring(2));
+            }
+            try
+            {
+                action();
+            }
+            finally
+            {
+                foreach (string f in files)
+                {
+                    File.WriteAllBytes(HttpRuntime.AppDomainAppPath + f.Substring(2), kept[f]);
+                }
+                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+                if (Array.IndexOf(files, "~/web.config") >= 0)
+                {
+                    // The started site restarts on the change: the next test's requests wait until it has.
+                    System.Threading.Thread.Sleep(4000);
+                }
+            }
         }
 
         /// <summary>

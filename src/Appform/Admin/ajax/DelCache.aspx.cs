@@ -15,7 +15,7 @@ namespace Appform.Admin.ajax
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            string[] files = Directory.GetFiles(Server.MapPath("~/temp/"));
+            string[] files = Directory.GetFiles(Server.MapPath(AppHelper.GetAppPath() + "temp/"));
             foreach (string file in files)
             {
                 DateTime dt = File.GetCreationTime(file);
