@@ -232,8 +232,7 @@ namespace Appform.Tests
         public void Book_emailconfig_saves_the_smtp_settings_and_the_switch_and_sends_a_test_mail()
         {
             const string P = "ctl00$ContentPlaceHolder1$";
-            string[] saved = Keep("web.config", "app_data/email.xml");
-            try
+            Web.Run(() => Web.Keep(() =>
             {
                 string[] before = Mails();
                 Http b = Admin().Get("/Book/Admin/emailconfig.aspx");
@@ -246,11 +245,7 @@ namespace Appform.Tests
                 Assert.Contains("value=\"书\"", b.Html);
                 b.Post(P + "Button2");
                 Assert.Contains("From: book@example.com\nTo: book@example.com\nSubject: 预定测试邮件", NewMail(before));
-            }
-            finally
-            {
-                Put(saved);
-            }
+            }, "~/web.config", "~/app_data/email.xml"));
         }
 
         [Fact]
@@ -302,8 +297,7 @@ namespace Appform.Tests
         public void Qywx_Setting_saves_the_config_switches_notices_and_sends_a_test_notice()
         {
             const string P = "ctl00$ContentPlaceHolder1$";
-            string[] saved = Keep("web.config", "app_data/qywx_config.xml");
-            try
+            Web.Run(() => Web.Keep(() =>
             {
                 string[] before = Mails();
                 Http b = Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
@@ -323,11 +317,7 @@ namespace Appform.Tests
                 string notice = NewMail(before);
                 Assert.Contains("(agent 1000077)", notice);
                 Assert.Contains("To: zhangsan", notice);
-            }
-            finally
-            {
-                Put(saved);
-            }
+            }, "~/web.config", "~/app_data/qywx_config.xml"));
         }
 
         [Fact]
@@ -869,33 +859,6 @@ namespace Appform.Tests
                 texts.Add(HttpUtility.HtmlDecode(text).Replace("\u00a0", "").Trim());
             }
             return string.Join(":", texts.ToArray());
-        }
-
-        /// <summary>
-        /// The text of settings files under src/, to be put back by Put.
-        /// </summary>
-        private static string[] Keep(params string[] files)
-        {
-            List<string> kept = new List<string>();
-            foreach (string f in files)
-            {
-                kept.Add(f);
-                kept.Add(File.ReadAllText(Path.Combine(Web.Root, "src", f)));
-            }
-            return kept.ToArray();
-        }
-
-        private static void Put(string[] kept)
-        {
-            for (int i = 0; i < kept.Length; i += 2)
-            {
-                string file = Path.Combine(Web.Root, "src", kept[i]);
-                if (File.ReadAllText(file) != kept[i + 1])
-                {
-                    File.WriteAllText(file, kept[i + 1]);
-                }
-            }
-            Settle();
         }
 
         /// <summary>
