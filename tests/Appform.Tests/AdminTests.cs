@@ -24,7 +24,7 @@ namespace Appform.Tests
         [Fact]
         public void Admin_pages_answer_the_vendor_redirect_over_http()
         {
-            Http b = Browser().Get("/Appform/admin");
+            Http b = Http.Admin().Get("/Appform/admin");
             b.Get(new Uri(new Uri(Http.Site), b.Location).PathAndQuery);
             Assert.Equal("http://www.vendor.example/", new Uri(b.Location).ToString());
             foreach (string page in new string[] { "Add", "List", "ImportMember", "Importannual", "AppformList", "overtimelist", "reportday",
@@ -55,7 +55,7 @@ namespace Appform.Tests
                 // Days are stored as minutes (480 a day); what is not a number counts as 0; a second save updates.
                 page = Pages.Markup<A.Annual_Add>("/Appform/Admin/Add.aspx", Admin(), true, new Upload().Field("hf_data", row + "3;1;2030!"));
                 Pages.Call(page, "btnSave_Click");
-                Assert.Equal("2030:1440:480,2031:480:240", Rows("select year, annualhours, sickhours from leave_data where staffcode='" + u[1] + "' order by year"));
+                Assert.Equal("2030:1440:480,2031:480:240", Data.Rows("select year, annualhours, sickhours from leave_data where staffcode='" + u[1] + "' order by year"));
             });
         }
 
@@ -83,7 +83,7 @@ namespace Appform.Tests
                 ((TextBox)lv.Items[0].FindControl("editannualhoursLabel")).Text = "3";
                 ((TextBox)lv.Items[0].FindControl("editsickhoursLabel")).Text = "1.5";
                 Pages.Call(page, "ListView1_ItemUpdating", page, new ListViewUpdateEventArgs(0));
-                Assert.Equal(year + ":1440:720", Rows("select year, annualhours, sickhours from leave_data where staffcode='" + code + "'"));
+                Assert.Equal(year + ":1440:720", Data.Rows("select year, annualhours, sickhours from leave_data where staffcode='" + code + "'"));
 
                 Pages.Call(page, "btn_export_Click");
                 string file = page.Server.MapPath("/Appform/Admin/" + Pages.Location(page));
@@ -91,7 +91,7 @@ namespace Appform.Tests
                 File.Delete(file);
 
                 Pages.Call(page, "ListView1_ItemCommand", page, new ListViewCommandEventArgs(lv.Items[0], page, new CommandEventArgs("del", code)));
-                Assert.Equal("", Rows("select year from leave_data where staffcode='" + code + "'"));
+                Assert.Equal("", Data.Rows("select year from leave_data where staffcode='" + code + "'"));
             });
         }
 
@@ -114,7 +114,7 @@ namespace Appform.Tests
                     Assert.Equal("导入成功", Pages.Messages(page)[0]);
                 }
                 Assert.Equal("生产部.xlsx:一组:A:装配:王五:男:江苏:苏州:园区:一路1号:123:1路:站1:D1:2020-03-01:2020-06-01:工人:无",
-                    Rows("select department,groupname,product,workstage,username,sex,province,city,area,address,tel,busno,busstation,profileno,"
+                    Data.Rows("select department,groupname,product,workstage,username,sex,province,city,area,address,tel,busno,busstation,profileno,"
                         + "convert(varchar(10),comingindate,120),convert(varchar(10),regulardate,120),title,note from appform_members where staffcode='" + code + "'"));
             });
         }
@@ -130,7 +130,7 @@ namespace Appform.Tests
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("导入成功", Pages.Messages(page)[0]);
                 Assert.Equal("赵六:240:1:0:0:1:1,赵六:960:0:1:0:1:1,赵六:60:0:0:1:1:1",
-                    Rows("select displayname,totalhour,app_sickleave,app_annulleave,app_other,auditstatus,process from appform_leavelists where staffcode='" + code + "' order by id"));
+                    Data.Rows("select displayname,totalhour,app_sickleave,app_annulleave,app_other,auditstatus,process from appform_leavelists where staffcode='" + code + "' order by id"));
             });
         }
 
@@ -144,7 +144,7 @@ namespace Appform.Tests
                     Data.Book(".xls", "员工年休假", new string[] { "姓名", "员工号", "年份", "天数" }, "甲", code, 2030, 7)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("导入成功", Pages.Messages(page)[0]);
-                Assert.Equal("甲:2030:7", Rows("select displayname, year, annualtotalhour from appform_annualdays where staffcode='" + code + "'"));
+                Assert.Equal("甲:2030:7", Data.Rows("select displayname, year, annualtotalhour from appform_annualdays where staffcode='" + code + "'"));
             });
         }
 
@@ -208,10 +208,10 @@ namespace Appform.Tests
                 b.Post(null, "__EVENTTARGET", "DetailsView1$ctl20", "DetailsView1$ctl01", "质量部", "DetailsView1$ctl05", "孙七",
                     "DetailsView1$txt_staffcode", code, "DetailsView1$ctl16", "2024-05-06");
                 Assert.Equal(200, b.Status);
-                Assert.Equal("质量部:孙七:2024-05-06", Rows("select department, username, convert(varchar(10),comingindate,120) from appform_members where staffcode='" + code + "'"));
+                Assert.Equal("质量部:孙七:2024-05-06", Data.Rows("select department, username, convert(varchar(10),comingindate,120) from appform_members where staffcode='" + code + "'"));
                 b.Get("/Appform/Admin/AddNewMember.aspx").Post(null, "__EVENTTARGET", "DetailsView1$ctl20", "DetailsView1$ctl05", code);
                 Assert.Contains("请输入员工号", b.Html);
-                Assert.Equal("", Rows("select id from appform_members where username='" + code + "'"));
+                Assert.Equal("", Data.Rows("select id from appform_members where username='" + code + "'"));
             });
         }
 
@@ -347,7 +347,7 @@ namespace Appform.Tests
                 Pages.Field<TextBox>(page, "txt_workflow").Text = flow;
                 Pages.Call(page, "btnAdd_Click");
                 Assert.EndsWith("/Appform/Admin/workflow.aspx", Pages.Location(page));
-                Assert.Equal("overtime:2.50:staff:1", Rows("select types, high, orderrole, isforce from appform_workflow where workflow='" + flow + "'"));
+                Assert.Equal("overtime:2.50:staff:1", Data.Rows("select types, high, orderrole, isforce from appform_workflow where workflow='" + flow + "'"));
                 Assert.Equal("overtime", page.Session["workflow_types"]);
 
                 // Editing: the flow is the text box of the 8th cell, the applicant's role its first part, the box isforce.
@@ -361,13 +361,13 @@ namespace Appform.Tests
                 Assert.True(((CheckBox)gv.Rows[row].FindControl("isforce")).Checked);
                 ((CheckBox)gv.Rows[row].FindControl("isforce")).Checked = false;
                 gv.UpdateRow(row, false);
-                string id = Rows("select id from appform_workflow where workflow='worker-" + flow + "'");
-                Assert.Equal("worker:0", Rows("select orderrole, isforce from appform_workflow where id=" + id));
+                string id = Data.Rows("select id from appform_workflow where workflow='worker-" + flow + "'");
+                Assert.Equal("worker:0", Data.Rows("select orderrole, isforce from appform_workflow where id=" + id));
 
                 page = Pages.Markup<A.Workflow>("/Appform/Admin/Workflow.aspx", Admin(), true, new Upload().Field("hf_ids", id + ",x"));
                 Pages.Call(page, "btn_del_Click");
                 Assert.EndsWith("/Appform/Admin/Workflow.aspx", Pages.Location(page));
-                Assert.Equal("", Rows("select id from appform_workflow where id=" + id));
+                Assert.Equal("", Data.Rows("select id from appform_workflow where id=" + id));
 
                 Web.Keep(() =>
                 {
@@ -392,7 +392,7 @@ namespace Appform.Tests
                     + "insert into appform_overtimelists(fromdate,todate,totalhour,reason,createdate,paytype,auditstatus) values(getdate(),getdate(),60,'" + tag + "',getdate()-500,'调休',1)");
                 A.Youhua page = Pages.Markup<A.Youhua>("/Appform/Admin/Youhua.aspx", Admin(), false);
                 Pages.Call(page, "Page_Load");
-                Assert.Equal(Rows("select count(*) from appform_log"), Pages.Field<Label>(page, "lbl_logs").Text);
+                Assert.Equal(Data.Rows("select count(*) from appform_log"), Pages.Field<Label>(page, "lbl_logs").Text);
                 Assert.Equal("3", Pages.Field<TextBox>(page, "txt_year").Text);
                 Web.Keep(() =>
                 {
@@ -413,9 +413,9 @@ namespace Appform.Tests
                     Assert.Equal("操作成功", Pages.Messages(page)[1]);
                 }
                 // Older rows go; the time off in lieu still owed stays.
-                Assert.Equal("1", Rows("select count(*) from appform_log where contents='" + tag + "'"));
-                Assert.Equal("1", Rows("select app_workingoffleave from appform_leavelists where reason='" + tag + "'"));
-                Assert.Equal("调休", Rows("select paytype from appform_overtimelists where reason='" + tag + "'"));
+                Assert.Equal("1", Data.Rows("select count(*) from appform_log where contents='" + tag + "'"));
+                Assert.Equal("1", Data.Rows("select app_workingoffleave from appform_leavelists where reason='" + tag + "'"));
+                Assert.Equal("调休", Data.Rows("select paytype from appform_overtimelists where reason='" + tag + "'"));
             });
         }
 
@@ -433,8 +433,8 @@ namespace Appform.Tests
                 DBHelper.Instance.ExeNonquery("insert into appform_log(contents,createdate) values('" + tag + "',getdate()-1100); insert into appform_log(contents,createdate) values('" + tag + "',getdate()-1090);"
                     + "insert into appform_temp_leave(guid,cdate) values('" + tag + "',getdate()-3); insert into appform_temp_leave(guid,cdate) values('" + tag + "',getdate()-1)");
                 Assert.Equal(200, new Http().Get("/Appform/Admin/ajax/DelCache.aspx").Status);
-                Assert.Equal("1", Rows("select count(*) from appform_log where contents='" + tag + "'"));
-                Assert.Equal("1", Rows("select count(*) from appform_temp_leave where guid='" + tag + "'"));
+                Assert.Equal("1", Data.Rows("select count(*) from appform_log where contents='" + tag + "'"));
+                Assert.Equal("1", Data.Rows("select count(*) from appform_temp_leave where guid='" + tag + "'"));
                 Assert.False(File.Exists(old));
                 Assert.True(File.Exists(fresh));
                 File.Delete(fresh);
@@ -448,14 +448,14 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                string before = Rows("select id from appform_workcalendar where isdefault=1");
+                string before = Data.Rows("select id from appform_workcalendar where isdefault=1");
                 string id = DBHelper.Instance.ExeScalar("insert into appform_workcalendar(calname,dtfrom1,dtto1,dtfrom2,dtto2) values('新日历','09:00','12:00','13:00','18:00'); select scope_identity()").ToString();
                 A.WorkCalendar_List page = Pages.Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", id));
                 Pages.Field<GridView>(page, "GridView1").DataBind();
                 Assert.Contains("value=\"" + id + "\"", Render(page.FindControl("form1")));
                 Pages.Call(page, "lb_setdefault_click");
                 Assert.Equal("/Appform/Admin/workcalendar_list.aspx", page.Response.RedirectLocation);
-                Assert.Equal(id, Rows("select id from appform_workcalendar where isdefault=1"));
+                Assert.Equal(id, Data.Rows("select id from appform_workcalendar where isdefault=1"));
                 Pages.Call(Pages.Markup<A.WorkCalendar_List>("/Appform/Admin/workcalendar_list.aspx", Admin(), true, new Upload().Field("hf_ids", before)), "lb_setdefault_click");
                 DBHelper.Instance.ExeNonquery("delete from appform_workcalendar where id=" + id);
             });
@@ -487,7 +487,7 @@ namespace Appform.Tests
                 Pages.Field<DropDownList>(page, "ddl_to1").SelectedValue = "11:30";
                 Pages.Call(page, "btnSave_Click");
                 Assert.Equal("操作成功", Pages.Messages(page)[0]);
-                Assert.Equal("乙:08:30:11:30", Rows("select calname, dtfrom1, dtto1 from appform_workcalendar where id=" + id));
+                Assert.Equal("乙:08:30:11:30", Data.Rows("select calname, dtfrom1, dtto1 from appform_workcalendar where id=" + id));
             });
         }
 
@@ -498,9 +498,9 @@ namespace Appform.Tests
             {
                 // A Wednesday of calendar 1, the calendar the handler reads.
                 DateTime day = new DateTime(2040 + new Random().Next(10), 1, 1);
-                while (day.DayOfWeek != DayOfWeek.Wednesday || Rows("select id from appform_sday where sdate='" + day.ToString("yyyy-MM-dd") + "'") != "") day = day.AddDays(1);
+                while (day.DayOfWeek != DayOfWeek.Wednesday || Data.Rows("select id from appform_sday where sdate='" + day.ToString("yyyy-MM-dd") + "'") != "") day = day.AddDays(1);
                 string d = day.ToString("yyyy-M-d"), span = "/Appform/Appform/CalLeaveTime.ashx?cmd=CalLeaveTimeSpan&dt1=" + day.ToString("yyyy-MM-dd") + "%2009:00&dt2=" + day.ToString("yyyy-MM-dd") + "%2017:00";
-                Http b = Browser();
+                Http b = Http.Admin();
                 Assert.NotEqual("0", b.Get(span).Html);
                 Mark("t=xj&isxiujia=1&calid=1&dt=" + d);
                 Assert.Equal("0", b.Get(span).Html);
@@ -511,7 +511,7 @@ namespace Appform.Tests
                 Mark("t=xj&isxiujia=0&calid=1&dt=" + d);
                 Assert.NotEqual("0", b.Get(span).Html);
                 Mark("t=sb&isxiujia=0&calid=1&dt=" + day.AddDays(3).ToString("yyyy-M-d"));
-                Assert.Equal("", Rows("select id from appform_sday where calid=1 and year(sdate)=" + day.Year));
+                Assert.Equal("", Data.Rows("select id from appform_sday where calid=1 and year(sdate)=" + day.Year));
             });
         }
 
@@ -594,30 +594,9 @@ namespace Appform.Tests
             return admin;
         }
 
-        /// <summary>
-        /// A browser signed in as the administrator.
-        /// </summary>
-        private static Http Browser()
-        {
-            return new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", "admin", "txt_pwd", "123456");
-        }
-
         private static string Dept()
         {
             return "管" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        }
-
-        /// <summary>
-        /// The rows of a query, the values of a row joined by ':', the rows by ','.
-        /// </summary>
-        private static string Rows(string sql)
-        {
-            List<string> rows = new List<string>();
-            foreach (DataRow r in DBHelper.Instance.ExeDataSet(sql).Tables[0].Rows)
-            {
-                rows.Add(string.Join(":", Array.ConvertAll(r.ItemArray, v => v.ToString())));
-            }
-            return string.Join(",", rows.ToArray());
         }
 
         /// <summary>

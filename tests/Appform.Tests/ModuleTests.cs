@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -42,7 +41,7 @@ namespace Appform.Tests
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal(new[] { "操作成功，如果新用户未设置密码，系统将统一重置为123456" }, Pages.Messages(page).ToArray());
                 Assert.Equal("张三:A" + t + ":导入部" + t + ":" + Helper.Encrypt("123456") + ",李四:B" + t + ":导入部" + t + ":" + Helper.Encrypt("secret" + t),
-                    Rows("select displayname, staffcode, department, password from users_users where username in ('a" + t + "','b" + t + "') order by username"));
+                    Data.Rows("select displayname, staffcode, department, password from users_users where username in ('a" + t + "','b" + t + "') order by username"));
 
                 // A second import updates the row by user name, and an empty password leaves the password as it is.
                 sheet = new Upload().File("FileUpload1", "users.xls", Data.Book(".xls", "Sheet1",
@@ -50,7 +49,7 @@ namespace Appform.Tests
                     "b" + t, "", "李四四", "B" + t, "2", "", "", "", "别部" + t, "", "", "", ""));
                 page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
                 Pages.Call(page, "Button1_Click");
-                Assert.Equal("李四四:别部" + t + ":" + Helper.Encrypt("secret" + t), Rows("select displayname, department, password from users_users where username='b" + t + "'"));
+                Assert.Equal("李四四:别部" + t + ":" + Helper.Encrypt("secret" + t), Data.Rows("select displayname, department, password from users_users where username='b" + t + "'"));
             });
         }
 
@@ -92,18 +91,18 @@ namespace Appform.Tests
                 Dotnet.Admin.Users_Dept_Reset reset = Pages.Markup<Dotnet.Admin.Users_Dept_Reset>("/Dotnet/Admin/Users_Dept_Reset.aspx", 1, true);
                 Pages.Call(reset, "Button1_Click");
                 Assert.Equal(new[] { "操作成功" }, Pages.Messages(reset).ToArray());
-                Assert.Equal("1", Rows("select count(*) from users_dept where catname=N'" + to + "'"));
-                Assert.Equal("0", Rows("select count(*) from users_dept where catname not in (select department from users_users)"));
+                Assert.Equal("1", Data.Rows("select count(*) from users_dept where catname=N'" + to + "'"));
+                Assert.Equal("0", Data.Rows("select count(*) from users_dept where catname not in (select department from users_users)"));
 
                 Dotnet.Admin.User_MoveDept move = Pages.Markup<Dotnet.Admin.User_MoveDept>("/Dotnet/Admin/User_MoveDept.aspx?uids=" + u[0] + ",x", 1, false);
                 Pages.Call(move, "Page_Load");
                 Pages.Field<DropDownList>(move, "ddl_dept").SelectedValue = to;
                 Pages.Call(move, "update_Click");
                 Assert.Equal(new[] { "操作成功" }, Pages.Messages(move).ToArray());
-                Assert.Equal(to, Rows("select department from users_users where uid=" + u[0]));
+                Assert.Equal(to, Data.Rows("select department from users_users where uid=" + u[0]));
 
                 // The user picker lists the department's users.
-                Http b = Admin().Get("/Dotnet/Common/Pop_Users.aspx").Post(null, "__EVENTTARGET", "ddl_dept", "ddl_dept", to);
+                Http b = Http.Admin().Get("/Dotnet/Common/Pop_Users.aspx").Post(null, "__EVENTTARGET", "ddl_dept", "ddl_dept", to);
                 Assert.Contains(Display(u[0]), b.Html);
                 Assert.Contains(Display(u[1]), b.Html);
                 Assert.Equal(2, Regex.Matches(b.Html, "<tr>").Count - 1);
@@ -122,7 +121,7 @@ namespace Appform.Tests
                 Dotnet.Admin.Users_Xfpinyin page = Pages.Markup<Dotnet.Admin.Users_Xfpinyin>("/Dotnet/Admin/Users_Xfpinyin.aspx", 1, true);
                 Pages.Call(page, "btn_fix_pin_Click");
                 Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
-                Assert.Equal("ZS,OYF,TOML2", Rows("select pinyin from users_users where uid in (" + u[0] + "," + u[1] + "," + u[2] + ") order by uid"));
+                Assert.Equal("ZS,OYF,TOML2", Data.Rows("select pinyin from users_users where uid in (" + u[0] + "," + u[1] + "," + u[2] + ") order by uid"));
             });
         }
 
@@ -135,7 +134,7 @@ namespace Appform.Tests
                 string role = "查询角色" + Tag();
                 Run("insert into users_roles(rolename) values(N'" + role + "')");
                 Run("insert into users_usersinroles(uid,rolename) values(" + u[0] + ",N'" + role + "'); insert into users_usersinroles(uid,rolename) values(" + u[1] + ",N'" + role + "')");
-                string id = Rows("select id from users_usersinroles where uid=" + u[0]);
+                string id = Data.Rows("select id from users_usersinroles where uid=" + u[0]);
                 Dotnet.Admin.UserQuery page = Members(role);
                 Assert.Equal(role, Pages.Field<ListBox>(page, "lb_lists").SelectedValue);
                 Assert.Equal("2", Pages.Field<Literal>(page, "lt_number").Text);
@@ -155,9 +154,9 @@ namespace Appform.Tests
         {
             int emp = Users(1)[0];
             Run("insert into users_usersinroles(uid,rolename) values(" + emp + ",'staff')");
-            string id = Rows("select id from users_usersinroles where uid=" + emp);
-            Http e = new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", Rows("select username from users_users where uid=" + emp), "txt_pwd", "123456");
-            Http a = Admin();
+            string id = Data.Rows("select id from users_usersinroles where uid=" + emp);
+            Http e = new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", Data.Rows("select username from users_users where uid=" + emp), "txt_pwd", "123456");
+            Http a = Http.Admin();
             // The page, where others are sent, and whether it is an AdmBase page, behind the licence check.
             string[][] pages =
             {
@@ -179,7 +178,7 @@ namespace Appform.Tests
                 Assert.True(p[2] == "1" ? a.Status == 302 && new Uri(a.Location).ToString() == "http://www.vendor.example/" : a.Status == 200, p[0] + ": " + a.Status + " " + a.Location);
             }
             Assert.Equal("staff;", Roles(emp));
-            Assert.Equal("", Rows("select id from appform_sday where sdate='2041-01-02'"));
+            Assert.Equal("", Data.Rows("select id from appform_sday where sdate='2041-01-02'"));
             Assert.Contains("系统管理", a.Get("/Dotnet/Admin/Intro.aspx").Html);
         }
 
@@ -191,9 +190,9 @@ namespace Appform.Tests
             const string P = "ctl00$ContentPlaceHolder1$";
             int u = Users(1)[0];
             string name = "书角色" + Tag();
-            Http b = Admin().Get("/Book/Admin/edituserroles.aspx").Post(P + "btnAdd", P + "txtNewRole", name);
+            Http b = Http.Admin().Get("/Book/Admin/edituserroles.aspx").Post(P + "btnAdd", P + "txtNewRole", name);
             Assert.Contains(">" + name + "<", b.Html);
-            string roleid = Rows("select roleid from users_roles where rolename=N'" + name + "'");
+            string roleid = Data.Rows("select roleid from users_roles where rolename=N'" + name + "'");
             Run("insert into users_usersinroles(uid,rolename) values(" + u + ",N'" + name + "')");
 
             // The system role's row has neither the rename nor the delete link.
@@ -203,11 +202,11 @@ namespace Appform.Tests
             Match box = Regex.Match(b.Html, "value=\"" + name + "\" name=\"([^\"]*)\"");
             Match save = Regex.Match(b.Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">保存");
             b.Post(null, "__EVENTTARGET", save.Groups[1].Value, box.Groups[1].Value, name + "改");
-            Assert.Equal(name + "改", Rows("select rolename from users_roles where roleid=" + roleid));
+            Assert.Equal(name + "改", Data.Rows("select rolename from users_roles where roleid=" + roleid));
             Assert.Equal(name + "改;", Roles(u));
 
             b.Post(null, "__EVENTTARGET", P + "RoleList", "__EVENTARGUMENT", "Delete$" + row);
-            Assert.Equal("0", Rows("select count(*) from users_roles where roleid=" + roleid));
+            Assert.Equal("0", Data.Rows("select count(*) from users_roles where roleid=" + roleid));
             Assert.Equal("", Roles(u));
         }
 
@@ -216,16 +215,16 @@ namespace Appform.Tests
         {
             const string P = "ctl00$ContentPlaceHolder1$";
             int[] u = Users(2);
-            string dept = Rows("select department from users_users where uid=" + u[0]);
-            Http b = Admin().Get("/Book/Admin/userlists.aspx").Post(P + "Button1", P + "txtsearchname", dept);
+            string dept = Data.Rows("select department from users_users where uid=" + u[0]);
+            Http b = Http.Admin().Get("/Book/Admin/userlists.aspx").Post(P + "Button1", P + "txtsearchname", dept);
             MatchCollection codes = Regex.Matches(b.Html, "name=\"([^\"]*txt_staffcode)\"");
             Assert.Equal(2, codes.Count);
             b.Post(P + "btn_updatestaffcode", P + "txtsearchname", dept, codes[0].Groups[1].Value, "C1'x", codes[1].Groups[1].Value, "C2");
             Assert.Contains("操作成功", b.Html);
-            Assert.Equal("C1'x,C2", Rows("select staffcode from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
+            Assert.Equal("C1'x,C2", Data.Rows("select staffcode from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
             string dept2 = dept + "新";
             b.Post(P + "btn_updatedept", P + "txtsearchname", dept, Regex.Matches(b.Html, "name=\"([^\"]*txt_dept)\"")[1].Groups[1].Value, dept2);
-            Assert.Equal(dept + "," + dept2, Rows("select department from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
+            Assert.Equal(dept + "," + dept2, Data.Rows("select department from users_users where uid in (" + u[0] + "," + u[1] + ") order by uid"));
         }
 
         [Fact]
@@ -234,13 +233,13 @@ namespace Appform.Tests
             const string P = "ctl00$ContentPlaceHolder1$";
             Web.Run(() => Web.Keep(() =>
             {
-                string[] before = Mails();
-                Http b = Admin().Get("/Book/Admin/emailconfig.aspx");
+                string[] before = Web.Mails();
+                Http b = Http.Admin().Get("/Book/Admin/emailconfig.aspx");
                 b.Post(P + "Button1", P + "txt_mail", "book@example.com", P + "txt_friendlyname", "书", P + "txt_smtp", "127.0.0.1", P + "cb_issendmail", "on");
                 Assert.Contains("操作成功", b.Html);
-                Settle();
+                Web.Settle();
                 Assert.Contains("<add key=\"issendmail\" value=\"1\" />", File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")));
-                b = Admin().Get("/Book/Admin/emailconfig.aspx");
+                b = Http.Admin().Get("/Book/Admin/emailconfig.aspx");
                 Assert.Contains("value=\"book@example.com\"", b.Html);
                 Assert.Contains("value=\"书\"", b.Html);
                 b.Post(P + "Button2");
@@ -251,7 +250,7 @@ namespace Appform.Tests
         [Fact]
         public void Book_logout_signs_out()
         {
-            Http b = Admin();
+            Http b = Http.Admin();
             Assert.True(b.SignedIn);
             b.Get("/Book/Logout.aspx");
             Assert.Equal("/Book/default.aspx", b.Location);
@@ -266,7 +265,7 @@ namespace Appform.Tests
         {
             Web.Run(() => Web.Keep(() =>
             {
-                string[] before = Mails();
+                string[] before = Web.Mails();
                 Helpdesk.Admin.Config_Email page = Pages.Markup<Helpdesk.Admin.Config_Email>("/Helpdesk/Admin/EmailConfig.aspx", 1, false);
                 Pages.Call(page, "Page_Load");
                 string[] f = { "txt_smtp", "127.0.0.1", "txt_port", "2525", "txt_mail", "hd@example.com", "txt_friendlyname", "服务台",
@@ -299,8 +298,8 @@ namespace Appform.Tests
             const string P = "ctl00$ContentPlaceHolder1$";
             Web.Run(() => Web.Keep(() =>
             {
-                string[] before = Mails();
-                Http b = Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
+                string[] before = Web.Mails();
+                Http b = Http.Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
                 string config = System.Net.WebUtility.HtmlDecode(Regex.Match(b.Html, "<textarea[^>]*>\r?\n?(.*?)</textarea>", RegexOptions.Singleline).Groups[1].Value);
                 Assert.Contains("<corpid>", config);
                 config = Regex.Replace(config, "<agentid>\\d+</agentid>", "<agentid>1000077</agentid>");
@@ -308,9 +307,9 @@ namespace Appform.Tests
                 Assert.Contains("操作成功", b.Html);
                 Assert.Contains("<agentid>1000077</agentid>", File.ReadAllText(Path.Combine(Web.Root, "src", "app_data", "qywx_config.xml")));
                 b.Post(null, "__EVENTTARGET", P + "cb_wx_notice", P + "cb_wx_notice", "on", P + "txt_wx_config", config);
-                Settle();
+                Web.Settle();
                 Assert.Contains("<add key=\"is_qywx_notice\" value=\"1\" />", File.ReadAllText(Path.Combine(Web.Root, "src", "web.config")));
-                b = Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
+                b = Http.Admin().Get("/Helpdesk/Admin/Qywx_Setting.aspx");
                 Assert.Matches("<input id=\"[^\"]*cb_wx_notice\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", b.Html);
                 b.Post(P + "btn_test", P + "txt_toUser", "zhangsan", P + "cb_wx_notice", "on");
                 Assert.Contains("请查看企业微信里通知", b.Html);
@@ -348,7 +347,7 @@ namespace Appform.Tests
         [Fact]
         public void Export_Data_exports_leave_overtime_users_and_departments_as_xls_that_NPOI_opens()
         {
-            Http b = Admin();
+            Http b = Http.Admin();
             string[][] heads = { new[] { "leave", "department", "types" }, new[] { "overtime", "department", "types" },
                 new[] { "users", "UID", "公司组织" }, new[] { "dept", "id", "部门名称" } };
             foreach (string[] h in heads)
@@ -361,7 +360,7 @@ namespace Appform.Tests
                 Assert.Equal(h[2], head.GetCell(head.LastCellNum - 1 - (h[0] == "leave" || h[0] == "overtime" ? 1 : 0)).StringCellValue);
                 if (h[0] == "users")
                 {
-                    Assert.Equal(int.Parse(Rows("select count(*) from users_users")), sheet.LastRowNum);
+                    Assert.Equal(int.Parse(Data.Rows("select count(*) from users_users")), sheet.LastRowNum);
                     Assert.Equal("admin", sheet.GetRow(1).GetCell(1).StringCellValue);
                 }
             }
@@ -373,11 +372,11 @@ namespace Appform.Tests
         public void Deptmgr_shows_the_department_tree()
         {
             string t = Tag();
-            string parent = Rows("insert into users_dept(catname,parentid) values(N'父" + t + "',0); select scope_identity()");
-            string child = Rows("insert into users_dept(catname,parentid) values(N'子" + t + "'," + parent + "); select scope_identity()");
+            string parent = Data.Rows("insert into users_dept(catname,parentid) values(N'父" + t + "',0); select scope_identity()");
+            string child = Data.Rows("insert into users_dept(catname,parentid) values(N'子" + t + "'," + parent + "); select scope_identity()");
             try
             {
-                Http b = Admin().Get("/Worklog/Settings/deptmgr.aspx");
+                Http b = Http.Admin().Get("/Worklog/Settings/deptmgr.aspx");
                 Assert.Matches("href=\"dept.aspx\\?id=" + parent + "\">父" + t + "</a>.*?<span id=\"[^\"]*TreeView1_\\d+\"[^>]*>.*?href=\"dept.aspx\\?id=" + child + "\">子" + t + "</a>",
                     Regex.Replace(b.Html, "\\s+", " "));
             }
@@ -394,9 +393,9 @@ namespace Appform.Tests
             Run("insert into users_getpwd(uid,display) values(" + u + ",4711)");
             Http b = new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=4711").Post("btn_submit", "pwd", "neu4711");
             Assert.Contains("alert('修改成功');location.href='login.aspx'", b.Html);
-            Assert.Equal(Helper.Encrypt("neu4711"), Rows("select password from users_users where uid=" + u));
-            Assert.Equal("0", Rows("select count(*) from users_getpwd where uid=" + u));
-            b.Get(new Uri(new Uri(b.Url), "login.aspx").PathAndQuery).Post("Button1", "txt_username", Rows("select username from users_users where uid=" + u), "txt_pwd", "neu4711");
+            Assert.Equal(Helper.Encrypt("neu4711"), Data.Rows("select password from users_users where uid=" + u));
+            Assert.Equal("0", Data.Rows("select count(*) from users_getpwd where uid=" + u));
+            b.Get(new Uri(new Uri(b.Url), "login.aspx").PathAndQuery).Post("Button1", "txt_username", Data.Rows("select username from users_users where uid=" + u), "txt_pwd", "neu4711");
             Assert.True(b.SignedIn);
         }
 
@@ -413,14 +412,14 @@ namespace Appform.Tests
             }
             b.Get("/Worklog/chagepwd.aspx?uid=" + (u + 1000000) + "&code=1234").Post("btn_submit", "pwd", "y");
             Assert.Contains("修改失败", b.Html);
-            Assert.Equal(Helper.Encrypt("123456"), Rows("select password from users_users where uid=" + u));
+            Assert.Equal(Helper.Encrypt("123456"), Data.Rows("select password from users_users where uid=" + u));
 
             // A code is spent once used; the session's tries are counted and stop after six.
             Http c = new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z1");
             Assert.Contains("修改成功", c.Html);
             c.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z2");
             Assert.Contains("修改失败", c.Html);
-            Assert.Equal(Helper.Encrypt("z1"), Rows("select password from users_users where uid=" + u));
+            Assert.Equal(Helper.Encrypt("z1"), Data.Rows("select password from users_users where uid=" + u));
             for (int i = 0; i < 6; i++)
             {
                 b.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=9999").Post("btn_submit", "pwd", "w");
@@ -433,7 +432,7 @@ namespace Appform.Tests
         [Fact]
         public void Appleave_pages_answer_the_vendor_redirect_over_http()
         {
-            Http b = Admin();
+            Http b = Http.Admin();
             foreach (string page in new[] { "ApplyNew.aspx", "Auditing.aspx?id=1", "MyLeave.aspx", "leave_view.aspx?id=1", "search.aspx", "search.aspx?t=o", "LeaveDataProcess.aspx" })
             {
                 b.Get("/Appleave/AppLeave/" + page);
@@ -471,7 +470,7 @@ namespace Appform.Tests
                 Pages.Call(page, "Page_Load");
                 Assert.Equal("09:30-18:30", Pages.Field<DropDownList>(page, "ddl_starttime").SelectedValue + "-" + Pages.Field<DropDownList>(page, "ddl_endtime").SelectedValue);
                 id = Apply(emp, 4, DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"), "1");
-                Assert.Equal("事假:1", Rows("select cnleavetype, app_casualleave from appform_leavelists where id=" + id));
+                Assert.Equal("事假:1", Data.Rows("select cnleavetype, app_casualleave from appform_leavelists where id=" + id));
             });
         }
 
@@ -494,10 +493,10 @@ namespace Appform.Tests
                 {
                     Assert.Equal(new[] { t[4] }, Try(emp, int.Parse(t[0]), t[1], t[2], t[3]).ToArray());
                 }
-                Assert.Equal("0", Rows("select count(*) from appform_leavelists where staffcode='" + u["staffcode"] + "'"));
-                string all = Rows("select count(*) from appform_leavelists");
+                Assert.Equal("0", Data.Rows("select count(*) from appform_leavelists where staffcode='" + u["staffcode"] + "'"));
+                string all = Data.Rows("select count(*) from appform_leavelists");
                 Assert.Equal(new[] { "系统无法检索到当前用户，可能员工列表里未导入该用户信息" }, Try(987654, 1, day, day, "8").ToArray());
-                Assert.Equal(all, Rows("select count(*) from appform_leavelists"));
+                Assert.Equal(all, Data.Rows("select count(*) from appform_leavelists"));
             });
         }
 
@@ -556,7 +555,7 @@ namespace Appform.Tests
                 Assert.Empty(Pages.Messages(page));
                 Assert.Equal(Data.Row("select displayname from users_users where uid=" + emp)[0], Pages.Field<Label>(page, "lbl_username").Text);
                 Assert.True(Pages.Field<HtmlTableRow>(page, "tr_apptext").Visible);
-                string[] before = Mails();
+                string[] before = Web.Mails();
                 Web.Setting("issendmail", "1");
                 try
                 {
@@ -631,8 +630,8 @@ namespace Appform.Tests
                 Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[0], list, new CommandEventArgs("del", done.ToString())));
                 Assert.Equal(new[] { "该记录已经被审批完成，请联系管理员进行取消" }, Pages.Messages(page).ToArray());
                 Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[1], list, new CommandEventArgs("del", open.ToString())));
-                Assert.Equal("2:-2", Rows("select process, auditstatus from appform_leavelists where id=" + open));
-                Assert.Equal("1:1", Rows("select process, auditstatus from appform_leavelists where id=" + done));
+                Assert.Equal("2:-2", Data.Rows("select process, auditstatus from appform_leavelists where id=" + open));
+                Assert.Equal("1:1", Data.Rows("select process, auditstatus from appform_leavelists where id=" + done));
                 Assert.Single(list.Items);
             });
         }
@@ -667,19 +666,19 @@ namespace Appform.Tests
                     new Upload().File("fudExcel", "days.xlsx", Data.Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, 2031, 5, 2.5, "", "X" + t, 2031, 1, 1)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "操作成功" }, Pages.Messages(page).ToArray());
-                Assert.Equal("2400:1200", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
-                Assert.Equal("", Rows("select id from leave_data where staffcode='X" + t + "'"));
+                Assert.Equal("2400:1200", Data.Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+                Assert.Equal("", Data.Rows("select id from leave_data where staffcode='X" + t + "'"));
 
                 page = Pages.Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
                     new Upload().File("fudExcel", "days.xlsx", Data.Book(".xlsx", "Sheet1", head, "u" + t, "S" + t, "2031", "6", "0")));
                 Pages.Call(page, "btnUpload_Click");
-                Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+                Assert.Equal("2880:0", Data.Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
 
                 page = Pages.Markup<L.ImportData>("/Appleave/AppLeave/ImportData.aspx", 1, true,
                     new Upload().File("fudExcel", "days.xls", Data.Book(".xls", "Sheet1", head, "u" + t, "S" + t, 2031, 9, 9)));
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal(new[] { "上传文件扩展必须是(xlsx)文件！" }, Pages.Messages(page).ToArray());
-                Assert.Equal("2880:0", Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
+                Assert.Equal("2880:0", Data.Rows("select annualhours, sickhours from leave_data where username='u" + t + "' and year=2031"));
             });
         }
 
@@ -689,8 +688,8 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string t = Tag();
-                string a = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','甲','A" + t + "','80','n'); select scope_identity()");
-                string b = Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','乙','B" + t + "','40',''); select scope_identity()");
+                string a = Data.Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','甲','A" + t + "','80','n'); select scope_identity()");
+                string b = Data.Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','乙','B" + t + "','40',''); select scope_identity()");
                 string[] head = { "deptname", "groupname", "username", "staffcode", "sex", "totalhour", "note" };
                 L.LeaveDataProcess page = Pages.Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
                     new Upload().File("fudExcel", "annual.xlsx", Data.Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "")));
@@ -700,20 +699,20 @@ namespace Appform.Tests
                 Assert.Equal("有更新:96:n2", Cells(grid, "A" + t, 0, 7, 9));
                 Assert.Equal("未更改::", Cells(grid, "B" + t, 0, 7, 9));
                 Assert.Equal("新增:8:", Cells(grid, "C" + t, 0, 7, 9));
-                Assert.Equal("", Rows("select id from leave_annualleave where staffcode='C" + t + "'"));
+                Assert.Equal("", Data.Rows("select id from leave_annualleave where staffcode='C" + t + "'"));
 
                 // The changed row takes the sheet's values; the unchanged one is deleted; an edit saves what is typed.
                 grid.SelectedIndex = Row(grid, "A" + t);
                 Pages.Call(page, "gv_leavedata_SelectedIndexChanged");
-                Assert.Equal("96:n2", Rows("select totalhour, note from leave_annualleave where id=" + a));
+                Assert.Equal("96:n2", Data.Rows("select totalhour, note from leave_annualleave where id=" + a));
                 Pages.Call(page, "gv_leavedata_RowDeleting", grid, new GridViewDeleteEventArgs(Row(grid, "B" + t)));
-                Assert.Equal("", Rows("select id from leave_annualleave where id=" + b));
+                Assert.Equal("", Data.Rows("select id from leave_annualleave where id=" + b));
                 int i = Row(grid, "A" + t);
                 Pages.Call(page, "gv_leavedata_RowEditing", grid, new GridViewEditEventArgs(i));
                 ((TextBox)grid.Rows[i].FindControl("totalhour")).Text = "100";
                 ((TextBox)grid.Rows[i].FindControl("note")).Text = "改";
                 Pages.Call(page, "gv_leavedata_RowUpdating", grid, new GridViewUpdateEventArgs(i));
-                Assert.Equal("100:改", Rows("select totalhour, note from leave_annualleave where id=" + a));
+                Assert.Equal("100:改", Data.Rows("select totalhour, note from leave_annualleave where id=" + a));
                 Assert.Equal("已更新:100", Cells(grid, "A" + t, 0, 6));
 
                 // A workbook without the template sheet is refused.
@@ -734,14 +733,6 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// A browser signed in as the administrator.
-        /// </summary>
-        private static Http Admin()
-        {
-            return new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", "admin", "txt_pwd", "123456");
-        }
-
-        /// <summary>
         /// New employees of a new department, with the password 123456 and no role; their uids.
         /// </summary>
         private static int[] Users(int n)
@@ -750,7 +741,7 @@ namespace Appform.Tests
             int[] result = new int[n];
             for (int i = 0; i < n; i++)
             {
-                result[i] = int.Parse(Rows("insert into users_users(username,password,displayname,staffcode,email,department) values('m" + Tag()
+                result[i] = int.Parse(Data.Rows("insert into users_users(username,password,displayname,staffcode,email,department) values('m" + Tag()
                     + "','" + Helper.Encrypt("123456") + "',N'员工" + Tag() + "','S" + Tag() + "','m@example.com',N'" + dept + "'); select scope_identity()"));
             }
             return result;
@@ -862,25 +853,11 @@ namespace Appform.Tests
         }
 
         /// <summary>
-        /// Waits while the site restarts after web.config changed: a request sent meanwhile would wait a minute.
-        /// </summary>
-        private static void Settle()
-        {
-            Thread.Sleep(4000);
-        }
-
-        private static string[] Mails()
-        {
-            string dir = Path.Combine(Web.Root, ".run", "mail");
-            return Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0];
-        }
-
-        /// <summary>
         /// The one message the mail stand-in received since the files given.
         /// </summary>
         private static string NewMail(string[] before)
         {
-            List<string> files = new List<string>(Mails());
+            List<string> files = new List<string>(Web.Mails());
             files.RemoveAll(f => Array.IndexOf(before, f) >= 0);
             Assert.Single(files);
             return File.ReadAllText(files[0]).Replace("\r\n", "\n");
@@ -909,13 +886,13 @@ namespace Appform.Tests
 
         private static string Display(int uid)
         {
-            return Rows("select displayname from users_users where uid=" + uid);
+            return Data.Rows("select displayname from users_users where uid=" + uid);
         }
 
         private static string Roles(int uid)
         {
             string r = "";
-            foreach (string role in Rows("select rolename from users_usersinroles where uid=" + uid + " order by id").Split(','))
+            foreach (string role in Data.Rows("select rolename from users_usersinroles where uid=" + uid + " order by id").Split(','))
             {
                 r += role == "" ? "" : role + ";";
             }
@@ -956,31 +933,9 @@ namespace Appform.Tests
             return page;
         }
 
-        /// <summary>
-        /// The rows of a query on the site's database, the values of a row joined by ':', the rows by ','.
-        /// </summary>
-        private static string Rows(string sql)
-        {
-            string cs = System.Xml.Linq.XDocument.Load(Path.Combine(Web.Root, "src", "web.config")).Root.Element("connectionStrings").Element("add").Attribute("connectionString").Value;
-            using (System.Data.SqlClient.SqlConnection con = new System.Data.SqlClient.SqlConnection(cs))
-            {
-                DataSet ds = new DataSet();
-                new System.Data.SqlClient.SqlDataAdapter(sql, con).Fill(ds);
-                List<string> rows = new List<string>();
-                if (ds.Tables.Count > 0)
-                {
-                    foreach (DataRow r in ds.Tables[ds.Tables.Count - 1].Rows)
-                    {
-                        rows.Add(string.Join(":", Array.ConvertAll(r.ItemArray, v => v.ToString())));
-                    }
-                }
-                return string.Join(",", rows.ToArray());
-            }
-        }
-
         private static void Run(string sql)
         {
-            Rows(sql);
+            Data.Rows(sql);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Appform.Tests
                 string dept = "外服" + Guid.NewGuid().ToString("N").Substring(0, 6);
                 int emp = Data.User(dept, "staff"), mgr = Data.User(dept, "manager");
                 int id = Leave(emp);
-                string[] before = Files();
+                string[] before = Web.Mails();
                 Assert.Equal("leave_detail.aspx?id=" + id, Pages.Location(SubmitTo(id, emp, mgr, "1")));
                 Message m = Single(before, Email(mgr));
                 Assert.Equal("SMTP", m.Via);
@@ -51,7 +51,7 @@ namespace Appform.Tests
                 int emp = Data.User(dept, "staff"), mgr = Data.User(dept, "manager");
                 int id = Leave(emp);
                 LogHelper.InsertLog(id.ToString(), "", "提交了申请", "提交审批", emp.ToString(), mgr.ToString(), AppType.leave);
-                string[] before = Files();
+                string[] before = Web.Mails();
                 P.Auditing page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + id, mgr);
                 Web.Setting("issendmail", "1");
                 Web.Setting("isusenetsendmail", "0");
@@ -84,7 +84,7 @@ namespace Appform.Tests
                 string dept = "外服" + Guid.NewGuid().ToString("N").Substring(0, 6);
                 int emp = Data.User(dept, "staff"), mgr = Data.User(dept, "manager");
                 int id = Leave(emp);
-                string[] before = Files();
+                string[] before = Web.Mails();
                 SubmitTo(id, emp, mgr, "0");
                 Assert.NotNull(Data.Row("select id from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr));
                 Assert.Empty(Since(before).Where(m => m.To.Contains(Email(mgr))));
@@ -103,7 +103,7 @@ namespace Appform.Tests
                 try
                 {
                     // Exchange (Appform/Admin/emailConfig.aspx): the page saves its fields, then sends.
-                    string[] before = Files();
+                    string[] before = Web.Mails();
                     global::Appform.Admin.Config_Email_EWS ews = Pages.Open<global::Appform.Admin.Config_Email_EWS>("/Appform/Admin/emailConfig.aspx", 1);
                     DropDownList version = Pages.Field<DropDownList>(ews, "ddl_ews_exchangeversion");
                     version.Items.Add("Exchange2007_SP1");
@@ -119,7 +119,7 @@ namespace Appform.Tests
                     Assert.Equal(new[] { "ews1@example.com", "ews2@example.com" }, m.To);
 
                     // SMTP (Helpdesk/Admin/EmailConfig.aspx): the same, by System.Net.Mail.
-                    before = Files();
+                    before = Web.Mails();
                     Helpdesk.Admin.Config_Email smtp = Pages.Open<Helpdesk.Admin.Config_Email>("/Helpdesk/Admin/EmailConfig.aspx", 1);
                     Pages.Call(smtp, "Page_Load");
                     Assert.Equal("2525", Pages.Field<TextBox>(smtp, "txt_port").Text);
@@ -131,7 +131,7 @@ namespace Appform.Tests
                     Assert.Equal(new[] { "smtp1@example.com", "smtp2@example.com" }, m.To);
 
                     // Book/Admin/emailconfig.aspx tests by sending to the sender's own address, by SMTP as isusenetsendmail says.
-                    before = Files();
+                    before = Web.Mails();
                     Book.Admin.Emailconfig book = Pages.Open<Book.Admin.Emailconfig>("/Book/Admin/emailconfig.aspx", 1);
                     Pages.Call(book, "Page_Load");
                     Pages.Call(book, "Button2_Click");
@@ -151,7 +151,7 @@ namespace Appform.Tests
         {
             Web.Run(() =>
             {
-                string[] before = Files();
+                string[] before = Web.Mails();
                 helpdesk.admin.Qywx_Setting page = Pages.Open<helpdesk.admin.Qywx_Setting>("/Helpdesk/Admin/Qywx_Setting.aspx", 1);
                 Pages.Call(page, "Page_Load");
                 Assert.Contains("<apiurl>http://127.0.0.1:2580</apiurl>", Pages.Field<TextBox>(page, "txt_wx_config").Text);
@@ -178,7 +178,7 @@ namespace Appform.Tests
             {
                 Assert.Equal("a@example.com;b@example.com;c@example.com;d@example.com",
                     Helper.FormatEmail(" a@example.com; b@example.com,,A@example.com，c@example.com；d@example.com,"));
-                string[] before = Files();
+                string[] before = Web.Mails();
                 Pages.Request("/Appform/Appform/Default.aspx", 1);
                 Helper.SendmailViaNet(" ; , ", "无人", "无人");
                 Helper.SendmailViaEWS(",", "无人", "无人");
@@ -329,7 +329,7 @@ namespace Appform.Tests
             return Data.Row("select displayname from users_users where uid=" + uid)[0].ToString();
         }
 
-        // The messages the mail stand-in wrote into .run/mail/, one file each.
+        // The messages the mail stand-in wrote into .run/mail/ (Web.Mails).
 
         private class Message
         {
@@ -337,16 +337,10 @@ namespace Appform.Tests
             public string[] To;
         }
 
-        private static string[] Files()
-        {
-            string dir = Path.Combine(Web.Root, ".run", "mail");
-            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.txt") : new string[0];
-        }
-
         private static List<Message> Since(string[] before)
         {
             List<Message> result = new List<Message>();
-            foreach (string file in Files().Except(before).OrderBy(f => f))
+            foreach (string file in Web.Mails().Except(before).OrderBy(f => f))
             {
                 string text = File.ReadAllText(file);
                 int split = text.IndexOf("\n\n", StringComparison.Ordinal);

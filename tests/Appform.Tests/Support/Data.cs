@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
@@ -31,6 +32,29 @@ namespace Appform.Tests
             DBHelper.Instance.ExeNonquery("if not exists(select id from users_dept where catname=@d) insert into users_dept(catname) values(@d)",
                 new SqlParameter[] { new SqlParameter("@d", department) });
             return Convert.ToInt32(uid);
+        }
+
+        /// <summary>
+        /// The rows of a query on the site's database (in the site's domain or out of it), the values of a row joined by
+        /// ':', the rows by ','; of the last result set.
+        /// </summary>
+        public static string Rows(string sql)
+        {
+            string cs = System.Xml.Linq.XDocument.Load(Path.Combine(Web.Root, "src", "web.config")).Root.Element("connectionStrings").Element("add").Attribute("connectionString").Value;
+            using (SqlConnection con = new SqlConnection(cs))
+            {
+                DataSet ds = new DataSet();
+                new SqlDataAdapter(sql, con).Fill(ds);
+                List<string> rows = new List<string>();
+                if (ds.Tables.Count > 0)
+                {
+                    foreach (DataRow r in ds.Tables[ds.Tables.Count - 1].Rows)
+                    {
+                        rows.Add(string.Join(":", Array.ConvertAll(r.ItemArray, v => v.ToString())));
+                    }
+                }
+                return string.Join(",", rows.ToArray());
+            }
         }
 
         public static DataRow Row(string sql)

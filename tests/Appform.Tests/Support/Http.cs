@@ -43,6 +43,14 @@ namespace Appform.Tests
             }
         }
 
+        /// <summary>
+        /// A browser signed in as the administrator.
+        /// </summary>
+        public static Http Admin()
+        {
+            return new Http().Get("/Appform/login.aspx").Post("Button1", "txt_username", "admin", "txt_pwd", "123456");
+        }
+
         public Http Get(string path)
         {
             return Send(path, null);

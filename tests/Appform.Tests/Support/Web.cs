@@ -98,10 +98,26 @@ namespace Appform.Tests
                 System.Configuration.ConfigurationManager.RefreshSection("appSettings");
                 if (Array.IndexOf(files, "~/web.config") >= 0)
                 {
-                    // The started site restarts on the change: the next test's requests wait until it has.
-                    System.Threading.Thread.Sleep(4000);
+                    Settle();
                 }
             }
+        }
+
+        /// <summary>
+        /// Waits while the started site restarts after web.config changed: a request sent meanwhile would wait a minute.
+        /// </summary>
+        public static void Settle()
+        {
+            System.Threading.Thread.Sleep(4000);
+        }
+
+        /// <summary>
+        /// The messages the mail stand-in wrote into .run/mail/, a file each.
+        /// </summary>
+        public static string[] Mails()
+        {
+            string dir = Path.Combine(Root, ".run", "mail");
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.txt") : new string[0];
         }
 
         /// <summary>
