@@ -211,12 +211,6 @@ CREATE TABLE dbo.appform_annualdays (
 )
 GO
 
-/* Only truncated by the program (annualconfig); it must exist. */
-CREATE TABLE dbo.appform_annualtotalleave_manu (
-    id INT IDENTITY(1,1) NOT NULL PRIMARY KEY
-)
-GO
-
 /* Yearly entitlement per employee, in minutes. */
 CREATE TABLE dbo.leave_data (
     id           INT IDENTITY(1,1) NOT NULL PRIMARY KEY,

@@ -84,6 +84,12 @@ namespace Appform.Tests
                 ((TextBox)lv.Items[0].FindControl("editsickhoursLabel")).Text = "1.5";
                 Pages.Call(page, "ListView1_ItemUpdating", page, new ListViewUpdateEventArgs(0));
                 Assert.Equal(year + ":1440:720", Data.Rows("select year, annualhours, sickhours from leave_data where staffcode='" + code + "'"));
+                // Days that are not a number are refused; the days saved stay.
+                Pages.Call(page, "ListView1_ItemEditing", page, new ListViewEditEventArgs(0));
+                ((TextBox)lv.Items[0].FindControl("editannualhoursLabel")).Text = "";
+                Pages.Call(page, "ListView1_ItemUpdating", page, new ListViewUpdateEventArgs(0));
+                Assert.Contains("天数格式不正确", Pages.Messages(page));
+                Assert.Equal(year + ":1440:720", Data.Rows("select year, annualhours, sickhours from leave_data where staffcode='" + code + "'"));
 
                 Pages.Call(page, "btn_export_Click");
                 string file = page.Server.MapPath("/Appform/Admin/" + Pages.Location(page));
@@ -107,7 +113,9 @@ namespace Appform.Tests
                 foreach (string ext in new string[] { ".xls", ".xlsx" })
                 {
                     object[] row = { "生产部" + ext, "一组", "A", "装配", "王五", code, "男", "中国", "江苏", "苏州", "园区", "一路1号", "123", "1路", "站1", "D1",
-                        new DateTime(2020, 3, 1), new DateTime(2020, 6, 1), "工人", "无" };
+                        new DateTime(2020, 3, 1), new DateTime(2020, 6, 1), "工人", "无",
+                        // Blank dates are taken as today's.
+                        "生产部", "", "", "", "孙七", code + "b", "", "", "", "", "", "", "", "", "", "", null, null, "", "" };
                     A.ImportMember page = Pages.Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true,
                         new Upload().File("fudExcel", "members" + ext, Data.Book(ext, "员工模板", head, row)));
                     Pages.Call(page, "btnUpload_Click");
@@ -116,6 +124,8 @@ namespace Appform.Tests
                 Assert.Equal("生产部.xlsx:一组:A:装配:王五:男:江苏:苏州:园区:一路1号:123:1路:站1:D1:2020-03-01:2020-06-01:工人:无",
                     Data.Rows("select department,groupname,product,workstage,username,sex,province,city,area,address,tel,busno,busstation,profileno,"
                         + "convert(varchar(10),comingindate,120),convert(varchar(10),regulardate,120),title,note from appform_members where staffcode='" + code + "'"));
+                string today = DateTime.Today.ToString("yyyy-MM-dd");
+                Assert.Equal(today + ":" + today, Data.Rows("select convert(varchar(10),comingindate,120),convert(varchar(10),regulardate,120) from appform_members where staffcode='" + code + "b'"));
             });
         }
 
@@ -140,11 +150,14 @@ namespace Appform.Tests
             Web.Run(() =>
             {
                 string code = "Y" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                DBHelper.Instance.ExeNonquery("insert into appform_annualdays(displayname,staffcode,year,annualtotalhour) values('旧','" + code + "',2029,5)");
                 A.importAnnualdays page = Pages.Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", 0, true, new Upload().File("fudExcel", "days.xls",
                     Data.Book(".xls", "员工年休假", new string[] { "姓名", "员工号", "年份", "天数" }, "甲", code, 2030, 7)));
+                // Ticked, the box replaces the days imported before.
+                Pages.Field<CheckBox>(page, "cb_delete").Checked = true;
                 Pages.Call(page, "btnUpload_Click");
                 Assert.Equal("导入成功", Pages.Messages(page)[0]);
-                Assert.Equal("甲:2030:7", Data.Rows("select displayname, year, annualtotalhour from appform_annualdays where staffcode='" + code + "'"));
+                Assert.Equal("甲:2030:7", Data.Rows("select displayname, year, annualtotalhour from appform_annualdays"));
             });
         }
 
@@ -164,14 +177,21 @@ namespace Appform.Tests
                     new Upload().File("fudExcel", "a.xls", Data.Book(".xls", "Sheet1", new string[] { "员工号" }, "1")),
                     new Upload().File("fudExcel", "a.xlsx", Data.Book(".xlsx", "员工", new string[] { "员工号" }, "1"))
                 };
+                DBHelper.Instance.ExeNonquery("insert into appform_members(staffcode) values('keep'); insert into appform_leavelists(fromdate,todate,totalhour,staffcode) values(getdate(),getdate(),0,'keep');"
+                    + "insert into appform_annualdays(staffcode,year) values('keep',2030)");
                 for (int i = 0; i < messages.Length; i++)
                 {
+                    // With its delete box ticked, an import that is refused deletes nothing.
                     Page page = i == 3 ? Pages.Markup<A.ImportAnnual>("/Appform/Admin/Importannual.aspx", Admin(), true, uploads[i])
                         : i == 4 ? (Page)Pages.Markup<A.importAnnualdays>("/Appform/Admin/annualconfig.aspx", Admin(), true, uploads[i])
                         : Pages.Markup<A.ImportMember>("/Appform/Admin/ImportMember.aspx", Admin(), true, uploads[i]);
+                    Pages.Field<CheckBox>(page, i == 3 ? "cb_deleteannual" : i == 4 ? "cb_delete" : "cb_deletemember").Checked = true;
                     Pages.Call(page, "btnUpload_Click");
                     Assert.Equal(messages[i], Pages.Messages(page)[0]);
                 }
+                Assert.Equal("1:1:1", Data.Rows("select (select count(*) from appform_members where staffcode='keep'), (select count(*) from appform_leavelists where staffcode='keep'),"
+                    + " (select count(*) from appform_annualdays where staffcode='keep')"));
+                DBHelper.Instance.ExeNonquery("delete from appform_members where staffcode='keep'; delete from appform_leavelists where staffcode='keep'; delete from appform_annualdays where staffcode='keep'");
             });
         }
 
@@ -480,6 +500,14 @@ namespace Appform.Tests
                 Assert.Matches("id=_div7 [^>]*>.{0,4}<div class=xj>休</div>", grid);
                 Assert.Matches("id=_div10 [^>]*>.{0,4}<div class=sb>班</div>", grid);
                 Assert.DoesNotContain("id=_div8 class=tdrelative> <div", grid);
+                // 2025 has a leap sixth month: the Mid-Autumn festival (8th month, 15th day) is on October 6th.
+                Pages.Field<DropDownList>(page, "ddl_year").Items.Add("2025");
+                Pages.Field<DropDownList>(page, "ddl_year").SelectedValue = "2025";
+                Pages.Field<DropDownList>(page, "ddl_month").SelectedValue = "10";
+                Pages.Call(page, "ddl_year_SelectedIndexChanged");
+                grid = Pages.Field<Label>(page, "lbl_calendar").Text;
+                grid = grid.Substring(grid.IndexOf("data-day=2025-10-6>"));
+                Assert.Contains("<span class=r>中秋节</span>", grid.Substring(0, grid.IndexOf("</td>")));
 
                 page = Pages.Markup<A.WorkCalendar_Edit2>("/Appform/Admin/workcalendar_edit2.aspx?id=" + id, Admin(), false);
                 Pages.Call(page, "Page_Load");

@@ -22,11 +22,6 @@ namespace Appform.Admin
         }
         protected void btnUpload_Click(object sender, EventArgs e)
         {
-            if (cb_deletemember.Checked)
-            {
-                DBHelper.Instance.ExeNonquery(" truncate table appform_members ");
-            }
-
             if (string.IsNullOrEmpty(fudExcel.FileName))
             {
                 Helper.Result(this, "请选择上传文件！");
@@ -142,8 +137,8 @@ namespace Appform.Admin
                             buscode = dr["班车"].ToString().Trim().Replace("'", "''");
                             busstation = dr["站台"].ToString().Trim().Replace("'", "''");
                             profile = dr["档案号"].ToString().Trim().Replace("'", "''");
-                            comeindate = DateTime.Parse(dr["入职日期"].ToString());
-                            normaldate = DateTime.Parse(dr["转正日期"].ToString());
+                            if (!DateTime.TryParse(dr["入职日期"].ToString(), out comeindate)) comeindate = DateTime.Today;
+                            if (!DateTime.TryParse(dr["转正日期"].ToString(), out normaldate)) normaldate = DateTime.Today;
                             title = dr["职位"].ToString().Trim().Replace("'", "''");
                             note = dr["备注"].ToString().Trim().Replace("'", "''");
                             
@@ -168,6 +163,10 @@ namespace Appform.Admin
                             }
                         }
 
+                        if (cb_deletemember.Checked)
+                        {
+                            DBHelper.Instance.ExeNonquery(" truncate table appform_members ");
+                        }
                         if (strsql != "")
                         {
                             DBHelper.Instance.ExeNonquery(strsql);

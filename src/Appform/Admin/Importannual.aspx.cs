@@ -22,11 +22,6 @@ namespace Appform.Admin
         }
         protected void btnUpload_Click(object sender, EventArgs e)
         {
-            if (cb_deleteannual.Checked)
-            {
-                DBHelper.Instance.ExeNonquery(" truncate table appform_leavelists ");
-            }
-
             if (string.IsNullOrEmpty(fudExcel.FileName))
             {
                 Helper.Result(this, "请选择上传文件！");
@@ -155,6 +150,10 @@ namespace Appform.Admin
                             }
                         }
 
+                        if (cb_deleteannual.Checked)
+                        {
+                            DBHelper.Instance.ExeNonquery(" truncate table appform_leavelists ");
+                        }
                         if (strsql != "")
                         {
                             DBHelper.Instance.ExeNonquery(strsql);

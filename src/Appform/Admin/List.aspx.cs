@@ -155,7 +155,8 @@ convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(use
             }
             catch
             {
-                num = 0;
+                Helper.Result(this, "天数格式不正确");
+                return;
             }
             try
             {
@@ -163,7 +164,8 @@ convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(use
             }
             catch
             {
-                num2 = 0;
+                Helper.Result(this, "天数格式不正确");
+                return;
             }
             string str = " delete from leave_data where year=@year and staffcode=@staffcode and username=@username ; insert into leave_data (username,staffcode,year,annualhours,sickhours) values (@username,@staffcode,@year,@annualhours,@sickhours) ";
             SqlParameter[] ps = {

@@ -23,11 +23,6 @@ namespace Appform.Admin
         }
         protected void btnUpload_Click(object sender, EventArgs e)
         {
-            if (cb_delete.Checked)
-            {
-                DBHelper.Instance.ExeNonquery(" truncate table appform_annualtotalleave_manu ");
-            }
-
             if (string.IsNullOrEmpty(fudExcel.FileName))
             {
                 Helper.Result(this, "请选择上传文件！");
@@ -127,6 +122,10 @@ namespace Appform.Admin
                             }
                         }
 
+                        if (cb_delete.Checked)
+                        {
+                            DBHelper.Instance.ExeNonquery(" truncate table appform_annualdays ");
+                        }
                         if (strsql != "")
                         {
                             DBHelper.Instance.ExeNonquery(strsql);

@@ -221,6 +221,12 @@ namespace Appform.Admin
             ChineseLunisolarCalendar cc = new ChineseLunisolarCalendar();
             int monthC = cc.GetMonth(dt);
             int dayC = cc.GetDayOfMonth(dt);
+            int leapMonth = cc.GetLeapMonth(cc.GetYear(dt));
+            if (leapMonth > 0 && monthC >= leapMonth)
+            {
+                // The leap month repeats the month before it and holds no holiday; the months after it count one less.
+                monthC = monthC == leapMonth ? 0 : monthC - 1;
+            }
 
             string str;
             foreach (string valueStr in westCal)
@@ -239,8 +245,7 @@ namespace Appform.Admin
             {
                 str = valueStr;
 
-                // Lunar months come from ChineseLunisolarCalendar, whose month number counts a
-                // leap month in leap years, so later months shift by one.
+                // Lunar month numbers as in the holiday list, the leap month left out.
                 if (str.StartsWith("Chinaholidays[" + monthC + "," + dayC + "]="))
                 {
                     return "<span class=r>" + str.Split('=')[1] + "</span>";
