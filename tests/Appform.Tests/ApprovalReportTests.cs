@@ -52,8 +52,8 @@ namespace Appform.Tests
                 Assert.Equal(2, Pages.Field<ListView>(page, "lv_leave").Items.Count);
                 Assert.Equal(1, Pages.Field<ListView>(page, "lv_overtime").Items.Count);
 
-                // Deny one leave form and pass the overtime form on to the next step.
-                page = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx?theids=" + l1, mgr, true);
+                // Deny one leave form and pass the overtime form on to the next step; l3, sent to another, is left alone.
+                page = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx?theids=" + l1 + "," + l3, mgr, true);
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "btn_disagreen_Click", Button(page, "btn_leave_disagreen", "leave"), EventArgs.Empty);
                 Assert.EndsWith("/Appform/Appform/auditinglist.aspx", page.Response.RedirectLocation);
@@ -84,10 +84,10 @@ namespace Appform.Tests
             {
                 string dept = Dept();
                 int emp = Data.User(dept, "staff"), mgr = Data.User(dept, "manager"), gm = Data.User(Dept(), "general manager"), hr = Data.User(Dept(), "hr operator");
-                int l1 = Leave(emp, Day(0, 9), 480, 1, mgr), l2 = Leave(emp, Day(1, 9), 480, 1, mgr);
+                int l1 = Leave(emp, Day(0, 9), 480, 1, mgr), l2 = Leave(emp, Day(1, 9), 480, 1, mgr), l3 = Leave(emp, Day(2, 9), 480, 1, gm);
 
-                // To the next approver: the form list and its choices come from Page_Load.
-                P.appform_nextsteps page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1 + "%2C" + l2, mgr);
+                // To the next approver: the form list and its choices come from Page_Load; l3 was not sent to mgr.
+                P.appform_nextsteps page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1 + "%2C" + l2 + "%2C" + l3, mgr);
                 Pages.Call(page, "Page_Load");
                 Assert.True(Pages.Field<RadioButton>(page, "rbl_audit").Checked);
                 Assert.NotNull(Pages.Field<DropDownList>(page, "ddl_audit").Items.FindByValue(gm.ToString()));
@@ -96,6 +96,7 @@ namespace Appform.Tests
                 Assert.Contains("操作成功", Pages.Messages(page));
                 Assert.Equal("AuditingList.aspx", Pages.Location(page));
                 Assert.Equal(2, DBHelper.Instance.ExeDataSet("select id from appform_log where apptype='leave' and isprocess=0 and toid=" + gm + " and appid in (" + l1 + "," + l2 + ")").Tables[0].Rows.Count);
+                Assert.Null(Data.Row("select id from appform_log where apptype='leave' and fromid=" + mgr + " and appid=" + l3));
 
                 // No one chosen: nothing is written.
                 page = Pages.Open<P.appform_nextsteps>("/Appform/Appform/appform_nextsteps.aspx?id=" + l1, gm);
@@ -114,12 +115,12 @@ namespace Appform.Tests
                 Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + l1)[0].ToString());
                 Assert.Equal("转交归档", Data.Row("select title from appform_log where apptype='leave' and appid=" + l2 + " and toid=" + hr)[0]);
 
-                P.AuditingList list = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx?theids=" + l1 + "," + l2, hr, true);
+                P.AuditingList list = Pages.Open<P.AuditingList>("/Appform/Appform/AuditingList.aspx?theids=" + l1 + "," + l2 + "," + l3, hr, true);
                 Pages.Call(list, "Page_Load");
                 Pages.Call(list, "btn_agreen_Click", Button(list, "btn_leave_agreen", "leave"), EventArgs.Empty);
                 Assert.Contains("申请流程完成", Pages.Messages(list));
                 Assert.Equal("AuditingList.aspx", Pages.Location(list));
-                Assert.Equal(2, DBHelper.Instance.ExeDataSet("select id from appform_leavelists where auditstatus=1 and id in (" + l1 + "," + l2 + ")").Tables[0].Rows.Count);
+                Assert.Equal(2, DBHelper.Instance.ExeDataSet("select id from appform_leavelists where auditstatus=1 and id in (" + l1 + "," + l2 + "," + l3 + ")").Tables[0].Rows.Count);
             });
         }
 
@@ -131,11 +132,13 @@ namespace Appform.Tests
                 string dept = Dept();
                 int emp = Data.User(dept, "staff"), mgr = Data.User(dept, "manager"), hr = Data.User(Dept(), "hr operator");
                 int l1 = Leave(emp, Day(0, 9), 90, 1, mgr);
+                DBHelper.Instance.ExeNonquery("update appform_leavelists set reason='<b>急</b>' where id=" + l1);
 
                 P.Auditing page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr);
                 Pages.Call(page, "Page_Load");
                 Assert.Equal("1.5", Pages.Field<Label>(page, "lbl_total").Text);
                 Assert.Equal("年休假", Pages.Field<Label>(page, "lbl_apptext").Text);
+                Assert.Equal("&lt;b&gt;急&lt;/b&gt;", Pages.Field<Label>(page, "lbl_reason").Text);
                 Assert.Empty(Pages.Messages(page));
 
                 Pages.Field<TextBox>(page, "txt_auidtnote").Text = "可以";
@@ -148,6 +151,10 @@ namespace Appform.Tests
                 page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr);
                 Pages.Call(page, "Page_Load");
                 Assert.Contains("该假单您已经审批过", Pages.Messages(page));
+                Assert.False(Pages.Field<Button>(page, "pass").Enabled);
+                Pages.Call(page, "deny_Click");
+                Assert.Contains("您无权审批本假单", Pages.Messages(page));
+                Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + l1)[0].ToString());
 
                 // The HR operator the form was forwarded to completes it; an overtime form goes by t=o.
                 LogHelper.InsertLog(l1.ToString(), "", "转交归档", "转交归档", mgr.ToString(), hr.ToString(), AppType.leave);
@@ -182,6 +189,10 @@ namespace Appform.Tests
                 Assert.Contains("您无权审批本假单", Pages.Messages(page));
                 Assert.False(Pages.Field<Button>(page, "pass").Enabled);
                 Assert.False(Pages.Field<Button>(page, "deny").Enabled);
+                // Nor by posting the addressee's step as the log id.
+                Pages.Field<HiddenField>(page, "hf_logid").Value = Data.Row("select id from appform_log where apptype='leave' and appid=" + l1 + " and toid=" + mgr)[0].ToString();
+                Pages.Call(page, "deny_Click");
+                Assert.Equal("0:0", Data.Rows("select l.auditstatus, g.isprocess from appform_leavelists l, appform_log g where l.id=" + l1 + " and g.apptype='leave' and g.appid=l.id and g.toid=" + mgr));
 
                 page = Pages.Open<P.Auditing>("/Appform/Appform/Auditing.aspx?id=" + l1, mgr);
                 Pages.Call(page, "Page_Load");
@@ -266,6 +277,7 @@ namespace Appform.Tests
                 int emp = Data.User(dept, "staff"), boss = Data.User(dept, "manager");
                 Leave(emp, Day(0, 9), 480, 1, boss);
                 Leave(emp, Day(1, 9), 90, 1, boss);
+                DBHelper.Instance.ExeNonquery("update users_users set displayname='<i>主管</i>' where uid=" + boss);
 
                 P.Dept_Leave page = Pages.Open<P.Dept_Leave>("/Appform/Appform/Dept_Leave.aspx", emp);
                 RadioButtonList types = Pages.Field<RadioButtonList>(page, "rbl_types");
@@ -283,6 +295,14 @@ namespace Appform.Tests
                 Assert.Contains("cellred", Text(row.Cells[Day(1, 9).Day]));
                 Assert.DoesNotContain("cellred", Text(row.Cells[Day(2, 9).Day]));
                 Assert.Equal("9.5", Text(row.Cells[row.Cells.Count - 1]));
+                Assert.Equal("&lt;i&gt;主管&lt;/i&gt;", Text((row == cal.Rows[1] ? cal.Rows[2] : cal.Rows[1]).Cells[0]));
+
+                // A department the list does not hold: the page is denied rather than showing every department.
+                DBHelper.Instance.ExeNonquery("update users_users set department='无此部门' where uid=" + emp);
+                page = Pages.Open<P.Dept_Leave>("/Appform/Appform/Dept_Leave.aspx", emp);
+                Pages.Field<RadioButtonList>(page, "rbl_types").Items.Add(new ListItem("请假", "leave") { Selected = true });
+                Pages.Call(page, "Page_Load");
+                Assert.EndsWith("deny.aspx", page.Response.RedirectLocation);
             });
         }
 
@@ -382,6 +402,8 @@ namespace Appform.Tests
                 Lists(page, "lv_lists");
                 Pages.Call(page, "Page_Load");
                 Assert.Contains("无权搜索", Pages.Messages(page));
+                Pages.Call(page, "postback_Click");
+                Assert.Equal(0, Pages.Field<ListView>(page, "lv_lists").Items.Count);
             });
         }
 
@@ -392,7 +414,7 @@ namespace Appform.Tests
             {
                 int emp = Data.User(Dept(), "staff");
                 // The sign-in name (loginname) is part of what is searched; it stays empty only for users added by hand.
-                DBHelper.Instance.ExeNonquery("update users_users set loginname=username where uid=" + emp);
+                DBHelper.Instance.ExeNonquery("update users_users set loginname=username, displayname=displayname+'''s' where uid=" + emp);
                 DataRow u = Data.Row("select username, staffcode, displayname, email, department from users_users where uid=" + emp);
                 P.Pop2 page = Pages.Open<P.Pop2>("/Appform/Appform/Pop_Select.aspx", emp);
                 Pages.Call(page, "Page_Load");
@@ -407,7 +429,7 @@ namespace Appform.Tests
                 string value = u["displayname"] + "$" + u["username"] + "$" + u["email"] + "$" + u["staffcode"] + "$" + u["department"];
                 StringWriter text = new StringWriter();
                 typeof(ClientScriptManager).GetMethod("WriteStartupScriptBlocks", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page.ClientScript, new object[] { new HtmlTextWriter(text) });
-                Assert.Contains("window.opener.SetOpValue('" + value + "')", text.ToString());
+                Assert.Contains("window.opener.SetOpValue('" + System.Web.HttpUtility.JavaScriptStringEncode(value) + "')", text.ToString());
             });
         }
 
@@ -568,6 +590,11 @@ namespace Appform.Tests
                     Assert.Equal(200, b.Status);
                     Assert.Equal(new[] { Name(emp), "12.5", "4.0", "8.5" }, Pick(Row(b.Html, Name(emp)), 0, 3, 4, 5));
                 }
+
+                // A department the list does not hold: denied rather than shown every department.
+                DBHelper.Instance.ExeNonquery("update users_users set department='无此部门' where uid=" + emp);
+                b.Get("/Appform/Appform/Overtime_Stat.aspx");
+                Assert.Equal("302 /Appform/deny.aspx", b.Status + " " + b.Location);
             });
         }
 
@@ -579,8 +606,8 @@ namespace Appform.Tests
                 string dept = Dept();
                 int emp = Data.User(dept, "staff"), boss = Data.User(dept, "manager");
                 int l1 = Leave(emp, Day(0, 9), 480, 1, boss), l2 = Leave(emp, Day(1, 9), 90, 1, boss);
-                int o1 = Overtime(emp, Day(0, 18), 150, "支付加班费", boss), o2 = Overtime(emp, Day(1, 18), 60, "调休", boss);
-                DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id in (" + l1 + "," + l2 + ") update appform_overtimelists set auditstatus=1 where id in (" + o1 + "," + o2 + ")");
+                int o1 = Overtime(emp, Day(0, 18), 150, "支付加班费", boss), o2 = Overtime(emp, Day(1, 18), 60, "调休", boss), o3 = Overtime(emp, Day(0, 0), 60, "支付加班费", boss);
+                DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id in (" + l1 + "," + l2 + ") update appform_overtimelists set auditstatus=1 where id in (" + o1 + "," + o2 + "," + o3 + ")");
                 string from = Day(0, 0).ToString("yyyy-MM-dd"), to = Day(0, 0).AddDays(6).ToString("yyyy-MM-dd");
                 Http b = SignIn("admin");
 
@@ -592,13 +619,21 @@ namespace Appform.Tests
                 Assert.Equal("9.5", row[2]);
                 Assert.Equal(new[] { "8.0", "1.5", "" }, new[] { row[13], row[13 + second], row[14 + second] });
 
-                // Overtime: paid only, then with time off in lieu.
+                // Overtime: paid only, then with time off in lieu; the total counts the overtime from midnight of the first day.
                 b.Get("/Appform/Appform/HR_Overtime_Excel.aspx").Post("Button1", "txt_start", from, "txt_end", to);
                 row = Download(b, b.Location, Name(emp));
-                Assert.Equal(new[] { "2.5", "2.5", "" }, new[] { row[2], row[5], row[5 + second] });
+                Assert.Equal(new[] { "3.5", "3.5", "" }, new[] { row[2], row[5], row[5 + second] });
                 b.Get("/Appform/Appform/HR_Overtime_Excel.aspx").Post("Button1", "txt_start", from, "txt_end", to, "cb_paytype", "on");
                 row = Download(b, b.Location, Name(emp));
-                Assert.Equal(new[] { "3.5", "2.5", "1" }, new[] { row[2], row[5], row[5 + second] });
+                Assert.Equal(new[] { "4.5", "3.5", "1" }, new[] { row[2], row[5], row[5 + second] });
+
+                // A first month that fills the single-letter columns: the second month's header starts at AA.
+                b.Get("/Appform/Appform/HR_Overtime_Excel.aspx").Post("Button1", "txt_start", "2024-01-11", "txt_end", "2024-02-05");
+                Assert.Equal(302, b.Status);
+                Download(b, b.Location, "");
+                b.Get("/Appform/Appform/Hr_Leave_Excel.aspx").Post("Button1", "txt_start", "2024-01-19", "txt_end", "2024-02-05");
+                Assert.Equal(302, b.Status);
+                Download(b, b.Location, "");
 
                 // Ranges the code refuses.
                 foreach (string page in new[] { "Hr_Leave_Excel", "HR_Overtime_Excel" })

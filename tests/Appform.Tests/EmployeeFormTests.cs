@@ -102,7 +102,7 @@ namespace Appform.Tests
             {
                 string dept = Dept(), role = "c" + Dept().GetHashCode().ToString("x");
                 int emp = Employee(dept, 5, role), mgr = Data.User(dept, "manager"), auditor = Data.User(Dept(), "audit");
-                Data.User(Dept(), "hr operator");
+                int hr = Data.User(Dept(), "hr operator");
                 DBHelper.Instance.ExeNonquery("insert into appform_workflow(low,high,workflow,description,orderrole,types,isforce) values(0,999,'" + role + "-manager-hr operator','员工-经理-HR','" + role + "','leave',1)");
                 int id = Id(Pages.Location(NewLeave(emp, Day(1, 8), Day(1, 17), "8", 0)), "appform_nextstep.aspx?id=", "&init=1");
 
@@ -124,6 +124,16 @@ namespace Appform.Tests
                 DataRow log = Data.Row("select * from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
                 Assert.Equal(new object[] { "提交审批", "0", emp.ToString() }, new object[] { log["title"], log["isprocess"].ToString(), log["fromid"].ToString() });
                 Assert.Contains("请批准", log["contents"].ToString());
+
+                // Someone who is neither the applicant nor an approver it was sent to may not send it on.
+                int stranger = Data.User(Dept(), "manager");
+                page = NextStep("?id=" + id, stranger);
+                Pages.Field<RadioButton>(page, "rbl_audit").Checked = false;
+                Pages.Field<RadioButton>(page, "rbl_hr").Checked = true;
+                Pages.Field<DropDownList>(page, "ddl_hr").SelectedValue = hr.ToString();
+                Pages.Call(page, "btn_submit_Click");
+                Assert.Equal(new[] { "您无权审批本假单" }, Pages.Messages(page).ToArray());
+                Assert.Null(Data.Row("select id from appform_log where apptype='leave' and appid=" + id + " and fromid=" + stranger));
 
                 // The mail to the approver: the leave template filled with the request, linking to its approval page.
                 string mail = AppformHelper.GetLeaveMailContent(id, true);
@@ -209,6 +219,8 @@ namespace Appform.Tests
                 Assert.Equal(0, ov.Items.Count);
                 P.Overtime_My old = MyList<P.Overtime_My>("Overtime_My.aspx", emp);
                 Assert.Equal(0, Pages.Field<ListView>(old, "lv_lists").Items.Count);
+                // The name of who filed it on someone's behalf is shown as text.
+                Assert.Equal("<span class=red>(&lt;b&gt;甲&lt;/b&gt; 代请)</span>", mine.IsBehalfOf("<b>甲</b>", "S1", "S2"));
             });
         }
 
@@ -235,6 +247,13 @@ namespace Appform.Tests
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(new[] { "无权查看其他用户的请假单" }, Pages.Messages(page).ToArray());
                 Assert.Equal("", Pages.Field<Label>(page, "txt_displayname").Text);
+                // Nor may they send it on by posting the page back.
+                page = Pages.Open<P.Leave_Detail>("/Appform/Appform/Leave_Detail.aspx?id=" + id, other, true);
+                Pages.Field<TextBox>(page, "ddl_to").Text = Data.Row("select username from users_users where uid=" + mgr)[0].ToString();
+                Pages.Call(page, "Page_Load");
+                Pages.Call(page, "btn_msg_Click");
+                Assert.Equal(new[] { "无权查看其他用户的请假单" }, Pages.Messages(page).ToArray());
+                Assert.Equal("1", Data.Rows("select count(*) from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr));
 
                 int o = Id(Pages.Location(NewOvertime(emp, Day(1, 18), Day(1, 20), "2", 2, 1)), "appform_nextstep.aspx?t=o&id=", "&init=1");
                 P.Overtime_detail ot = Pages.Open<P.Overtime_detail>("/Appform/Appform/overtime_detail.aspx?id=" + o, emp);
@@ -243,6 +262,11 @@ namespace Appform.Tests
                 ot = Pages.Open<P.Overtime_detail>("/Appform/Appform/overtime_detail.aspx?id=" + o, other);
                 Pages.Call(ot, "Page_Load");
                 Assert.Equal("", Pages.Field<Label>(ot, "lbl_displayname").Text);
+                ot = Pages.Open<P.Overtime_detail>("/Appform/Appform/overtime_detail.aspx?id=" + o, other, true);
+                Pages.Field<TextBox>(ot, "ddl_to").Text = Data.Row("select username from users_users where uid=" + mgr)[0].ToString();
+                Pages.Call(ot, "Page_Load");
+                Pages.Call(ot, "btn_msg_Click");
+                Assert.Null(Data.Row("select id from appform_log where apptype='overtime' and appid=" + o + " and toid=" + mgr));
             });
         }
 
@@ -258,6 +282,7 @@ namespace Appform.Tests
 
                 Http b = new Http().Get("/Appform/Appform/Leave_Print.aspx?id=" + id);
                 Assert.Contains("请勿打印", b.Html);
+                Assert.DoesNotContain(name, b.Html);
                 DBHelper.Instance.ExeNonquery("update appform_leavelists set auditstatus=1 where id=" + id);
                 b.Get("/Appform/Appform/Leave_Print.aspx?id=" + id);
                 Assert.Equal(200, b.Status);
@@ -368,6 +393,8 @@ namespace Appform.Tests
                     {
                         string url = "/Appform/Appform/" + handler + ".ashx?staffcode=1&dt1=";
                         Assert.Equal(new[] { "0", "2", "0", "1" }, new[] { b.Get(url + "2031-03-04").Html, b.Get(url + "2031-03-05").Html, b.Get(url + "2031-03-08").Html, b.Get(url + "2031-03-09").Html });
+                        // A start with its time of day finds the day's mark too.
+                        Assert.Equal("2", b.Get(url + "2031-03-05+19:00").Html);
                     }
                 }
                 finally

@@ -623,9 +623,11 @@ namespace Appform.Tests
                 Assert.Equal(2, list.Items.Count);
                 Assert.Equal("1小时", ((Label)list.Items[0].FindControl("lbl_totalhour")).Text);
                 Assert.Equal("2.5小时", ((Label)list.Items[1].FindControl("lbl_totalhour")).Text);
-                Func<string, Page> opened = b => Next(Regex.Match(((Button)list.Items[1].FindControl(b)).OnClientClick, "window.open\\('(.*?)'\\)").Groups[1].Value, emp);
-                Assert.Equal("2.5", Pages.Field<Label>(opened("btn_view"), "lbl_totalhour").Text);
-                Assert.Equal(Display(emp), Pages.Field<Label>(opened("btn_print"), "lbl_name1").Text);
+                Func<int, string, Page> opened = (i, b) => Next(Regex.Match(((Button)list.Items[i].FindControl(b)).OnClientClick, "window.open\\('(.*?)'\\)").Groups[1].Value, emp);
+                Assert.Equal("2.5", Pages.Field<Label>(opened(1, "btn_view"), "lbl_totalhour").Text);
+                // The slip of the approved form; one still waiting is not filled in.
+                Assert.Equal(Display(emp), Pages.Field<Label>(opened(0, "btn_print"), "lbl_name1").Text);
+                Assert.Equal("", Pages.Field<Label>(opened(1, "btn_print"), "lbl_name1").Text);
 
                 Pages.Call(page, "lv_lists_ItemCommand", list, new ListViewCommandEventArgs(list.Items[0], list, new CommandEventArgs("del", done.ToString())));
                 Assert.Equal(new[] { "该记录已经被审批完成，请联系管理员进行取消" }, Pages.Messages(page).ToArray());

@@ -29,7 +29,11 @@ namespace Appform.Appform
 
                         ddl_dept.Enabled = false;
                     }
-                    catch { }
+                    catch
+                    {
+                        // Without the user's department in the list, the page would show them every department.
+                        Response.Redirect("../deny.aspx");
+                    }
                 }
 
 

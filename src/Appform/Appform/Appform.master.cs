@@ -24,7 +24,7 @@ namespace Appform.Appform
             CopyRight.Check(Page);
             uid = UserHelper.GetUserId;
             isen = LngHelper.IsEn;
-            username = UserHelper.GetUserName;
+            username = HttpUtility.HtmlEncode(UserHelper.GetUserName);
 
 
             if (uid <= 0)

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using DNHelper;
 using System.Data;
+using System.Data.SqlClient;
 using DNHelper.Utilities.DNFramework;
 using DNHelper.Utilities.DePager;
 
@@ -197,6 +198,13 @@ namespace Appform.Appform
                 return;
             }
 
+            // Only the applicant, the one who filed the form, or an approver it was sent to takes it on.
+            if (_hf_uid.Value != authuid.ToString() && DBHelper.Instance.ExeScalar(" select id from " + (isovertime ? "appform_overtimelists" : "appform_leavelists") + " where id=@id and (appuid=@uid or exists(select id from appform_log where appid=@id and apptype=@type and toid=@uid))",
+                new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", authuid), new SqlParameter("@type", apptype.ToString()) }) == null)
+            {
+                Helper.Result(this, isen ? "You donot have right to approval this form" : "您无权审批本假单");
+                return;
+            }
 
             if (_hf_isforce.Value == "1") //设定强制角色审批
             {

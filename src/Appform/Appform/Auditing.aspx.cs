@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.IO;
+using System.Data.SqlClient;
 
 namespace Appform.Appform
 {
@@ -125,6 +126,8 @@ namespace Appform.Appform
                 hf_logid.Value = log_id.ToString();
                 if (log_isprocess == "1")//检查该请假的审批是否已经进行过
                 {
+                    pass.Enabled = false;
+                    deny.Enabled = false;
                     if (isen)
                     {
                         Helper.Result(this, "You have approval this form");
@@ -137,12 +140,12 @@ namespace Appform.Appform
             }
             if (form_ds.Tables[0].Rows.Count == 0) return;
             DataRow dr = form_ds.Tables[0].Rows[0];
-            lbl_username.Text = dr["displayname"].ToString();
+            lbl_username.Text = HttpUtility.HtmlEncode(dr["displayname"].ToString());
             lbl_fromdate.Text = DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm");
             lbl_todate.Text = DateTime.Parse(dr["todate"].ToString()).ToString("yyyy-MM-dd HH:mm");
             lbl_createdate.Text = DateTime.Parse(dr["createdate"].ToString()).ToString("yyyy-MM-dd HH:mm"); ;
-            lbl_email.Text = dr["email"].ToString();
-            lbl_dept.Text = dr["department"].ToString();
+            lbl_email.Text = HttpUtility.HtmlEncode(dr["email"].ToString());
+            lbl_dept.Text = HttpUtility.HtmlEncode(dr["department"].ToString());
             hf_appuid.Value = dr["appuid"].ToString();
             hf_appemail.Value = dr["appemail"].ToString();
             hf_appusername.Value = dr["appusername"].ToString();
@@ -157,7 +160,7 @@ namespace Appform.Appform
                 {
                     lt_text.Text = "加班/支付类型";
                 }
-                lbl_apptext.Text = dr["OvertimeType"] + " " + dr["PayType"];
+                lbl_apptext.Text = HttpUtility.HtmlEncode(dr["OvertimeType"] + " " + dr["PayType"]);
             }
             else
             {
@@ -169,9 +172,9 @@ namespace Appform.Appform
                 {
                     lt_text.Text = "请假类型";
                 }
-                lbl_apptext.Text = dr["cnleavetype"].ToString();
+                lbl_apptext.Text = HttpUtility.HtmlEncode(dr["cnleavetype"].ToString());
             }
-            lbl_reason.Text = dr["reason"].ToString();
+            lbl_reason.Text = HttpUtility.HtmlEncode(dr["reason"].ToString());
         }
 
         protected void pass_Click(object sender, EventArgs e)
@@ -204,6 +207,13 @@ namespace Appform.Appform
                 auidtnote = "同意";
             int logid = 0;
             int.TryParse(hf_logid.Value, out logid);
+            // The step must be this approver's own and not yet taken, as the first load found it.
+            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
+                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            {
+                Helper.Result(this, isen ? "You donot have right to approval this form" : "您无权审批本假单");
+                return;
+            }
             if (isovertime)
             {
                 string up_sql = " update appform_log set isprocess=1 where   (id=" + logid + ") or (  appid=" + appid + "   and apptype='overtime' and  toid=" + uid + ") ";
@@ -287,6 +297,13 @@ namespace Appform.Appform
                 auidtnote = "拒绝";
             int logid = 0;
             int.TryParse(hf_logid.Value, out logid);
+            // The step must be this approver's own and not yet taken, as the first load found it.
+            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
+                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            {
+                Helper.Result(this, isen ? "You donot have right to approval this form" : "您无权审批本假单");
+                return;
+            }
             if (isovertime)
             {
                 string up_sql = " update appform_log set isprocess=1 where   (id=" + logid + " ) or (appid=" + appid + "   and apptype='overtime' and  toid=" + uid + ") ";

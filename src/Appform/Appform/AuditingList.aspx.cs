@@ -56,6 +56,9 @@ public partial class AuditingList : System.Web.UI.Page
         string fullurl = AppformHelper.GetFullUrl("appform");
 
         string theids = Helper.FormatIds(Request["theids"]);
+        // Only the forms in this approver's list.
+        DataTable mine = AppformBLLHelper.GetAuditList(uid, "0").Tables[isoverime ? 1 : 0];
+        theids = Helper.FormatIds(string.Join(",", Array.FindAll(theids.Split(','), s => s != "" && mine.Select("id=" + s).Length > 0)));
         string sql = "";
 
 
@@ -126,6 +129,9 @@ public partial class AuditingList : System.Web.UI.Page
         }
         string fullurl = AppformHelper.GetFullUrl( "appform" );
         string theids = Helper.FormatIds( Request["theids"] );
+        // Only the forms in this approver's list.
+        DataTable mine = AppformBLLHelper.GetAuditList(uid, "0").Tables[isoverime ? 1 : 0];
+        theids = Helper.FormatIds(string.Join(",", Array.FindAll(theids.Split(','), s => s != "" && mine.Select("id=" + s).Length > 0)));
         string sql = "";
         if (isoverime)
         {

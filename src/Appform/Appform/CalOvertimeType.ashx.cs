@@ -30,8 +30,8 @@ namespace Appform.Appform
                     return "0";
                 }
             }
-            string sql = " select isworkday from appform_sday where calid=" + calid + " and sdate='" + dt1 + "'";
-            object res = DBHelper.Instance.ExeScalar(sql);
+            string sql = " select isworkday from appform_sday where calid=" + calid + " and sdate=@sdate";
+            object res = DBHelper.Instance.ExeScalar(sql, new System.Data.SqlClient.SqlParameter[] { new System.Data.SqlClient.SqlParameter("@sdate", dt1.Date) });
             if ((res == null) || (res == DBNull.Value))
             {
                 if (dt1.DayOfWeek == DayOfWeek.Saturday || dt1.DayOfWeek == DayOfWeek.Sunday)

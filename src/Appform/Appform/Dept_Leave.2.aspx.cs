@@ -50,7 +50,11 @@ namespace Appform.Appform
                         ddl_dept.Items.FindByText(userdept).Selected = true;
                         ddl_dept.Enabled = false;
                     }
-                    catch { }
+                    catch
+                    {
+                        // Without the user's department in the list, the page would show them every department.
+                        Response.Redirect("../deny.aspx");
+                    }
                 }
                 this.Bind();
             }
@@ -221,7 +225,7 @@ namespace Appform.Appform
                         {
                             HtmlTableCell c = new HtmlTableCell();
                             c.Attributes.Add("class", "tbheader");
-                            c.Controls.Add(new LiteralControl(users.Rows[i - 1]["username"].ToString()));
+                            c.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(users.Rows[i - 1]["username"].ToString())));
                             tr.Cells.Add(c);
                         }
                         else if (j == (cells - 1))

@@ -37,7 +37,8 @@ public partial class Dept_Leave : System.Web.UI.Page
                 }
                 catch
                 {
-
+                    // Without the user's department in the list, the page would show them every department.
+                    Response.Redirect("../deny.aspx");
                 }
 
 
@@ -264,7 +265,7 @@ public partial class Dept_Leave : System.Web.UI.Page
                     {
                         HtmlTableCell tc = new HtmlTableCell();
                         tc.Attributes.Add("class", "tbheader");
-                        tc.Controls.Add(new LiteralControl(users.Rows[i - 1]["username"].ToString()));
+                        tc.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(users.Rows[i - 1]["username"].ToString())));
                         tr.Cells.Add(tc);
                     }
                    else  if (j == cols - 1)

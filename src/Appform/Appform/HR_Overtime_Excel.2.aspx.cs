@@ -180,7 +180,8 @@ namespace Appform.Appform
                     cell.SetCellValue(endDate.Year + "年" + endDate.Month + "月");
                     cell.CellStyle = cellStyles["monbg2"];
 
-                    var frochar = ((char)(70 + d1));
+                    // The second month starts at AA when the first fills F..Z.
+                    var frochar = d1 < 21 ? ((char)(70 + d1)).ToString() : GetKey(d1 + 1);
                     var endtstr = GetKey(d1 + d2);
                     sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + frochar + "$3:$" + endtstr + "$3"));
                 }
@@ -598,7 +599,7 @@ left join
 select staffcode, 平常加班, 周末加班, 节假日加班 
 from
 (
-select staffcode, TotalHour, overtimetype from v_excel_overtime where FromDate>'"+dt1 + @"' and FromDate<'" + dt2 + @"' ";
+select staffcode, TotalHour, overtimetype from v_excel_overtime where FromDate>='"+dt1 + @"' and FromDate<'" + dt2 + @"' ";
       // Unless the checkbox is ticked, only overtime paid as money is counted, and time off in
       // lieu is left out. The title wording follows the same checkbox.
       if (!cb_paytype.Checked)

@@ -176,7 +176,8 @@ namespace Appform.Appform
                             cellHeader = rowHeader.CreateCell(5 + thismon);
                             cellHeader.SetCellValue(dt2.Year.ToString() + "年" + dt2.Month.ToString() + "月");
                             cellHeader.CellStyle = styles["monbg2"];
-                            char aa = ((char)(70 + thismon));
+                            // The second month starts at AA when the first fills F..Z.
+                            string aa = thismon < 21 ? ((char)(70 + thismon)).ToString() : GetKey(thismon + 1);
                             string bb = GetKey(thismon + nextmons);
                             ws.AddMergedRegion(CellRangeAddress.ValueOf("$" + aa.ToString() + "$3:$" + bb.ToString() + "$3"));
                         }
@@ -597,7 +598,7 @@ left join
 select staffcode, 平常加班, 周末加班, 节假日加班 
 from
 (
-select staffcode, TotalHour, overtimetype from v_excel_overtime where FromDate>'" + dt1.ToString() + @"' and FromDate<'" + dt2.ToString() + @"' ";
+select staffcode, TotalHour, overtimetype from v_excel_overtime where FromDate>='" + dt1.ToString() + @"' and FromDate<'" + dt2.ToString() + @"' ";
             // When unchecked, only rows paid out as overtime pay are counted, which leaves out
             // time off in lieu. Both queries apply the same rule, so the totals match the daily
             // cells.

@@ -39,9 +39,9 @@ namespace Appform.Appform
           { 
 
 
-              string sql = " select isworkday from appform_sday where  sdate='" + dt1.ToString() + "'";
+              string sql = " select isworkday from appform_sday where  sdate=@sdate";
 
-              object ocal = DBHelper.Instance.ExeScalar(sql);
+              object ocal = DBHelper.Instance.ExeScalar(sql, new SqlParameter[] { new SqlParameter("@sdate", dt1.Date) });
 
 
               if (ocal == null || ocal == DBNull.Value)

@@ -194,7 +194,8 @@ namespace Appform.Appform
                         cell.SetCellValue(dt2.Year + "年" + dt2.Month + "月");
                         cell.CellStyle = styles["monbg2"];
 
-                        char beginxiayue = (char)(78 + shangyueDays);
+                        // The second month starts at AA when the first fills N..Z.
+                        string beginxiayue = shangyueDays < 13 ? ((char)(78 + shangyueDays)).ToString() : GetKey(shangyueDays + 1);
                         //下月的话最多只能从1开始
                         string endxiayue =  GetKey(shangyueDays +  xiayueDays) ;
 

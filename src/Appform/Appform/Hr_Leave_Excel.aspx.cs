@@ -191,7 +191,8 @@ namespace Appform.Appform
 
                         string strkey2 = GetKey(datediff1 + datediff2);
 
-                        sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + monthDaysKey.ToString() + "$3:$" + strkey2.ToString() + "$3"));
+                        // The second month starts at AA when the first fills N..Z.
+                        sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + (datediff1 < 13 ? monthDaysKey.ToString() : GetKey(datediff1 + 1)) + "$3:$" + strkey2.ToString() + "$3"));
 
                     }
                 }

@@ -33,7 +33,7 @@ namespace Appform.Appform
         {
             if (appStaffcode.ToString() != staffcode.ToString())
             {
-                return "<span class=red>(" + appusername + " 代请)</span>";
+                return "<span class=red>(" + HttpUtility.HtmlEncode(appusername) + " 代请)</span>";
             }
             return "";
         }

@@ -22,9 +22,9 @@ namespace Appform.Appform
             {
                 if (isen)
                 {
-                    return "<span class=red>(" + appusername + " on behalf of)</span>";
+                    return "<span class=red>(" + HttpUtility.HtmlEncode(appusername) + " on behalf of)</span>";
                 }
-                return "<span class=red>(" + appusername + " 代请)</span>";
+                return "<span class=red>(" + HttpUtility.HtmlEncode(appusername) + " 代请)</span>";
             }
             return "";
         }

@@ -22,6 +22,7 @@ namespace Appform.Appform
                 if (dr["auditstatus"].ToString() != "1")
                 {
                     Helper.Result(this, "审批正在进行中或者没有通过，请勿打印");
+                    return;
                 }
 
                     lbl_name3.Text = lbl_name2.Text = lbl_name1.Text = dr["displayname"].ToString();

@@ -31,7 +31,10 @@ namespace Appform.Appform
                     
                     }
                     catch
-                    {}
+                    {
+                        // Without the user's department in the list, the page would show them every department.
+                        Response.Redirect("../deny.aspx");
+                    }
 
                 }
 

@@ -50,7 +50,7 @@ namespace Appform.Appform
             }
                
             string jsStr =
-            "<script language=javascript>window.opener.SetOpValue('" + strU +
+            "<script language=javascript>window.opener.SetOpValue('" + HttpUtility.JavaScriptStringEncode(strU) +
             "');window.close();</script>";
 
             this.Page.RegisterStartupScript("returnvalue", jsStr);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Data.SqlClient;
 using DNTUtils; 
  
 
@@ -153,7 +154,10 @@ namespace Appform.Appform
 
                
 
-                string[] arrids = appids.Split(',');
+                // Only the forms sent to this approver.
+                string[] arrids = Array.FindAll(Helper.FormatIds(appids).Split(','), s => s != "" && DBHelper.Instance.ExeScalar(" select id from appform_log where appid=@id and apptype=@type and toid=@uid",
+                    new SqlParameter[] { new SqlParameter("@id", int.Parse(s)), new SqlParameter("@type", appType.ToString()), new SqlParameter("@uid", uid) }) != null);
+                appids = string.Join(",", arrids);
                
                 foreach(string appid in arrids)
                 {

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace Appform.Appform
 {
@@ -219,6 +220,14 @@ namespace Appform.Appform
                 this._hf_isforce.Value = "";
                 this.GetSpecialWorkflow();
 
+                // Only the applicant, the one who filed the form, or an approver it was sent to takes it on.
+                if (this._hf_uid.Value != curid.ToString() && DBHelper.Instance.ExeScalar(" select id from " + (this.isovertime ? "appform_overtimelists" : "appform_leavelists") + " where id=@id and (appuid=@uid or exists(select id from appform_log where appid=@id and apptype=@type and toid=@uid))",
+                    new SqlParameter[] { new SqlParameter("@id", this.appid), new SqlParameter("@uid", curid), new SqlParameter("@type", apptype.ToString()) }) == null)
+                {
+                    Helper.Result(this, this.isen ? "You donot have right to approval this form" : "您无权审批本假单");
+                    return;
+                }
+
                 //如果是强制流程，1单一，0可选
                 if (this._hf_isforce.Value == "1")
                 {
@@ -309,6 +318,7 @@ namespace Appform.Appform
                         }
 
                         Helper.Result(this, "申请流程完成", "AuditingList.aspx");
+                        return;
                     }  
                 }
                 

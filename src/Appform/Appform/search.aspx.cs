@@ -114,6 +114,11 @@ namespace Appform.Appform
 
         protected void Bind()
         {
+            // Only power users search, postbacks as well.
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser))
+            {
+                return;
+            }
             string keystr = "";
 
             keystr = txt_key.Text.Trim();
@@ -289,6 +294,10 @@ namespace Appform.Appform
 
         protected void ept_Click(object sender, EventArgs e)
         {
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser))
+            {
+                return;
+            }
             string filepath = System.DateTime.Now.ToString("yyyyMMddHHmmss") + "search.xlsx";
 
             DataSet ds1 = DBHelper.Instance.ExeDataSet(ViewState["sql"].ToString());

@@ -33,8 +33,8 @@ namespace Appform.Appform
                 return;
             }
 
-            string sql = " update appform_leavelists set process=2 ,reason=reason+ ' <br>"+(UserHelper.GetUserName ?? "").Replace("'", "''")+ "于" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm") +"进行了销假' where id=" + formId;
-            DBHelper.Instance.ExeNonquery(sql);
+            string sql = " update appform_leavelists set process=2 ,reason=reason+ @note where id=" + formId;
+            DBHelper.Instance.ExeNonquery(sql, new System.Data.SqlClient.SqlParameter[] { new System.Data.SqlClient.SqlParameter("@note", " <br>" + UserHelper.GetUserName + "于" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm") + "进行了销假") });
             Helper.Result(this, "操作成功");
         }
 
