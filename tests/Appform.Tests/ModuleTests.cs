@@ -529,6 +529,17 @@ namespace Appform.Tests
                 Pages.Call(page, "Page_Load");
                 Pages.Call(page, "btn_msg_Click");
                 Assert.Equal(new[] { "请选择人员" }, Pages.Messages(page).ToArray());
+
+                // Another employee neither sees the form nor sends it on.
+                int other = Data.User(dept, "staff");
+                page = Pages.Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, other, false);
+                Pages.Call(page, "Page_Load");
+                Assert.Equal(new[] { "无权查看其他用户的请假单" }, Pages.Messages(page).ToArray());
+                Assert.Equal("", Pages.Field<Label>(page, "lbl_id").Text);
+                page = Pages.Markup<L.AppLeaveView>("/Appleave/AppLeave/leave_view.aspx?id=" + id, other, true);
+                Pages.Field<DropDownList>(page, "ddl_to").Items.Add(new ListItem("经理", mgr.ToString()) { Selected = true });
+                Pages.Call(page, "btn_msg_Click");
+                Assert.Null(Data.Row("select id from appform_log where apptype='leave' and appid=" + id + " and fromid=" + other));
             });
         }
 
@@ -543,16 +554,27 @@ namespace Appform.Tests
                 int hr = Data.User(dept, "hr operator");
                 int id = Apply(emp, 4, DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "8");
 
-                // Only the user the form was sent to may approve it.
+                // Only the user the form was sent to may approve it, or deny it when the buttons are bypassed.
                 L.Auditing page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
                 Pages.Call(page, "Page_Load");
                 Assert.Equal(new[] { "您无权审批本假单" }, Pages.Messages(page).ToArray());
                 Assert.False(Pages.Field<Button>(page, "pass").Enabled);
+                Pages.Call(page, "deny_Click");
+                Assert.Equal("0", Data.Row("select auditstatus from appform_leavelists where id=" + id)[0].ToString());
 
                 LogHelper.InsertLog(id.ToString(), "", "", "提交审批", emp.ToString(), mgr.ToString(), AppType.leave);
+                // Nor may another, here HR, take the addressee's step by posting its log id.
+                page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, hr, false);
+                Pages.Call(page, "Page_Load");
+                Pages.Field<HiddenField>(page, "hf_logid").Value = Data.Rows("select id from appform_log where apptype='leave' and appid=" + id + " and toid=" + mgr);
+                Pages.Call(page, "pass_Click");
+                Assert.Equal("0:0", Data.Rows("select l.auditstatus, g.isprocess from appform_leavelists l, appform_log g where l.id=" + id + " and g.apptype='leave' and g.appid=l.id and g.toid=" + mgr));
+
+                DBHelper.Instance.ExeNonquery("update appform_leavelists set reason='<b>急</b>' where id=" + id);
                 page = Pages.Markup<L.Auditing>("/Appleave/AppLeave/Auditing.aspx?id=" + id, mgr, false);
                 Pages.Call(page, "Page_Load");
                 Assert.Empty(Pages.Messages(page));
+                Assert.Equal("&lt;b&gt;急&lt;/b&gt;", Pages.Field<Label>(page, "lbl_reason").Text);
                 Assert.Equal(Data.Row("select displayname from users_users where uid=" + emp)[0], Pages.Field<Label>(page, "lbl_username").Text);
                 Assert.True(Pages.Field<HtmlTableRow>(page, "tr_apptext").Visible);
                 string[] before = Web.Mails();
@@ -692,21 +714,27 @@ namespace Appform.Tests
                 string t = Tag();
                 string a = Data.Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','甲','A" + t + "','80','n'); select scope_identity()");
                 string b = Data.Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','乙','B" + t + "','40',''); select scope_identity()");
+                string d = Data.Rows("insert into leave_annualleave(deptname,username,staffcode,totalhour,note) values(N'部','丁','D" + t + "','24','x'); select scope_identity()");
                 string[] head = { "deptname", "groupname", "username", "staffcode", "sex", "totalhour", "note" };
                 L.LeaveDataProcess page = Pages.Markup<L.LeaveDataProcess>("/Appleave/AppLeave/LeaveDataProcess.aspx", 1, true,
-                    new Upload().File("fudExcel", "annual.xlsx", Data.Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "")));
+                    new Upload().File("fudExcel", "annual.xlsx", Data.Book(".xlsx", "请假模板", head, "部", "", "甲", "A" + t, "", "96", "n2", "部", "", "乙", "B" + t, "", "40", "", "部", "", "丙", "C" + t, "", "8", "", "部", "", "丁", "D" + t, "", "24", "y")));
                 page.FillDataSource();
                 Pages.Call(page, "btnUpload_Click");
                 GridView grid = Pages.Field<GridView>(page, "gv_leavedata");
                 Assert.Equal("有更新:96:n2", Cells(grid, "A" + t, 0, 7, 9));
                 Assert.Equal("未更改::", Cells(grid, "B" + t, 0, 7, 9));
                 Assert.Equal("新增:8:", Cells(grid, "C" + t, 0, 7, 9));
+                // Only the note changed: the hours go along unchanged.
+                Assert.Equal("有更新:24:y", Cells(grid, "D" + t, 0, 7, 9));
                 Assert.Equal("", Data.Rows("select id from leave_annualleave where staffcode='C" + t + "'"));
 
                 // The changed row takes the sheet's values; the unchanged one is deleted; an edit saves what is typed.
                 grid.SelectedIndex = Row(grid, "A" + t);
                 Pages.Call(page, "gv_leavedata_SelectedIndexChanged");
                 Assert.Equal("96:n2", Data.Rows("select totalhour, note from leave_annualleave where id=" + a));
+                grid.SelectedIndex = Row(grid, "D" + t);
+                Pages.Call(page, "gv_leavedata_SelectedIndexChanged");
+                Assert.Equal("24:y", Data.Rows("select totalhour, note from leave_annualleave where id=" + d));
                 Pages.Call(page, "gv_leavedata_RowDeleting", grid, new GridViewDeleteEventArgs(Row(grid, "B" + t)));
                 Assert.Equal("", Data.Rows("select id from leave_annualleave where id=" + b));
                 int i = Row(grid, "A" + t);

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Net.Mail;
+using System.Data.SqlClient;
 
 namespace Appleave.AppLeave
 {
@@ -113,6 +114,8 @@ namespace Appleave.AppLeave
 
                 if (isprocess == "1")
                 {
+                     this.pass.Enabled = false;
+                     this.deny.Enabled = false;
                      Helper.Result(this, "该假单您已经审批过");
                 }
 
@@ -122,12 +125,12 @@ namespace Appleave.AppLeave
             if (ds.Tables[0].Rows.Count == 0) return;
 
             DataRow dr = ds.Tables[0].Rows[0];
-            lbl_username.Text = dr["displayname"].ToString();
+            lbl_username.Text = HttpUtility.HtmlEncode(dr["displayname"].ToString());
             lbl_fromdate.Text = dr["fromdate"].ToString();
             lbl_todate.Text = dr["todate"].ToString();
             lbl_createdate.Text = dr["createdate"].ToString();
-            lbl_email.Text = dr["email"].ToString();
-            lbl_dept.Text = dr["department"].ToString();
+            lbl_email.Text = HttpUtility.HtmlEncode(dr["email"].ToString());
+            lbl_dept.Text = HttpUtility.HtmlEncode(dr["department"].ToString());
 
             hf_appuid.Value = dr["appuid"].ToString(); //该假单的所有人
 
@@ -142,10 +145,10 @@ namespace Appleave.AppLeave
             else
             {
                 tr_apptext.Visible = true; ;
-                lbl_apptext.Text = dr["apptext"].ToString()+dr["other"].ToString();
+                lbl_apptext.Text = HttpUtility.HtmlEncode(dr["apptext"].ToString()+dr["other"].ToString());
             }
           
-            lbl_reason.Text = dr["reason"].ToString();
+            lbl_reason.Text = HttpUtility.HtmlEncode(dr["reason"].ToString());
 
 
 
@@ -164,6 +167,13 @@ namespace Appleave.AppLeave
 
             int logid;
             int.TryParse(hf_logid.Value, out logid);
+            // The step must be this approver's own and not yet taken, as the first load found it.
+            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
+                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            {
+                Helper.Result(this, "您无权审批本假单");
+                return;
+            }
              
             //同意后应更新该步状态
 
@@ -268,6 +278,13 @@ namespace Appleave.AppLeave
 
             int logid;
             int.TryParse(hf_logid.Value, out logid);
+            // The step must be this approver's own and not yet taken, as the first load found it.
+            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
+                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            {
+                Helper.Result(this, "您无权审批本假单");
+                return;
+            }
 
             //拒绝后流程结束
 

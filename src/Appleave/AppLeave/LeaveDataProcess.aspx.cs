@@ -155,13 +155,16 @@ namespace Appleave.AppLeave
                 DataRow[] rows = this.DataSource.Select("staffcode='" + staffcode + "'");
                 if (rows != null && rows.Length > 0)
                 {
+                    // Either change takes both of the sheet's values, which are applied together.
                     if (rows[0]["totalhour"].ToString() != r["totalhour"].ToString())
                     {
                         rows[0]["newtotalhour"] = r["totalhour"].ToString();
+                        rows[0]["newnote"] = r["note"].ToString();
                         rows[0]["status"] = "有更新";
                     }
                     if (rows[0]["note"].ToString() != r["note"].ToString())
                     {
+                        rows[0]["newtotalhour"] = r["totalhour"].ToString();
                         rows[0]["newnote"] = r["note"].ToString();
                         rows[0]["status"] = "有更新";
                     }

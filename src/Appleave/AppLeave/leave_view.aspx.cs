@@ -32,6 +32,13 @@ namespace Appleave.AppLeave
                     DataSet ds = DBHelper.Instance.ExeDataSet(" select * from appform_leavelists where id=" + appid);
                     if (ds.Tables[0].Rows.Count > 0)
                     {
+                        // Only the applicant, the one who filed the form, or a power user.
+                        if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_leavelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
+                            new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", UserHelper.GetUserId) }) == null)
+                        {
+                            Helper.Result(this, "无权查看其他用户的请假单", "MyLeave.aspx");
+                            return;
+                        }
                         lbl_id.Text = appid.ToString();
                         DataRow row = ds.Tables[0].Rows[0];
 
@@ -86,6 +93,13 @@ namespace Appleave.AppLeave
         #region  EVE
         protected void btn_msg_Click(object sender, EventArgs e)
         {
+            // Only the applicant, the one who filed the form, or a power user.
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_leavelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
+                new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", UserHelper.GetUserId) }) == null)
+            {
+                Helper.Result(this, "无权查看其他用户的请假单", "MyLeave.aspx");
+                return;
+            }
             if (ddl_to.SelectedValue == "")
             {
                 Helper.Result(this, "请选择人员");
