@@ -86,7 +86,7 @@ public  class AppRuleHelper
             //如果含有manager和hr manager 就删除 hr manager
             if (combinerules.Contains(";manager;") && combinerules.Contains(";hr manager;"))
             {
-                combinerules = combinerules.Replace(";hr manager;", "");
+                combinerules = combinerules.Replace(";hr manager;", ";");
             }
             string[] myroles2 = combinerules.Split(';');
 
@@ -138,7 +138,7 @@ public  class AppRuleHelper
             // starts empty.
             sqladd = @"
 declare @dept nvarchar(500) 
-declare @uid nvarchar(500) 
+declare @uid nvarchar(max) 
 set @uid=''; 
 
 select @dept=department from users_users where uid=" + appuid + @"
@@ -152,7 +152,7 @@ select @uid
         }
         else
         {
-            sqladd = " declare @uid nvarchar(50)" + @"
+            sqladd = " declare @uid nvarchar(max)" + @"
 set @uid=''
 select  @uid=CONVERT(nvarchar(50),users_users.uid)+','+@uid  from users_users left join users_usersinroles
 on users_users.uid=users_usersinroles.uid
@@ -248,7 +248,11 @@ select @myrole=@myrole+rolename+';' from users_usersinroles  where uid=" + uid +
 
         // The row's two addresses, followed by addresses of users the log shows this application
         // was sent to.
-        sql = DBHelper.Instance.ExeScalar(sql1)+","+DBHelper.Instance.ExeScalar(sql2);
+        sql = DBHelper.Instance.ExeScalar(sql1) + "";
+        foreach (System.Data.DataRow r in DBHelper.Instance.ExeDataSet(sql2).Tables[0].Rows)
+        {
+            sql += "," + r["email"];
+        }
 
         return sql;
     }

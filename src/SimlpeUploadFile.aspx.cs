@@ -25,7 +25,8 @@ public class SimlpeUploadFile :System.Web.UI.Page
         string name = Path.GetFileName(f.PostedFile.FileName);
         string ext = Path.GetExtension(f.FileName).ToLower();
         string allow_ext = Helper.ReadConfigValue(Helper.ReadConfigXml("~/app_data/allow_ext.xml"), "allow_ext").ToString();
-        if (!allow_ext.Contains(ext))
+        // The extension must be one of the list's, whole: ".jpg.jpeg.png..." split at its dots.
+        if (ext == "" || Array.IndexOf(allow_ext.ToLower().Split('.'), ext.Substring(1)) < 0)
         {
             Helper.Result(Page, "禁止上传" + ext + "类型的文件");
             return;
@@ -46,7 +47,7 @@ public class SimlpeUploadFile :System.Web.UI.Page
             string aid = "a_" + ctimestr;
             string rid = "r_" + ctimestr;
             string cid = Request.QueryString["cid"];
-            func = "parent.AddAttach('" + HttpUtility.JavaScriptStringEncode(cid) + "','" + divid + "','" + HttpUtility.JavaScriptStringEncode(allfilepath) + "','" + HttpUtility.JavaScriptStringEncode(name) + "'); parent.layer.closeAll();";
+            func = "parent.AddAttach('" + HttpUtility.JavaScriptStringEncode(cid) + "','" + divid + "','" + HttpUtility.JavaScriptStringEncode(allfilepath) + "','" + HttpUtility.JavaScriptStringEncode(attachname == "" ? name : attachname) + "'); parent.layer.closeAll();";
             this.Page.RegisterStartupScript("uploads", "<script>" + func + "</script>");
 
         }

@@ -131,32 +131,33 @@ public class AppformHelper{
         TimeSpan ts = d.Subtract(date);
 
         double c = ts.TotalMinutes;
-        // 8640 minutes is six days; beyond that the plain date is shown instead of a label.
-        if (ts.TotalMinutes > 8640)
+        // 8640 minutes is six days; from then on the plain date is shown instead of a label. Each day
+        // starts at its midnight, so a date without a time gets its own day's label.
+        if (ts.TotalMinutes >= 8640)
         {
             return d.ToString("yyyy-MM-dd");
         }
-        if (ts.TotalMinutes > 7500)
+        if (ts.TotalMinutes >= 7200)
         {
             return "五天后";
         }
-        else if (ts.TotalMinutes > 5760)
+        else if (ts.TotalMinutes >= 5760)
         {
             return "四天后";
         }
-        else if (ts.TotalMinutes > 4320)
+        else if (ts.TotalMinutes >= 4320)
         {
             return "三天后";
         }
-        else if (ts.TotalMinutes > 2880)
+        else if (ts.TotalMinutes >= 2880)
         {
             return "<font color=blue>后天</font>";
         }
-        else if (c>1440)
+        else if (c>=1440)
         {
             return "<font color=orange>明天</font>";
         }
-        else if (1440>c && c>0)
+        else if (1440>c && c>=0)
         {
             return "<font color=red>今天</font>";
         }
@@ -241,7 +242,7 @@ public class AppformHelper{
     /// <returns></returns>
     public static string GetHRName(int uid)
     {
-        object o = DBHelper.Instance.ExeScalar(" select displayname+'('+username+')' as names from v_members where uid=" + UserHelper.GetUserId);
+        object o = DBHelper.Instance.ExeScalar(" select displayname+'('+username+')' as names from v_members where uid=" + uid);
         // No matching member, or a null name, yields an empty string.
         if (o == null || o == System.DBNull.Value)
         {

@@ -604,9 +604,21 @@ namespace Appform.Tests
                 Assert.Equal("%PDF-1", File.ReadAllText(page.Server.MapPath(m.Groups[1].Value)));
                 File.Delete(page.Server.MapPath(m.Groups[1].Value));
 
+                // The name typed for it is the one handed on.
+                page = Pages.Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true, new Upload().File("f", "a.txt", Encoding.UTF8.GetBytes("x")));
+                Pages.Field<TextBox>(page, "TextBox1").Text = "请假证明";
+                Pages.Call(page, "Button1_Click");
+                m = System.Text.RegularExpressions.Regex.Match(Pages.Scripts(page), @"'(/Appform/upload/\d{6}/\w+\.txt)','请假证明'\)");
+                Assert.True(m.Success, Pages.Scripts(page));
+                File.Delete(page.Server.MapPath(m.Groups[1].Value));
+
                 page = Pages.Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true, new Upload().File("f", "run.exe", new byte[] { 77, 90 }));
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal("禁止上传.exe类型的文件", Pages.Messages(page)[0]);
+                Assert.DoesNotContain("AddAttach", Pages.Scripts(page));
+                // Nor a file without an extension.
+                page = Pages.Markup<SimlpeUploadFile>("/SimlpeUploadFile.aspx?cid=c1", 0, true, new Upload().File("f", "run", new byte[] { 77, 90 }));
+                Pages.Call(page, "Button1_Click");
                 Assert.DoesNotContain("AddAttach", Pages.Scripts(page));
             });
         }

@@ -689,6 +689,13 @@ namespace Appform.Tests
                 Assert.Equal(hrm + ",", AppRuleHelper.GetMyNextStepUser(emp, mgr, rule, AppRuleHelper.GetMyRole(mgr)));
                 // The last role of the rule has no one after it.
                 Assert.Equal("", AppRuleHelper.GetMyNextStepUser(emp, hrm, rule, AppRuleHelper.GetMyRole(hrm)));
+                // A manager who is also hr manager and the role after it keeps both manager and that role.
+                int both = Data.User(dept, "manager", "hr manager", "general manager");
+                Assert.Equal(hrm + ",", AppRuleHelper.GetMyNextStepUser(emp, both, rule, AppRuleHelper.GetMyRole(both)));
+                // Every holder of a company-wide role, however many.
+                List<string> many = new List<string>();
+                for (int i = 0; i < 15; i++) many.Insert(0, Data.User(Dept(), rule.Split('-')[2]) + ",");
+                Assert.Equal(string.Join("", many.ToArray()) + hrm + ",", AppRuleHelper.GetMyNextStepUser(emp, mgr, rule, AppRuleHelper.GetMyRole(mgr)));
                 Assert.True(AppRuleHelper.IsInAnyRoles("Manager;hr operator", AppRuleHelper.GetMyRole(mgr)));
                 Assert.False(AppRuleHelper.IsInAnyRoles("hr manager", AppRuleHelper.GetMyRole(mgr)));
             });
