@@ -133,7 +133,12 @@ namespace Appform.Tests
                 // Only a POST stores; a total that is no whole number of minutes stores nothing.
                 Assert.Equal("0", b.Get("/Appform/M/ajax/leave_new_post.ashx").Html);
                 Assert.Equal("0", PostTo(b, "/Appform/M/ajax/leave_new_post.ashx", LeavePost(uid, 2, Today("08:00"), Today("17:00"), "1.33")));
+                Assert.Equal("0", PostTo(b, "/Appform/M/ajax/leave_new_post.ashx", LeavePost(uid, 2, Today("08:00"), Today("17:00"), "x")));
                 Assert.Equal(2, Convert.ToInt32(DBHelper.Instance.ExeScalar("select count(*) from appform_leavelists where appuid=" + uid)));
+                // Nor is a form stored under another employee's name.
+                int other = Employee(0);
+                Assert.Equal("0", PostTo(b, "/Appform/M/ajax/leave_new_post.ashx", LeavePost(other, 2, Today("08:00"), Today("17:00"), "8")));
+                Assert.Null(Data.Row("select id from appform_leavelists where staffcode='" + Data.Row("select staffcode from users_users where uid=" + other)[0] + "'"));
             });
         }
 
@@ -169,6 +174,8 @@ namespace Appform.Tests
                 Http b = SignIn(uid).Get("/Appform/M/Leave_New.aspx");
                 b.Post(C + "btn_submit", C + "ddl_type", "1", "dt1", Today("08:00"), "dt2", Today("17:00"), "total", "9", C + "txt_reason", "");
                 Assert.Contains("年休假不足，您还有1天年休假", b.Html);
+                b.Get("/Appform/M/Leave_New.aspx").Post(C + "btn_submit", C + "ddl_type", "2", "dt1", Today("08:00"), "dt2", Today("17:00"), "total", "x", C + "txt_reason", "");
+                Assert.Contains("请假小时数必须是0.5倍小数或者整数", b.Html);
                 Assert.Null(Data.Row("select id from appform_leavelists where appuid=" + uid));
 
                 // The form as a phone sends it with files: the 9th listed type (marriage), one allowed file and one not.
@@ -184,7 +191,7 @@ namespace Appform.Tests
                 {
                     body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fields[i] + "\"\r\n\r\n" + fields[i + 1] + "\r\n");
                 }
-                string[] files = { "结婚证.jpg", "run.exe" };
+                string[] files = { "结婚证&1.jpg", "run.exe", "run" };
                 for (int i = 0; i < files.Length; i++)
                 {
                     body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"attach" + (i + 1) + "\"; filename=\"" + files[i] + "\"\r\nContent-Type: application/octet-stream\r\n\r\nimage\r\n");
@@ -209,7 +216,7 @@ namespace Appform.Tests
                 int id = NextStepId(html, "appform_nextstep.aspx?id=");
                 DataRow row = Data.Row("select * from appform_leavelists where id=" + id);
                 Assert.Equal(new object[] { 1, "9", "婚假", 480, uid }, new object[] { row["app_marriageleave"], row["apptext"], row["cnleavetype"], row["totalhour"], row["appuid"] });
-                Match link = Regex.Match(row["attach"].ToString(), "^ <a href=\"\\.\\./uploads/(\\d{4}-\\d{2}/[0-9a-f-]{36}\\.jpg)\">结婚证.jpg</a>$");
+                Match link = Regex.Match(row["attach"].ToString(), "^ <a href=\"\\.\\./uploads/(\\d{4}-\\d{2}/[0-9a-f-]{36}\\.jpg)\">结婚证&amp;1.jpg</a>$");
                 Assert.True(link.Success, row["attach"].ToString());
                 string saved = Path.Combine(Web.Root, "src", "Appform", "uploads", link.Groups[1].Value);
                 Assert.Equal("image", File.ReadAllText(saved));

@@ -22,8 +22,11 @@ namespace Appform.M
             string dt1 = Request["dt1"];
             string dt2 = Request["dt2"];
             string totalhour11 = Request["total"];
-            DateTime dd1 = DateTime.Parse(dt1);
-            float totalhour22 = float.Parse(totalhour11);
+            // What does not parse is refused by DoLeave with its message.
+            DateTime dd1;
+            DateTime.TryParse(dt1, out dd1);
+            float totalhour22;
+            float.TryParse(totalhour11, out totalhour22);
             string remain = lt_remain.Text;
 
             if (ddl_type.SelectedIndex == 0)
@@ -69,11 +72,12 @@ namespace Appform.M
 
                     string ext = Path.GetExtension(file.FileName).ToLower();
                     string newname = Guid.NewGuid().ToString() + ext;
-                    if (allow_ext.Contains(ext))
+                    // The extension must be one of the list's, whole.
+                    if (ext != "" && Array.IndexOf(allow_ext.ToLower().Split('.'), ext.Substring(1)) >= 0)
                     {
                         file.SaveAs(Server.MapPath(datapath + newname));
 
-                        sb.Append(" <a href=\"" + datapath + newname + "\">" + name + "</a>");
+                        sb.Append(" <a href=\"" + datapath + newname + "\">" + HttpUtility.HtmlEncode(name) + "</a>");
                     }
 
 

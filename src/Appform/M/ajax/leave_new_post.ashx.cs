@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Data.SqlClient;
 
 namespace Appform.m.ajax
 {
@@ -17,10 +18,21 @@ namespace Appform.m.ajax
                 string dt2 = Request["dt2"]; ;
                 string total = Request["total"]; ;
 
-                DateTime dt_1 = DateTime.Parse(dt1);
-                float fl_total = float.Parse(total);
+                // What does not parse is refused by DoLeave.
+                DateTime dt_1;
+                DateTime.TryParse(dt1, out dt_1);
+                float fl_total;
+                float.TryParse(total, out fl_total);
 
                 string attach = Request["attach"] ?? "";
+
+                // The form is the signed-in user's own: the identity posted must be theirs.
+                if (Request["appuid"] != UserHelper.GetUserId.ToString() || DBHelper.Instance.ExeScalar(" select uid from users_users where uid=@uid and username=@username and staffcode=@staffcode",
+                    new SqlParameter[] { new SqlParameter("@uid", UserHelper.GetUserId), new SqlParameter("@username", Request["appusername"] ?? ""), new SqlParameter("@staffcode", Request["appstaffcode"] ?? "") }) == null)
+                {
+                    Response.Write(0);
+                    return;
+                }
 
                 int lid = DoLeave(Request["appuid"],
                     Request["appusername"],
