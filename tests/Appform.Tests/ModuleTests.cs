@@ -50,6 +50,36 @@ namespace Appform.Tests
                 page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
                 Pages.Call(page, "Button1_Click");
                 Assert.Equal("李四四:别部" + t + ":" + Helper.Encrypt("secret" + t), Data.Rows("select displayname, department, password from users_users where username='b" + t + "'"));
+
+                // The default password is the setting's.
+                sheet = new Upload().File("FileUpload1", "users.xlsx", Data.Book(".xlsx", "Sheet1",
+                    new[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" },
+                    "c" + t, "", "王五", "C" + t, "", "", "", "", "导入部" + t, "", "", "", ""));
+                page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true, sheet);
+                Web.Setting("default_password", "Qz" + t);
+                try
+                {
+                    Pages.Call(page, "Button1_Click");
+                }
+                finally
+                {
+                    Web.Setting("default_password", "123456");
+                }
+                Assert.Equal(new[] { "操作成功，如果新用户未设置密码，系统将统一重置为Qz" + t }, Pages.Messages(page).ToArray());
+                Assert.Equal(Helper.Encrypt("Qz" + t), Data.Rows("select password from users_users where username='c" + t + "'"));
+
+                // Neither a page nor a sheet without all the columns is taken, and with the delete box ticked no user goes.
+                page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true,
+                    new Upload().File("FileUpload1", "users.aspx", System.Text.Encoding.UTF8.GetBytes("<%@ Page %>")));
+                Pages.Call(page, "Button1_Click");
+                Assert.Equal(new[] { "上传文件扩展必须是(xls/xlsx)文件！" }, Pages.Messages(page).ToArray());
+                Assert.Empty(Directory.GetFiles(Path.Combine(Web.Root, "src", "temp"), "*.aspx"));
+                page = Pages.Markup<Dotnet.Admin.UserImportData>("/Dotnet/Admin/UserImportData.aspx?types=users", 1, true,
+                    new Upload().File("FileUpload1", "users.xlsx", Data.Book(".xlsx", "Sheet1", new[] { "用户名", "密码" }, "d" + t, "")));
+                Pages.Field<CheckBox>(page, "cb_del").Checked = true;
+                Pages.Call(page, "Button1_Click");
+                Assert.Equal(new[] { "没有找到‘显示名’列" }, Pages.Messages(page).ToArray());
+                Assert.Equal("c" + t, Data.Rows("select username from users_users where username='c" + t + "'"));
             });
         }
 

@@ -59,9 +59,26 @@ namespace Dotnet.Admin
             string tempfile = "";
             if (FileUpload1.HasFile==true)
             {
-                
-                tempfile = "../temp/" + System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(this.FileUpload1.PostedFile.FileName);
+                // Only a workbook is kept and read.
+                string ext = System.IO.Path.GetExtension(this.FileUpload1.PostedFile.FileName).ToLower();
+                if (ext != ".xls" && ext != ".xlsx")
+                {
+                    Helper.Result(this, "上传文件扩展必须是(xls/xlsx)文件！");
+                    return;
+                }
+                tempfile = "../temp/" + System.Guid.NewGuid().ToString() + ext;
                 this.FileUpload1.SaveAs(Server.MapPath(tempfile));
+
+                // The workbook is read, with every column the rows take, before any user is deleted.
+                DataTable dtData = ExcelHelper.ExcelToTable(tempfile ); 
+                foreach (string column in new string[] { "用户名", "密码", "显示名", "员工号", "电话", "传真", "邮件", "职务", "部门", "私人手机", "性别", "公司组织", "自我简介" })
+                {
+                    if (!dtData.Columns.Contains(column))
+                    {
+                        Helper.Result(this, "没有找到‘" + column + "’列");
+                        return;
+                    }
+                }
 
                 if (cb_del.Checked == true)
                 {
@@ -74,11 +91,11 @@ namespace Dotnet.Admin
 
                         if(not exists(select * from users_users where username=@username))
                             begin 
-                              insert into users_users(username,Password)values(@username,'CE-0B-FD-15-05-9B-68-D6-76-88-88-4D-7A-3D-3E-8C')
+                              insert into users_users(username,Password)values(@username,@password)
                             end
                         else
                             begin
-                              update users_users set Password='CE-0B-FD-15-05-9B-68-D6-76-88-88-4D-7A-3D-3E-8C' where username=@username
+                              update users_users set Password=@password where username=@username
                             end
 
 
@@ -90,12 +107,10 @@ namespace Dotnet.Admin
                         end
                     ";
 
-                    DBHelper.Instance.ExeNonquery(strsql);
+                    DBHelper.Instance.ExeNonquery(strsql, new SqlParameter[] { new SqlParameter("@password", Helper.Encrypt(Helper.GetWebconfig("default_password"))) });
 
                 }
                
-                
-                 DataTable dtData = ExcelHelper.ExcelToTable(tempfile ); 
 
              
                 System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(Helper.GetCon());
@@ -169,16 +184,16 @@ namespace Dotnet.Admin
 
                 conn.Close();
 
-                strsql = " update users_users set password='CE-0B-FD-15-05-9B-68-D6-76-88-88-4D-7A-3D-3E-8C' where password is null ";
-                DBHelper.Instance.ExeNonquery(strsql);
+                strsql = " update users_users set password=@password where password is null ";
+                DBHelper.Instance.ExeNonquery(strsql, new SqlParameter[] { new SqlParameter("@password", Helper.Encrypt(Helper.GetWebconfig("default_password"))) });
 
                 if (cb_del.Checked == true)
                 {
-                    Helper.Result(this, "导入清空了管理员管理员账户，系统将自动建立admin并重置其密码为123456");
+                    Helper.Result(this, "导入清空了管理员管理员账户，系统将自动建立admin并重置其密码为" + Helper.GetWebconfig("default_password"));
                 }
                 else
                 {
-                    Helper.Result(this, "操作成功，如果新用户未设置密码，系统将统一重置为123456");
+                    Helper.Result(this, "操作成功，如果新用户未设置密码，系统将统一重置为" + Helper.GetWebconfig("default_password"));
                 }
             } 
         }
