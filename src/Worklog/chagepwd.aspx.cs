@@ -21,9 +21,12 @@ namespace Worklog
             string uid = Request.QueryString["uid"];
             string code = Request.QueryString["code"];
             string pwd = this.pwd.Text;
-            if (Session["c"] != null)
+            // The tries are counted for the user asked for, for a day as long as a code lasts; a new session does not
+            // start them again.
+            string key = "chagepwd_" + uid;
+            if (Cache[key] != null)
             {
-                int c = int.Parse(Session["c"].ToString());
+                int c = int.Parse(Cache[key].ToString());
                 if (c > 5)
                 {
                     Helper.Result(this, "你多次修改失败，系统暂停修改密码");
@@ -32,12 +35,12 @@ namespace Worklog
                 else
                 {
                     c++;
-                    Session["c"] = c;
+                    Cache.Insert(key, c, null, DateTime.Now.AddDays(1), System.Web.Caching.Cache.NoSlidingExpiration);
                 }
             }
             else
             {
-                Session["c"] = 0;
+                Cache.Insert(key, 0, null, DateTime.Now.AddDays(1), System.Web.Caching.Cache.NoSlidingExpiration);
             }
             if (UsersHelper.GetPwd(int.Parse(uid), code, pwd))
             {

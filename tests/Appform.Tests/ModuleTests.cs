@@ -444,7 +444,7 @@ namespace Appform.Tests
             Assert.Contains("修改失败", b.Html);
             Assert.Equal(Helper.Encrypt("123456"), Data.Rows("select password from users_users where uid=" + u));
 
-            // A code is spent once used; the session's tries are counted and stop after six.
+            // A code is spent once used; the user's tries are counted and stop after six, a new session's too.
             Http c = new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z1");
             Assert.Contains("修改成功", c.Html);
             c.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=1234").Post("btn_submit", "pwd", "z2");
@@ -455,6 +455,9 @@ namespace Appform.Tests
                 b.Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=9999").Post("btn_submit", "pwd", "w");
             }
             Assert.Contains("你多次修改失败，系统暂停修改密码", b.Html);
+            Run("insert into users_getpwd(uid,display) values(" + u + ",5678)");
+            Assert.Contains("你多次修改失败，系统暂停修改密码", new Http().Get("/Worklog/chagepwd.aspx?uid=" + u + "&code=5678").Post("btn_submit", "pwd", "v").Html);
+            Assert.Equal(Helper.Encrypt("z1"), Data.Rows("select password from users_users where uid=" + u));
         }
 
         // ---------------------------------------------------------------- Appleave: the older leave pages
