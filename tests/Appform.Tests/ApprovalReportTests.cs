@@ -298,7 +298,7 @@ namespace Appform.Tests
                 Assert.Equal("&lt;i&gt;主管&lt;/i&gt;", Text((row == cal.Rows[1] ? cal.Rows[2] : cal.Rows[1]).Cells[0]));
 
                 // A department the list does not hold: the page is denied rather than showing every department.
-                DBHelper.Instance.ExeNonquery("update users_users set department='无此部门' where uid=" + emp);
+                DBHelper.Instance.ExeNonquery("update users_users set department='无" + Dept() + "' where uid=" + emp);
                 page = Pages.Open<P.Dept_Leave>("/Appform/Appform/Dept_Leave.aspx", emp);
                 Pages.Field<RadioButtonList>(page, "rbl_types").Items.Add(new ListItem("请假", "leave") { Selected = true });
                 Pages.Call(page, "Page_Load");
@@ -326,6 +326,11 @@ namespace Appform.Tests
                 Assert.Equal(new[] { Name(emp), "10.00", "5.00", "1.50" }, cells.GetRange(0, 4).ToArray());
                 Assert.Equal("8.50", cells[cells.Count - 2]);
                 Assert.Null(Row(b.Html, "管理员"));
+
+                // A department the list does not hold: denied rather than shown every department.
+                DBHelper.Instance.ExeNonquery("update users_users set department='无" + Dept() + "' where uid=" + emp);
+                b.Get("/Appform/Appform/Dept_Stat.aspx");
+                Assert.Equal("302 /Appform/deny.aspx", b.Status + " " + b.Location);
             });
         }
 
@@ -364,6 +369,11 @@ namespace Appform.Tests
                 html = Render(dpc);
                 Assert.Contains("#3C56F5", html);
                 Assert.DoesNotContain("#F520C5", html);
+
+                // A day from which the department has nothing: the events found before are gone.
+                Pages.Field<TextBox>(page, "txt_day").Text = "2099-01-01";
+                Pages.Call(page, "txt_search_Click");
+                Assert.DoesNotContain(user, Render(dpc));
             });
         }
 
@@ -532,6 +542,11 @@ namespace Appform.Tests
                 Pages.Call(ot, "cb_removetx_CheckedChanged");
                 t = ((DataSet)Pages.Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
                 Assert.Equal(2.5, Convert.ToDouble(t.Rows[0]["平常加班"]));
+                // An empty end sets no end.
+                Pages.Field<TextBox>(ot, "txt_end").Text = "";
+                Pages.Call(ot, "btn_search_Click");
+                t = ((DataSet)Pages.Field<GridView>(ot, "gv_leave_type").DataSource).Tables[0];
+                Assert.Equal(2.5, Convert.ToDouble(t.Rows[0]["平常加班"]));
             });
         }
 
@@ -592,7 +607,7 @@ namespace Appform.Tests
                 }
 
                 // A department the list does not hold: denied rather than shown every department.
-                DBHelper.Instance.ExeNonquery("update users_users set department='无此部门' where uid=" + emp);
+                DBHelper.Instance.ExeNonquery("update users_users set department='无" + Dept() + "' where uid=" + emp);
                 b.Get("/Appform/Appform/Overtime_Stat.aspx");
                 Assert.Equal("302 /Appform/deny.aspx", b.Status + " " + b.Location);
             });

@@ -46,7 +46,9 @@ public partial class Report_table_overtime : System.Web.UI.Page
         
 
             string from = txt_start.Text.Replace("'", "''");
-            string to = DateTime.Parse(txt_end.Text).AddDays(1).ToString();
+            // An empty end, or one that is no date, sets no end.
+            DateTime end;
+            string to = DateTime.TryParse(txt_end.Text, out end) ? end.AddDays(1).ToString() : "";
             if (from != "")
             {
                 where = where + " and FromDate>='" + from + "' ";

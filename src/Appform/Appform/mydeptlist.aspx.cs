@@ -61,6 +61,11 @@ namespace Appform.Appform
                 dpc.DataValueField = "id";
                 dpc.DataBind();
             }
+            else
+            {
+                // Nothing found: no calendar, rather than the one of the search before.
+                dpc.Visible = false;
+            }
 
         }
      
