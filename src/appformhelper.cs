@@ -254,6 +254,24 @@ public class AppformHelper{
         }
     }
 
+    /// <summary>
+    /// Whether the form (a row of appform_leavelists or appform_overtimelists) is the user's own: theirs, or filed by them.
+    /// </summary>
+    public static bool IsOwnForm(string table, int id, int uid)
+    {
+        return DBHelper.Instance.ExeScalar(" select id from " + table + " where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
+            new SqlParameter[] { new SqlParameter("@id", id), new SqlParameter("@uid", uid) }) != null;
+    }
+
+    /// <summary>
+    /// Whether the log row is the approver's own step of the form, not yet taken.
+    /// </summary>
+    public static bool IsOpenStep(int logid, int appid, int uid)
+    {
+        return DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
+            new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", appid), new SqlParameter("@uid", uid) }) != null;
+    }
+
     public static string GetAnnualHour(string username, string staffcode)
     {
         // The year comes from the server clock.

@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.IO;
-using System.Data.SqlClient;
 
 namespace Appform.Appform
 {
@@ -208,8 +207,7 @@ namespace Appform.Appform
             int logid = 0;
             int.TryParse(hf_logid.Value, out logid);
             // The step must be this approver's own and not yet taken, as the first load found it.
-            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
-                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            if (!AppformHelper.IsOpenStep(logid, int.Parse(appid), uid))
             {
                 Helper.Result(this, isen ? "You donot have right to approval this form" : "您无权审批本假单");
                 return;
@@ -298,8 +296,7 @@ namespace Appform.Appform
             int logid = 0;
             int.TryParse(hf_logid.Value, out logid);
             // The step must be this approver's own and not yet taken, as the first load found it.
-            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
-                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            if (!AppformHelper.IsOpenStep(logid, int.Parse(appid), uid))
             {
                 Helper.Result(this, isen ? "You donot have right to approval this form" : "您无权审批本假单");
                 return;

@@ -2,7 +2,6 @@ using Appform;
 using DNHelper;
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -127,8 +126,7 @@ namespace Appform.Appform
         protected void btn_msg_Click(object sender, EventArgs e)
         {
             // As on the first load: only the applicant, the one who filed the form, or a power user.
-            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_leavelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
-                new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", uid) }) == null)
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && !AppformHelper.IsOwnForm("appform_leavelists", appid, uid))
             {
                 Helper.Result(this, "无权查看其他用户的请假单", "default.aspx");
                 return;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -107,8 +106,7 @@ namespace Appform.Appform
         protected void btn_msg_Click(object sender, EventArgs e)
         {
             // As on the first load: only the applicant, the one who filed the form, or a power user.
-            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_overtimelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
-                new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", this.uid) }) == null)
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && !AppformHelper.IsOwnForm("appform_overtimelists", appid, this.uid))
             {
                 Helper.Result(this, "无权查看其他用户的请假单", "default.aspx");
                 return;

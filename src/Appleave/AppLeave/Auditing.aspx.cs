@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Net.Mail;
-using System.Data.SqlClient;
 
 namespace Appleave.AppLeave
 {
@@ -168,8 +167,7 @@ namespace Appleave.AppLeave
             int logid;
             int.TryParse(hf_logid.Value, out logid);
             // The step must be this approver's own and not yet taken, as the first load found it.
-            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
-                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            if (!AppformHelper.IsOpenStep(logid, int.Parse(appid), uid))
             {
                 Helper.Result(this, "您无权审批本假单");
                 return;
@@ -279,8 +277,7 @@ namespace Appleave.AppLeave
             int logid;
             int.TryParse(hf_logid.Value, out logid);
             // The step must be this approver's own and not yet taken, as the first load found it.
-            if (DBHelper.Instance.ExeScalar(" select id from appform_log where isprocess=0 and id=@id and appid=@appid and toid=@uid",
-                new SqlParameter[] { new SqlParameter("@id", logid), new SqlParameter("@appid", int.Parse(appid)), new SqlParameter("@uid", uid) }) == null)
+            if (!AppformHelper.IsOpenStep(logid, int.Parse(appid), uid))
             {
                 Helper.Result(this, "您无权审批本假单");
                 return;

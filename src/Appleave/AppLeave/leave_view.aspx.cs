@@ -33,8 +33,7 @@ namespace Appleave.AppLeave
                     if (ds.Tables[0].Rows.Count > 0)
                     {
                         // Only the applicant, the one who filed the form, or a power user.
-                        if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_leavelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
-                            new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", UserHelper.GetUserId) }) == null)
+                        if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && !AppformHelper.IsOwnForm("appform_leavelists", appid, UserHelper.GetUserId))
                         {
                             Helper.Result(this, "无权查看其他用户的请假单", "MyLeave.aspx");
                             return;
@@ -94,8 +93,7 @@ namespace Appleave.AppLeave
         protected void btn_msg_Click(object sender, EventArgs e)
         {
             // Only the applicant, the one who filed the form, or a power user.
-            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && DBHelper.Instance.ExeScalar(" select id from appform_leavelists where id=@id and (staffcode=(select staffcode from users_users where uid=@uid) or appstaffcode=(select staffcode from users_users where uid=@uid))",
-                new SqlParameter[] { new SqlParameter("@id", appid), new SqlParameter("@uid", UserHelper.GetUserId) }) == null)
+            if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser) && !AppformHelper.IsOwnForm("appform_leavelists", appid, UserHelper.GetUserId))
             {
                 Helper.Result(this, "无权查看其他用户的请假单", "MyLeave.aspx");
                 return;
