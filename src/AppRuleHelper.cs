@@ -63,12 +63,10 @@ public  class AppRuleHelper
     /// <returns></returns>
     public static string GetMyNextStepUser(int appuid,int myid,string rule,string myroles)
     {
-        int id = appuid;
-        string ids = "";
         string findman = "";
         // The applicant, or myid 0, always goes to the second rule entry, e.g. "staff-manager-hr
         // manager" gives manager. A one-entry rule gives no one.
-        if (id == myid|| myid==0)
+        if (appuid == myid|| myid==0)
         {
             //1：从当前用户开始后面的轮到的人
             string[] rs = rule.Split('-');
@@ -93,7 +91,7 @@ public  class AppRuleHelper
             string[] rs = rule.Split('-');
             int menucount = rs.Length;
             //开始遍历
-            bool comlete = false;
+            bool complete = false;
             // The first rule entry, in rule order, that the user holds decides the step. A match
             // on the last entry leaves no next role.
             for (int i = 0; i < menucount; i++)
@@ -108,13 +106,13 @@ public  class AppRuleHelper
                             if (i + 1 < menucount)
                             {
                                 findman = rs[i + 1];
-                                comlete = true;
+                                complete = true;
                             }
                             break;
                         }
                     }
                 }
-                if (comlete)
+                if (complete)
                 {
                     break;
                 }
@@ -168,8 +166,7 @@ select @uid
             o = "";
         }
 
-        ids = o.ToString();
-        return ids;
+        return o.ToString();
     }
     /// <summary>
     /// 活的自己的角色用;间隔
@@ -228,7 +225,7 @@ select @myrole=@myrole+rolename+';' from users_usersinroles  where uid=" + uid +
     /// <returns></returns>
     public static string GetDenyNoticeEmail(int appid, bool isovertime)
     {
-        string sql = "";
+        string emails = "";
 
         string sql1 = "";
         string sql2 = "";
@@ -248,13 +245,13 @@ select @myrole=@myrole+rolename+';' from users_usersinroles  where uid=" + uid +
 
         // The row's two addresses, followed by addresses of users the log shows this application
         // was sent to.
-        sql = DBHelper.Instance.ExeScalar(sql1) + "";
+        emails = DBHelper.Instance.ExeScalar(sql1) + "";
         foreach (System.Data.DataRow r in DBHelper.Instance.ExeDataSet(sql2).Tables[0].Rows)
         {
-            sql += "," + r["email"];
+            emails += "," + r["email"];
         }
 
-        return sql;
+        return emails;
     }
 
     /// <summary>
@@ -310,13 +307,13 @@ select @myrole=@myrole+rolename+';' from users_usersinroles  where uid=" + uid +
             {
                 url = AppformHelper.GetFullUrl("Appform/Leave_Detail.aspx?id=" + appid);
             }
-            string subjcet = "审批结果通知：表单ID为" + appid + "的申请已经被拒绝。";
+            string subject = "审批结果通知：表单ID为" + appid + "的申请已经被拒绝。";
 
             // The name, the approver and the note are HTML-encoded because the body is HTML.
             string body = "审批结果通知 <br>" + HttpUtility.HtmlEncode(displayname) + "申请的假单(ID为" + appid +
                 ")已经被" + HttpUtility.HtmlEncode(myname) + "<font color=red>拒绝</font>。原因为:" + HttpUtility.HtmlEncode(note) +
                 " 您可以单击<a href=" + url + ">" + url + "</a>查看";
-            Helper.Sendmail(emailnoticelist, subjcet, body);
+            Helper.Sendmail(emailnoticelist, subject, body);
         }
     }
 

@@ -21,14 +21,14 @@ public class AppformBLLHelper
 
         // Pending leave (auditstatus 0) is deducted as well, so requests still awaiting approval
         // already lower the balance.
-        string sql_jiuzaweek_1 = " select SUM(TotalHour)/480.0  from appform_leavelists where process in (1,3,5)  and  (auditstatus=1 or  auditstatus=0) and  app_workingoffleave=1 and staffcode='" + safeStaffCode + "'";
+        string sql_leave_dayoff = " select SUM(TotalHour)/480.0  from appform_leavelists where process in (1,3,5)  and  (auditstatus=1 or  auditstatus=0) and  app_workingoffleave=1 and staffcode='" + safeStaffCode + "'";
 
         // The two statements run as one batch and come back as two tables, read in that order
         // below.
-        DataSet ds = DBHelper.Instance.ExeDataSet(sql_workdayoff + sql_jiuzaweek_1);
+        DataSet ds = DBHelper.Instance.ExeDataSet(sql_workdayoff + sql_leave_dayoff);
 
         float work_day_off = 0;
-        float jiuzaweek_1 = 0;
+        float leave_dayoff = 0;
         // SUM over no rows gives NULL, whose ToString is empty and fails float.Parse; the catch
         // turns that into 0, and also hides any other failure.
         try
@@ -42,14 +42,14 @@ public class AppformBLLHelper
 
         try
         {
-            jiuzaweek_1 = float.Parse(ds.Tables[1].Rows[0][0].ToString());
+            leave_dayoff = float.Parse(ds.Tables[1].Rows[0][0].ToString());
         }
         catch
         {
-            jiuzaweek_1 = 0;
+            leave_dayoff = 0;
         }
         // Negative when leave against time off in lieu exceeds the approved overtime.
-        return work_day_off - jiuzaweek_1;
+        return work_day_off - leave_dayoff;
     }
     /// <summary>
     /// 将请假类型绑定到DropDownList 或者其它list控制上
@@ -62,7 +62,6 @@ public class AppformBLLHelper
         string attachs = "var attachs=[";
         //绑定请假类型 从数据库中
         DataSet ds = DBHelper.Instance.ExeDataSet(" select * from appform_leavetypes order by id asc ");
-        int i = 1;
         foreach (DataRow dr in ds.Tables[0].Rows)
         {
             if (isen)
@@ -78,7 +77,6 @@ public class AppformBLLHelper
                 tips += " '" + dr["cntip"].ToString().Replace("'", "‘") + "',";
                 attachs += " '" + dr["needattach"].ToString() + "',";
             }
-            i++;
 
         }
         // A fixed final element follows the last comma, so each array gets one more entry than

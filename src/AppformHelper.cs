@@ -26,7 +26,7 @@ public class AppformHelper{
     /// Null, empty and zero all give "0". Other values get at most one decimal, e.g. 1.46 gives
     /// "1.5". Text that does not parse throws, because there is no catch here.
     /// </summary>
-    public static string ConvertEpmtyStringToZero(object o)
+    public static string ConvertEmptyStringToZero(object o)
     {
         if (o == null)
         {
@@ -113,11 +113,9 @@ public class AppformHelper{
     public static void SetPopDept(Literal lb_dept)
     {
         DataSet ds = DBHelper.Instance.ExeDataSet(" select catname from users_dept order by orderid asc");
-        int i = 0;
         foreach (DataRow dr in ds.Tables[0].Rows)
         {
             lb_dept.Text += "    <li><a href=# rel=" + dr["catname"].ToString() + ">" + dr["catname"].ToString() + "</a></li>";
-            i++;
         }
     }
     /// <summary>

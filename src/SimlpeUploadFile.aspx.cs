@@ -34,18 +34,10 @@ public class SimlpeUploadFile :System.Web.UI.Page
         else {
             string allfilepath = AppHelper.SaveFile(f);
             string attachname = TextBox1.Text;
-            string html = "";
-            if (attachname == "") {
-                html = " <a href=\"" + allfilepath + "\">" + name + "</a>";
-            } else {
-                html = " <a href=\"" + allfilepath + "\">" + attachname + "</a>";
-            }
            
             string func = "";
             string ctimestr = DateTime.Now.ToString("yyMMddHHmmss");
             string divid = "div_" + ctimestr;
-            string aid = "a_" + ctimestr;
-            string rid = "r_" + ctimestr;
             string cid = Request.QueryString["cid"];
             func = "parent.AddAttach('" + HttpUtility.JavaScriptStringEncode(cid) + "','" + divid + "','" + HttpUtility.JavaScriptStringEncode(allfilepath) + "','" + HttpUtility.JavaScriptStringEncode(attachname == "" ? name : attachname) + "'); parent.layer.closeAll();";
             this.Page.RegisterStartupScript("uploads", "<script>" + func + "</script>");
