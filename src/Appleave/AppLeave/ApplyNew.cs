@@ -44,7 +44,7 @@ namespace Appleave.AppLeave
                     this.pnl_batch_en.Visible = false;
                 }
                 tip = AppformBLLHelper.BindList(rbl_leavetypes, isen);
-                this.ViewState["tip"] = (object)tip;
+                this.ViewState["tip"] = tip;
 
                 Helper.FillTimes(ddl_starttime);
                 Helper.FillTimes(ddl_endtime);
@@ -113,9 +113,9 @@ namespace Appleave.AppLeave
         {
             //检查是不是可以申请年假。
             // What does not parse is refused by DoLeave with its message.
-            DateTime year;
-            DateTime.TryParse(this.txt_startdate.Text, out year);
-            string annhours = AppformHelper.GetAnnualHour(year.Year, this.txt_loginname.Text, this.txt_staffcode.Text);
+            DateTime startdate;
+            DateTime.TryParse(this.txt_startdate.Text, out startdate);
+            string annhours = AppformHelper.GetAnnualHour(startdate.Year, this.txt_loginname.Text, this.txt_staffcode.Text);
             string normal = annhours.Split('$')[0];
             string batch = annhours.Split('$')[1];
             float hours;
@@ -157,15 +157,15 @@ namespace Appleave.AppLeave
             string email = "";
             string disname = "";
             string staffcode = "";
-            string annualsitk = Request["hfatta_t123"].Trim();
-            DataSet ds22 = DBHelper.Instance.ExeDataSet(" select * from users_users where uid=" + UserHelper.GetUserId);
-            if (ds22.Tables[0].Rows.Count > 0)
+            string attach = Request["hfatta_t123"].Trim();
+            DataSet dsUser = DBHelper.Instance.ExeDataSet(" select * from users_users where uid=" + UserHelper.GetUserId);
+            if (dsUser.Tables[0].Rows.Count > 0)
             {
-                uid = ds22.Tables[0].Rows[0]["uid"].ToString();
-                user = ds22.Tables[0].Rows[0]["username"].ToString();
-                email = ds22.Tables[0].Rows[0]["email"].ToString();
-                disname = ds22.Tables[0].Rows[0]["displayname"].ToString();
-                staffcode = ds22.Tables[0].Rows[0]["staffcode"].ToString();
+                uid = dsUser.Tables[0].Rows[0]["uid"].ToString();
+                user = dsUser.Tables[0].Rows[0]["username"].ToString();
+                email = dsUser.Tables[0].Rows[0]["email"].ToString();
+                disname = dsUser.Tables[0].Rows[0]["displayname"].ToString();
+                staffcode = dsUser.Tables[0].Rows[0]["staffcode"].ToString();
             }
             else
             {
@@ -240,14 +240,14 @@ namespace Appleave.AppLeave
 
 
             string attachments = "";
-            string username = "";
+            string leavetypeid = "";
             string process = "1";
             string reason = txt_reason.Text;
             string cnleavetype = "";
             string enleavetype = "";
-            username = rbl_leavetypes.SelectedItem.Value;
+            leavetypeid = rbl_leavetypes.SelectedItem.Value;
 
-            DataRow dr = DBHelper.Instance.ExeDataSet("select cnname, enname from appform_leavetypes where id=" + int.Parse(username)).Tables[0].Rows[0];
+            DataRow dr = DBHelper.Instance.ExeDataSet("select cnname, enname from appform_leavetypes where id=" + int.Parse(leavetypeid)).Tables[0].Rows[0];
             cnleavetype = dr["cnname"].ToString();
             enleavetype = dr["enname"].ToString();
 
@@ -255,8 +255,7 @@ namespace Appleave.AppLeave
 
             try
             {
-                int f = int.Parse((float.Parse(this.txt_hours.Text) * 60).ToString());
-                total = int.Parse(f.ToString());
+                total = int.Parse((float.Parse(this.txt_hours.Text) * 60).ToString());
             }
             catch
             {
@@ -328,7 +327,7 @@ namespace Appleave.AppLeave
 
 
             object id = AppformHelper.AddNewLeave(dtfrom, dtto, total, dept, loginname, displayname, emailaddress, str_staffcode, leavetype5, leavetype2, leavetype1, leavetype9, leavetype4, leavetype6, leavetype7,
-                leavetype11, leavetype8, leavetype3, leavetype10, attachments, username, process, reason, uid, user, email, staffcode, annualsitk, cnleavetype, enleavetype);
+                leavetype11, leavetype8, leavetype3, leavetype10, attachments, leavetypeid, process, reason, uid, user, email, staffcode, attach, cnleavetype, enleavetype);
 
             if (user == txt_loginname.Text)
             {
