@@ -118,7 +118,7 @@ namespace Appleave.AppLeave
                      Helper.Result(this, "该假单您已经审批过");
                 }
 
-                this.hf_logid.Value = logid.ToString();
+                this.hf_logid.Value = logid;
             }
 
             if (ds.Tables[0].Rows.Count == 0) return;
@@ -210,10 +210,10 @@ namespace Appleave.AppLeave
                 }
 
 
-                string sTemplatePath = File.ReadAllText(Server.MapPath("~/template/MailTemplate_audit.htm"));
-                sTemplatePath = sTemplatePath.Replace("$url$", url);
-                sTemplatePath = sTemplatePath.Replace("$id$", appid);
-                sTemplatePath = sTemplatePath.Replace("$title$", "审批结果通知");
+                string template = File.ReadAllText(Server.MapPath("~/template/MailTemplate_audit.htm"));
+                template = template.Replace("$url$", url);
+                template = template.Replace("$id$", appid);
+                template = template.Replace("$title$", "审批结果通知");
                 string msgbody = " 您所申请的" + lbl_fromdate.Text + " -- " + lbl_todate.Text + " 的假单 被" + username + "审批通过。详细情况请访问" + AppformHelper.GetFullUrl("");
 
                 string subject = lbl_type.Text+"审批结果通知:" + lbl_username.Text + " 您申请的ID为" + appid + "的假单已经被" + username + "审批通过。";
@@ -235,14 +235,14 @@ namespace Appleave.AppLeave
 
                 if (isovertime)
                 {
-                     LogHelper.InsertLog(appid.ToString(), "申请完成", "申请完成", AppType.overtime);
+                     LogHelper.InsertLog(appid, "申请完成", "申请完成", AppType.overtime);
                     string sql = " update appform_overtimelists set auditstatus=1 where id=" + appid;
                     DBHelper.Instance.ExeNonquery(sql);
 
                 }
                 else
                 {
-                     LogHelper.InsertLog(appid.ToString(), "申请完成", "申请完成", AppType.leave);
+                     LogHelper.InsertLog(appid, "申请完成", "申请完成", AppType.leave);
                     string sql = " update appform_leavelists set auditstatus=1 where id=" + appid;
                     DBHelper.Instance.ExeNonquery(sql);
             
@@ -334,11 +334,11 @@ namespace Appleave.AppLeave
                 }
 
 
-                string sTemplatePath = File.ReadAllText(Server.MapPath("~/template/MailTemplate_audit.htm"));
+                string template = File.ReadAllText(Server.MapPath("~/template/MailTemplate_audit.htm"));
 
-                sTemplatePath = sTemplatePath.Replace("$url$", url);
-                sTemplatePath = sTemplatePath.Replace("$id$", appid);
-                sTemplatePath = sTemplatePath.Replace("$title$", "审批结果通知");
+                template = template.Replace("$url$", url);
+                template = template.Replace("$id$", appid);
+                template = template.Replace("$title$", "审批结果通知");
                 string msgbody = " 您所申请的" + lbl_fromdate.Text + " -- " + lbl_todate.Text + " 的假单 审批被" + username + "拒绝。 详细情况请访问" + AppformHelper.GetFullUrl("");
 
                 string subject = lbl_type.Text+"审批结果通知:" + lbl_username.Text + " 您申请的ID为" + appid + "的假单很遗憾已经被" + username + "拒绝";
