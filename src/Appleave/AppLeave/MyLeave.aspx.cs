@@ -121,7 +121,7 @@ namespace Appleave.AppLeave
         {
             if (e.CommandName.ToLower() == "del")
             {
-                object id = Convert.ToInt32(e.CommandArgument.ToString());
+                int id = Convert.ToInt32(e.CommandArgument.ToString());
                 string auditing = DBHelper.Instance.ExeScalar(" select auditstatus from appform_leavelists where id=" + id).ToString();
                 if (auditing == "1" || auditing == "-1")
                 {
