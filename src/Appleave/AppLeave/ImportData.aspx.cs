@@ -55,7 +55,7 @@ namespace Appleave.AppLeave
             int annual = 0;
             int sick = 0;
             int year = 0;
-            string s = "";
+            string sql = "";
             foreach (DataRow r in dt.Rows)
             {
                 username = r["登录名"].ToString().Replace("'", "''");
@@ -65,7 +65,7 @@ namespace Appleave.AppLeave
                 sick = System.Convert.ToInt32(8 * 60 * float.Parse(r["带薪病假天数"].ToString()));
                 if (username != "" && staffcode != "")
                 {
-                    s += @" 
+                    sql += @" 
                                 if(not exists( select * from leave_data where username='" + username + "' and staffcode='" + staffcode + "' and year='" + year + @"'))
                                 begin
                                     insert into leave_data(username,annualhours,sickhours,year, staffcode)    values('" + username + "' , " + annual + " , " + sick + " , " + year + ", '" + staffcode + @"')
@@ -77,9 +77,9 @@ namespace Appleave.AppLeave
 
                 }
             }
-            if (s != "")
+            if (sql != "")
             {
-                DBHelper.Instance.ExeNonquery(s);
+                DBHelper.Instance.ExeNonquery(sql);
                 Helper.Result(this, "操作成功");
             }
 

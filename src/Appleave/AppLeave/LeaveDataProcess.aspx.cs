@@ -94,13 +94,13 @@ namespace Appleave.AppLeave
             this.Bind();
         }
 
-        public string GetStatusPhotoURL(Object obj)
+        public string GetStatusPhotoURL(Object status)
         {
-            if (obj.ToString().Trim().Equals("已更新") || obj.ToString().Trim().Equals("未更改"))
+            if (status.ToString().Trim().Equals("已更新") || status.ToString().Trim().Equals("未更改"))
             {
                 return "../Images/greenflag.gif";
             }
-            else if (obj.ToString().Trim().Equals("新增"))
+            else if (status.ToString().Trim().Equals("新增"))
                 return "../Images/yellowflag.gif";
             else
                 return "../Images/redflag.gif";
