@@ -24,8 +24,7 @@ namespace Dotnet.Admin
             sql = "";
             foreach (DataRow row in set.Tables[0].Rows)
             {
-                string str2 = sql;
-                sql = str2 + " update users_users set pinyin='" + Pinyin.GetFirst(row["displayname"].ToString()) + "' where uid=" + row["uid"] + " ; ";
+                sql += " update users_users set pinyin='" + Pinyin.GetFirst(row["displayname"].ToString()) + "' where uid=" + row["uid"] + " ; ";
             }
             DBHelper.Instance.ExeNonquery(sql);
             Helper.Result(this, "操作成功");
