@@ -75,7 +75,7 @@ namespace Book.Admin
         protected void btn_updatedept_Click(object sender, EventArgs e)
         {
             string id = "";
-            string staffcode = "";
+            string dept = "";
             string cmd = "";
             foreach (ListViewDataItem item in lv_lists.Items)
             {
@@ -83,9 +83,9 @@ namespace Book.Admin
                 if (item.ItemType == ListViewItemType.DataItem)
                 {
                     id = ((Label)item.FindControl("lbl_id")).Text;
-                    staffcode = ((TextBox)item.FindControl("txt_dept")).Text;
+                    dept = ((TextBox)item.FindControl("txt_dept")).Text;
 
-                    cmd += "  update users_users set Department='" + staffcode.Replace("'", "''") + "' where uid=" + int.Parse(id) + " ; ";
+                    cmd += "  update users_users set Department='" + dept.Replace("'", "''") + "' where uid=" + int.Parse(id) + " ; ";
 
                 }
 
