@@ -197,7 +197,7 @@ namespace Dotnet.Admin
                 }
             } 
         }
-        public void BuckCopy1(string strTableName, DataTable dtData)
+        public void BulkCopy(string strTableName, DataTable dtData)
         {
             string conString = Helper.GetCon("connectionString");
             DataTable dtAdd = new DataTable();
