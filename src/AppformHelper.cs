@@ -773,30 +773,30 @@ group by displayname ,department  ,users_users.uid
         autoaudit = autoaudit.Replace("$nextauditpeople$", nextpeople);
 
 
-        string subject = File.ReadAllText(HttpContext.Current.Server.MapPath("~/template/Mailtemplate_leave.htm"));
+        string body = File.ReadAllText(HttpContext.Current.Server.MapPath("~/template/Mailtemplate_leave.htm"));
 
-        subject = subject.Replace("$url$", url);
-        subject = subject.Replace("$id$", appid.ToString());
+        body = body.Replace("$url$", url);
+        body = body.Replace("$id$", appid.ToString());
         // Database text is HTML-encoded before it goes into the HTML mail; the url and dates are
         // inserted as they are.
-        subject = subject.Replace("$deptname$", HttpUtility.HtmlEncode(dr["department"].ToString()));
-        subject = subject.Replace("$loginname$", HttpUtility.HtmlEncode(dr["username"].ToString()));
-        subject = subject.Replace("$displayname$", HttpUtility.HtmlEncode(dr["displayname"].ToString()));
-        subject = subject.Replace("$email$", HttpUtility.HtmlEncode(dr["email"].ToString()));
-        subject = subject.Replace("$staffcode$", HttpUtility.HtmlEncode(dr["staffcode"].ToString()));
+        body = body.Replace("$deptname$", HttpUtility.HtmlEncode(dr["department"].ToString()));
+        body = body.Replace("$loginname$", HttpUtility.HtmlEncode(dr["username"].ToString()));
+        body = body.Replace("$displayname$", HttpUtility.HtmlEncode(dr["displayname"].ToString()));
+        body = body.Replace("$email$", HttpUtility.HtmlEncode(dr["email"].ToString()));
+        body = body.Replace("$staffcode$", HttpUtility.HtmlEncode(dr["staffcode"].ToString()));
 
-        subject = subject.Replace("$appusername$", HttpUtility.HtmlEncode(dr["appusername"].ToString()));
-        subject = subject.Replace("$fromdate$", DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
-        subject = subject.Replace("$todate$", DateTime.Parse(dr["todate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        body = body.Replace("$appusername$", HttpUtility.HtmlEncode(dr["appusername"].ToString()));
+        body = body.Replace("$fromdate$", DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        body = body.Replace("$todate$", DateTime.Parse(dr["todate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
         // totalhour is in minutes, so dividing by 60 gives hours, e.g. 510 gives "8.5". "#.##"
         // renders 0 as "".
-        subject = subject.Replace("$totalhour$", (float.Parse(dr["totalhour"].ToString()) / 60f).ToString("#.##"));
+        body = body.Replace("$totalhour$", (float.Parse(dr["totalhour"].ToString()) / 60f).ToString("#.##"));
 
         // $apptext$ is filled from cnLeaveType, not from the apptext column.
-        subject = subject.Replace("$apptext$", HttpUtility.HtmlEncode(dr["cnLeaveType"].ToString()));
-        subject = subject.Replace("$reason$", HttpUtility.HtmlEncode(dr["reason"].ToString()));
+        body = body.Replace("$apptext$", HttpUtility.HtmlEncode(dr["cnLeaveType"].ToString()));
+        body = body.Replace("$reason$", HttpUtility.HtmlEncode(dr["reason"].ToString()));
        
-        return autoaudit + subject;
+        return autoaudit + body;
     }
 
 
@@ -830,26 +830,26 @@ group by displayname ,department  ,users_users.uid
         autoaudit = autoaudit.Replace("$nextauditpeople$", nextpeople);
 
 
-        string subject = File.ReadAllText(HttpContext.Current.Server.MapPath("~/template/MailTemplate_OverTime.htm"));
+        string body = File.ReadAllText(HttpContext.Current.Server.MapPath("~/template/MailTemplate_OverTime.htm"));
 
-        subject = subject.Replace("$url$", url);
-        subject = subject.Replace("$id$", appid.ToString());
-        subject = subject.Replace("$deptname$", HttpUtility.HtmlEncode(dr["department"].ToString()));
-        subject = subject.Replace("$loginname$", HttpUtility.HtmlEncode(dr["username"].ToString()));
-        subject = subject.Replace("$displayname$", HttpUtility.HtmlEncode(dr["displayname"].ToString()));
-        subject = subject.Replace("$email$", HttpUtility.HtmlEncode(dr["email"].ToString()));
-        subject = subject.Replace("$staffcode$", HttpUtility.HtmlEncode(dr["staffcode"].ToString()));
+        body = body.Replace("$url$", url);
+        body = body.Replace("$id$", appid.ToString());
+        body = body.Replace("$deptname$", HttpUtility.HtmlEncode(dr["department"].ToString()));
+        body = body.Replace("$loginname$", HttpUtility.HtmlEncode(dr["username"].ToString()));
+        body = body.Replace("$displayname$", HttpUtility.HtmlEncode(dr["displayname"].ToString()));
+        body = body.Replace("$email$", HttpUtility.HtmlEncode(dr["email"].ToString()));
+        body = body.Replace("$staffcode$", HttpUtility.HtmlEncode(dr["staffcode"].ToString()));
       
-        subject = subject.Replace("$appusername$", HttpUtility.HtmlEncode(dr["appusername"].ToString()));
-        subject = subject.Replace("$fromdate$", DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
-        subject = subject.Replace("$todate$", DateTime.Parse(dr["todate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        body = body.Replace("$appusername$", HttpUtility.HtmlEncode(dr["appusername"].ToString()));
+        body = body.Replace("$fromdate$", DateTime.Parse(dr["fromdate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        body = body.Replace("$todate$", DateTime.Parse(dr["todate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
         // Minutes to hours, as in the leave mail.
-        subject = subject.Replace("$totalhour$", (float.Parse(dr["totalhour"].ToString())/60f).ToString("#.##"));
+        body = body.Replace("$totalhour$", (float.Parse(dr["totalhour"].ToString())/60f).ToString("#.##"));
        
-        subject = subject.Replace("$reason$", HttpUtility.HtmlEncode(dr["reason"].ToString()));
-        subject = subject.Replace("$overtimetype$", HttpUtility.HtmlEncode(dr["overtimetype"].ToString()));
-        subject = subject.Replace("$paytype$", HttpUtility.HtmlEncode(dr["paytype"].ToString()));
+        body = body.Replace("$reason$", HttpUtility.HtmlEncode(dr["reason"].ToString()));
+        body = body.Replace("$overtimetype$", HttpUtility.HtmlEncode(dr["overtimetype"].ToString()));
+        body = body.Replace("$paytype$", HttpUtility.HtmlEncode(dr["paytype"].ToString()));
 
-        return autoaudit + subject;
+        return autoaudit + body;
     }
 }
