@@ -22,64 +22,62 @@ namespace Appform.Admin
 
         protected void btnSave_Click(object sender, EventArgs e)
         {
-            string str = "";
-            string str2 = "";
-            int num3 = 0;
-            int num4 = 0;
-            int year = 0x76c;
+            string username = "";
+            string staffcode = "";
+            int annualHours = 0;
+            int sickHours = 0;
+            int year = 1900;
             string sql = "";
-            string request = base.Request["hf_data"];
-            if ((request ?? "") != "")
+            string data = base.Request["hf_data"];
+            if ((data ?? "") != "")
             {
-                string[] strArray = request.Split(new char[] { '!' });
-                for (int i = 0; i < strArray.Length; i++)
+                string[] rows = data.Split(new char[] { '!' });
+                for (int i = 0; i < rows.Length; i++)
                 {
-                    string[] strArray2;
-                    string str4 = strArray[i];
-                    if (str4 != "")
+                    string row = rows[i];
+                    if (row != "")
                     {
-                        strArray2 = str4.Split(new char[] { ';' });
-                        str = strArray2[0].Replace("'", "''");
-                        str2 = strArray2[1].Replace("'", "''");
+                        string[] fields = row.Split(new char[] { ';' });
+                        username = fields[0].Replace("'", "''");
+                        staffcode = fields[1].Replace("'", "''");
 
 
                         try
                         {
-                            num3 = Convert.ToInt32((float)(480f * float.Parse(strArray2[2])));
+                            annualHours = Convert.ToInt32(480f * float.Parse(fields[2]));
                         }
                         catch
                         {
-                            num3 = 0;
+                            annualHours = 0;
                         }
 
                         try
                         {
-                            num4 = Convert.ToInt32((float)(480 * float.Parse(strArray2[3])));
+                            sickHours = Convert.ToInt32(480 * float.Parse(fields[3]));
                         }
                         catch
                         {
-                            num4 = 0;
+                            sickHours = 0;
                         }
 
                         try
                         {
-                            year = int.Parse(strArray2[4]);
+                            year = int.Parse(fields[4]);
                         }
                         catch
                         {
-                            year = 0x76c;
+                            year = 1900;
                         }
-                        if ((str != "") && (str2 != ""))
+                        if ((username != "") && (staffcode != ""))
                         {
-                            object obj2 = sql;
                             sql = string.Concat(new object[] {
-                                obj2, "                         \r\n                        if(not exists( select * from leave_data where username='", str, "' and staffcode='", str2, "' and year=", year, @"))
+                                sql, "                         \r\n                        if(not exists( select * from leave_data where username='", username, "' and staffcode='", staffcode, "' and year=", year, @"))
                         begin
-                          insert into leave_data(username,annualhours,sickhours,year, staffcode)      values('", str, "' , ", num3, " , ", num4, " , ", year, ", '", str2, @"')
+                          insert into leave_data(username,annualhours,sickhours,year, staffcode)      values('", username, "' , ", annualHours, " , ", sickHours, " , ", year, ", '", staffcode, @"')
                         end
                          else
                        begin
-                           update leave_data set annualhours=", num3, " , sickhours=", num4, "   where username='", str, "' and  staffcode='", str2, "' and year=", year, @"
+                           update leave_data set annualhours=", annualHours, " , sickhours=", sickHours, "   where username='", username, "' and  staffcode='", staffcode, "' and year=", year, @"
                       end ; 
                        "
                              });
