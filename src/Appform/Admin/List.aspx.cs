@@ -41,13 +41,13 @@ namespace Appform.Admin
         {
             int yearValue;
             int.TryParse(this.ddl_year.SelectedItem.Value, out yearValue);
-            string text = yearValue.ToString();
-            string text2 = this.txt_name.Text;
-            string text3 = this.ddl_dept.SelectedItem.Value;
+            string year = yearValue.ToString();
+            string name = this.txt_name.Text;
+            string dept = this.ddl_dept.SelectedItem.Value;
             DataSet set = this.ViewState["data"] as DataSet;
             if (set == null)
             {
-                string str = string.Concat(new object[] { @"  select 
+                string sql = string.Concat(new object[] { @"  select 
  users_users.staffcode Staffcode ,
  users_users.Displayname , 
  users_users.Department as  Dept, 
@@ -55,24 +55,24 @@ namespace Appform.Admin
  cast ((leave_data.annualhours/480.0) as decimal(18,2)) AS  AnnualDay,  
  cast ((leave_data.sickhours/480.0) as decimal(18,2)) AS  SickDay,  
 
-convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(users_users.username, users_users.staffcode,1, ", text, @") ) / 480.0  )) AS RemainAnnualDay , 
-  ", text, @" [Year]
-  from Users_users  Left join  (select * from leave_data where year=", text, @") as  Leave_data 
+convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(users_users.username, users_users.staffcode,1, ", year, @") ) / 480.0  )) AS RemainAnnualDay , 
+  ", year, @" [Year]
+  from Users_users  Left join  (select * from leave_data where year=", year, @") as  Leave_data 
    on  users_users.Username=leave_data.username and  users_users.staffcode=leave_data.staffcode  where 1=1 " });
-                if (text3 != "")
+                if (dept != "")
                 {
-                    str = str + "   and users_users.Department='" + text3.Replace("'", "''") + "'";
+                    sql = sql + "   and users_users.Department='" + dept.Replace("'", "''") + "'";
                 }
-                if (text2 != "")
+                if (name != "")
                 {
-                    str = str + "  and users_users.Displayname+users_users.Username like '%" + text2.Replace("'", "''") + "%'";
+                    sql = sql + "  and users_users.Displayname+users_users.Username like '%" + name.Replace("'", "''") + "%'";
                 }
                 if (this.cb_remain.Checked)
                 {
-                    str = str + " and   ((leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(users_users.username, users_users.staffcode,1, " + text + ") ) / 480.0  ) >0 ";
+                    sql = sql + " and   ((leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(users_users.username, users_users.staffcode,1, " + year + ") ) / 480.0  ) >0 ";
                 }
-                str = str + " order by Staffcode asc";
-                set = DBHelper.Instance.ExeDataSet(str);
+                sql = sql + " order by Staffcode asc";
+                set = DBHelper.Instance.ExeDataSet(sql);
                 this.ViewState["data"] = set;
             }
             this.ListView1.DataSource = set;
@@ -106,9 +106,9 @@ convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(use
         protected void btn_export_Click(object sender, EventArgs e)
         {
             DataSet set = this.ViewState["data"] as DataSet;
-            string str = "../temp/" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx";
-            ExcelHelper.TableToExcel(set.Tables[0], str);
-            base.Response.Redirect(str);
+            string path = "../temp/" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xlsx";
+            ExcelHelper.TableToExcel(set.Tables[0], path);
+            base.Response.Redirect(path);
         }
 
         protected void ListView1_ItemCommand(object sender, ListViewCommandEventArgs e)
@@ -142,16 +142,16 @@ convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(use
         protected void ListView1_ItemUpdating(object sender, ListViewUpdateEventArgs e)
         {
             ListViewItem item = this.ListView1.Items[e.ItemIndex];
-            string text = ((Label)item.FindControl("editstaffcodeLabel")).Text;
-            string text2 = ((Label)item.FindControl("edityearLabel")).Text;
-            string text3 = ((Label)item.FindControl("editusernameLabel")).Text;
-            string text4 = ((TextBox)item.FindControl("editannualhoursLabel")).Text;
-            string text5 = ((TextBox)item.FindControl("editsickhoursLabel")).Text;
-            int num = 0;
-            int num2 = 0;
+            string staffcode = ((Label)item.FindControl("editstaffcodeLabel")).Text;
+            string year = ((Label)item.FindControl("edityearLabel")).Text;
+            string username = ((Label)item.FindControl("editusernameLabel")).Text;
+            string annualDays = ((TextBox)item.FindControl("editannualhoursLabel")).Text;
+            string sickDays = ((TextBox)item.FindControl("editsickhoursLabel")).Text;
+            int annualHours = 0;
+            int sickHours = 0;
             try
             {
-                num = Convert.ToInt32((float)(480f * float.Parse(text4)));
+                annualHours = Convert.ToInt32(480f * float.Parse(annualDays));
             }
             catch
             {
@@ -160,22 +160,22 @@ convert(numeric(10,2),( (leave_data.annualhours -  dbo.GetLeaveHoursByTypeId(use
             }
             try
             {
-                num2 = Convert.ToInt32((float)(480f * float.Parse(text5)));
+                sickHours = Convert.ToInt32(480f * float.Parse(sickDays));
             }
             catch
             {
                 Helper.Result(this, "天数格式不正确");
                 return;
             }
-            string str = " delete from leave_data where year=@year and staffcode=@staffcode and username=@username ; insert into leave_data (username,staffcode,year,annualhours,sickhours) values (@username,@staffcode,@year,@annualhours,@sickhours) ";
+            string sql = " delete from leave_data where year=@year and staffcode=@staffcode and username=@username ; insert into leave_data (username,staffcode,year,annualhours,sickhours) values (@username,@staffcode,@year,@annualhours,@sickhours) ";
             SqlParameter[] ps = {
-                new SqlParameter("@year", text2),
-                new SqlParameter("@staffcode", text),
-                new SqlParameter("@username", text3),
-                new SqlParameter("@annualhours", num),
-                new SqlParameter("@sickhours", num2)
+                new SqlParameter("@year", year),
+                new SqlParameter("@staffcode", staffcode),
+                new SqlParameter("@username", username),
+                new SqlParameter("@annualhours", annualHours),
+                new SqlParameter("@sickhours", sickHours)
             };
-            DBHelper.Instance.ExeNonquery(str, ps);
+            DBHelper.Instance.ExeNonquery(sql, ps);
             this.ViewState["data"] = null;
             this.ListView1.EditIndex = -1;
             this.Bind();
