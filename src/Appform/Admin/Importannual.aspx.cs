@@ -96,7 +96,7 @@ namespace Appform.Admin
 
 
 
-                    string[] num = { "app_casualleave", "app_sickleave", "app_annulleave", "app_marriageleave", "app_workinjuryleave", "app_funeralleave", "app_childbearingleave", "app_other" };
+                    string[] leaveColumns = { "app_casualleave", "app_sickleave", "app_annulleave", "app_marriageleave", "app_workinjuryleave", "app_funeralleave", "app_childbearingleave", "app_other" };
                     string[] hour = { "", "", "", "", "", "", "", "" };
 
                     string[] excelcol = { "事假", "病假", "年休假", "婚假", "工伤假", "丧假", "生育假", "其它" };
@@ -136,7 +136,7 @@ namespace Appform.Admin
                        
                          begin
                           insert into appform_leavelists(fromdate,todate,createdate,displayname,staffcode,totalhour,auditstatus,process,"
-                                             + num[j] + ")\r\n                          values(getdate(),getdate(),getdate(),'" + applicant + "' , '" + staffcode + "' , '" + hour[j].Replace("'", "''") + @"',1,1,1 )
+                                             + leaveColumns[j] + ")\r\n                          values(getdate(),getdate(),getdate(),'" + applicant + "' , '" + staffcode + "' , '" + hour[j].Replace("'", "''") + @"',1,1,1 )
                          end
                          
                          ";
