@@ -228,10 +228,8 @@ namespace Appform.Admin
                 monthC = monthC == leapMonth ? 0 : monthC - 1;
             }
 
-            string str;
-            foreach (string valueStr in westCal)
+            foreach (string str in westCal)
             {
-                str = valueStr;
 
                 // Priority: Gregorian holiday, then lunar holiday, then solar term, then the plain
                 // lunar day.
@@ -241,9 +239,8 @@ namespace Appform.Admin
                 }
             }
 
-            foreach (string valueStr in cnCal)
+            foreach (string str in cnCal)
             {
-                str = valueStr;
 
                 // Lunar month numbers as in the holiday list, the leap month left out.
                 if (str.StartsWith("Chinaholidays[" + monthC + "," + dayC + "]="))
