@@ -22,11 +22,11 @@ namespace Appform.Admin
         /// <summary>
         /// 农历日期的十位(初、十、廿、三)
         /// </summary>
-        private static string[] days1 = new string[] { "初", "十", "廿", "三" };
+        private static string[] tensPrefixes = new string[] { "初", "十", "廿", "三" };
         /// <summary>
         /// 农历日期的个位
         /// </summary>
-        private static string[] days = new string[] { "一", "二", "三", "四", "五", "六", "七", "八", "九", "十" };
+        private static string[] numerals = new string[] { "一", "二", "三", "四", "五", "六", "七", "八", "九", "十" };
 
         /// <summary>
         /// Loaded once per AppDomain from the current request's context; edits to the file need an
@@ -326,9 +326,9 @@ namespace Appform.Admin
                 // Days 1–9 take the "初" prefix, 11–19 "十", 21–29 "廿"; e.g. 15 gives "十五". Days 20
                 // and 30 are handled separately as "二十" and "三十".
                 if (d != 20 && d != 30)
-                    return days1[(d - 1) / 10] + days[(d - 1) % 10];
+                    return tensPrefixes[(d - 1) / 10] + numerals[(d - 1) % 10];
                 else
-                    return days[((d - 1) / 10)] + days1[1];
+                    return numerals[((d - 1) / 10)] + tensPrefixes[1];
             }
             else
                 throw new ArgumentOutOfRangeException("无效的日!");
