@@ -1,7 +1,6 @@
 namespace Appform.Admin
 {
     using System;
-    using System.Runtime.CompilerServices;
     using System.Web.UI;
     using System.Web.UI.WebControls;
 

@@ -2,7 +2,6 @@ namespace Appform.Admin
 {
     using System;
     using System.IO;
-    using System.Runtime.CompilerServices;
     using System.Text;
     using System.Web.UI;
     using System.Web.UI.WebControls;
