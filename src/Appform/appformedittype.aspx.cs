@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 
 namespace Appform
 {
-    public partial class a : System.Web.UI.Page
+    public partial class appformedittype : System.Web.UI.Page
     {
         protected void Page_Load(object sender, EventArgs e)
         {

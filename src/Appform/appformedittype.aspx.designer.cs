@@ -1,6 +1,6 @@
 namespace Appform
 {
-    public partial class a
+    public partial class appformedittype
     {
         protected global::System.Web.UI.HtmlControls.HtmlForm form1;
     }
