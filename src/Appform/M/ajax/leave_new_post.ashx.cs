@@ -92,35 +92,35 @@ namespace Appform.m.ajax
                 dtime2 = parsed;
             }
 
-            string Auditstatus1 = "0";
-            string Auditstatus2 = "0";
-            string Auditstatus3 = "0";
-            string Auditstatus4 = "0";
-            string Auditstatus5 = "0";
-            string Auditstatus6 = "0";
-            string Auditstatus7 = "0";
-            string Auditstatus8 = "0";
-            string Auditstatus9 = "0";
-            string Auditstatus10 = "0";
-            string Auditstatus11 = "0";
+            string leavetype1 = "0";
+            string leavetype2 = "0";
+            string leavetype3 = "0";
+            string leavetype4 = "0";
+            string leavetype5 = "0";
+            string leavetype6 = "0";
+            string leavetype7 = "0";
+            string leavetype8 = "0";
+            string leavetype9 = "0";
+            string leavetype10 = "0";
+            string leavetype11 = "0";
 
             switch (appIndex - 1)
             {
-                case 0: Auditstatus1 = "1"; break;
-                case 1: Auditstatus2 = "1"; break;
-                case 2: Auditstatus3 = "1"; break;
-                case 3: Auditstatus4 = "1"; break;
-                case 4: Auditstatus5 = "1"; break;
-                case 5: Auditstatus6 = "1"; break;
-                case 6: Auditstatus7 = "1"; break;
-                case 7: Auditstatus8 = "1"; break;
-                case 8: Auditstatus9 = "1"; break;
-                case 9: Auditstatus10 = "1"; break;
-                case 10: Auditstatus11 = "1"; break;
+                case 0: leavetype1 = "1"; break;
+                case 1: leavetype2 = "1"; break;
+                case 2: leavetype3 = "1"; break;
+                case 3: leavetype4 = "1"; break;
+                case 4: leavetype5 = "1"; break;
+                case 5: leavetype6 = "1"; break;
+                case 6: leavetype7 = "1"; break;
+                case 7: leavetype8 = "1"; break;
+                case 8: leavetype9 = "1"; break;
+                case 9: leavetype10 = "1"; break;
+                case 10: leavetype11 = "1"; break;
             }
 
             string files = "";
-            string auditstatus = "1";
+            string process = "1";
             string leavetype1cn = "";
             string leavetype1en = "";
 
@@ -141,8 +141,8 @@ namespace Appform.m.ajax
 
 
             object id = AppformHelper.AddNewLeave(dtime1, dtime2, totalhours, department, username, displayname,
-            email, staffcode, Auditstatus5, Auditstatus2, Auditstatus1, Auditstatus9, Auditstatus4, Auditstatus6, Auditstatus7, Auditstatus11,
-            Auditstatus8, Auditstatus3, Auditstatus10, files, apptext, auditstatus, reason,
+            email, staffcode, leavetype5, leavetype2, leavetype1, leavetype9, leavetype4, leavetype6, leavetype7, leavetype11,
+            leavetype8, leavetype3, leavetype10, files, apptext, process, reason,
             appuid, appusername, appemail, appstaffcode, attach, leavetype1cn, leavetype1en);
             LogHelper.InsertLog(id.ToString(), appdisplayname, displayname + " 提交了一个新的请假申请ID为" + id, "", AppType.leave);
 
