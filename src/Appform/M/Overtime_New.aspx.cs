@@ -87,36 +87,36 @@ namespace Appform.M
             string email = lt_email.Text;
             string staffcode = lt_staffcode.Text;
 
-            string ottypes1 = "";
-            string ottypes2 = "";
+            string overtimetype = "";
+            string paytype = "";
 
 
             if (cb_ot_normal.Checked)
             {
-                ottypes1 = "平常加班";
+                overtimetype = "平常加班";
             }
             if (cb_ot_holiday.Checked)
             {
-                ottypes1 = "节假日加班";
+                overtimetype = "节假日加班";
             }
             if (cb_ot_week.Checked)
             {
-                ottypes1 = "周末加班";
+                overtimetype = "周末加班";
             }
 
             if (cb_pay_pay.Checked)
             {
-                ottypes2 = "支付加班费";
+                paytype = "支付加班费";
             }
             if (cb_pay_leave.Checked)
             {
-                ottypes2 = "调休";
+                paytype = "调休";
             }
             DateTime dt1 = DateTime.Now;
             DateTime dt2 = DateTime.Now;
 
             int totalhours = 0;
-            string auditstatus = "1";
+            string process = "1";
             string reason = txt_reason.Text;
             try
             {
@@ -144,7 +144,7 @@ namespace Appform.M
             }
 
 
-            object olistid = AppformHelper.AddNewOvertime(dept, username, displayname, email, staffcode, dt1, dt2, totalhours, reason, auditstatus, appuid, appusername, appemail, appstaffcode, ottypes1, ottypes2);
+            object olistid = AppformHelper.AddNewOvertime(dept, username, displayname, email, staffcode, dt1, dt2, totalhours, reason, process, appuid, appusername, appemail, appstaffcode, overtimetype, paytype);
             LogHelper.InsertLog(olistid.ToString(), appusername, appusername + " 提交了一个新的加班申请ID为" + olistid, "", AppType.overtime);
 
             return int.Parse(olistid.ToString());
