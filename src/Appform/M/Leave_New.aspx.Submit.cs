@@ -21,17 +21,17 @@ namespace Appform.M
         {
             string dt1 = Request["dt1"];
             string dt2 = Request["dt2"];
-            string totalhour11 = Request["total"];
+            string total = Request["total"];
             // What does not parse is refused by DoLeave with its message.
-            DateTime dd1;
-            DateTime.TryParse(dt1, out dd1);
-            float totalhour22;
-            float.TryParse(totalhour11, out totalhour22);
+            DateTime begin;
+            DateTime.TryParse(dt1, out begin);
+            float hours;
+            float.TryParse(total, out hours);
             string remain = lt_remain.Text;
 
             if (ddl_type.SelectedIndex == 0)
             {
-                if (totalhour22 > float.Parse(remain))
+                if (hours > float.Parse(remain))
                 {
                     Helper.Result(this, "年休假不足，您还有" + float.Parse(remain) / 8 + "天年休假", "leave_new.aspx");
                     return;
@@ -178,12 +178,12 @@ namespace Appform.M
                 return 0;
             }
 
-            object obj = AppformHelper.AddNewLeave(begintime, endtime, totalhour, department, loginname, displayname, email, staffcode,
+            object id = AppformHelper.AddNewLeave(begintime, endtime, totalhour, department, loginname, displayname, email, staffcode,
                 at5, at2, at1, at9, at4, at6, at7, at11, at8, at3, at10,
                 pid, type, process, reason, suserid, loginname, email, staffcode, attach, ltname, ltvalue);
 
-            LogHelper.InsertLog(obj.ToString(), displayname, lt_displayname.Text + " 提交了一个新的请假申请ID为" + obj, "", AppType.leave);
-            return int.Parse(obj.ToString());
+            LogHelper.InsertLog(id.ToString(), displayname, lt_displayname.Text + " 提交了一个新的请假申请ID为" + id, "", AppType.leave);
+            return int.Parse(id.ToString());
         }
     }
 }
