@@ -142,8 +142,8 @@ namespace Appform.M
 
             try
             {
-                float fftotalhour = float.Parse(Request["total"]) * 60;
-                totalhour = int.Parse(fftotalhour.ToString());
+                float minutes = float.Parse(Request["total"]) * 60;
+                totalhour = int.Parse(minutes.ToString());
             }
             catch
             {
