@@ -121,13 +121,13 @@ namespace Appform.m.ajax
 
             string files = "";
             string process = "1";
-            string leavetype1cn = "";
-            string leavetype1en = "";
+            string cnleavetype = "";
+            string enleavetype = "";
 
             string strsql = "select cnname, enname from appform_leavetypes where id=" + appIndex.ToString();
-            DataTable dtx = DBHelper.Instance.ExeDataSet(strsql).Tables[0];
-            leavetype1cn = dtx.Rows[0]["cnname"].ToString();
-            leavetype1en = dtx.Rows[0]["enname"].ToString();
+            DataTable leavetypes = DBHelper.Instance.ExeDataSet(strsql).Tables[0];
+            cnleavetype = leavetypes.Rows[0]["cnname"].ToString();
+            enleavetype = leavetypes.Rows[0]["enname"].ToString();
 
             try
             {
@@ -143,7 +143,7 @@ namespace Appform.m.ajax
             object id = AppformHelper.AddNewLeave(dtime1, dtime2, totalhours, department, username, displayname,
             email, staffcode, leavetype5, leavetype2, leavetype1, leavetype9, leavetype4, leavetype6, leavetype7, leavetype11,
             leavetype8, leavetype3, leavetype10, files, apptext, process, reason,
-            appuid, appusername, appemail, appstaffcode, attach, leavetype1cn, leavetype1en);
+            appuid, appusername, appemail, appstaffcode, attach, cnleavetype, enleavetype);
             LogHelper.InsertLog(id.ToString(), appdisplayname, displayname + " 提交了一个新的请假申请ID为" + id, "", AppType.leave);
 
 
