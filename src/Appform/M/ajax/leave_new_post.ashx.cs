@@ -15,8 +15,8 @@ namespace Appform.m.ajax
             if (Request.HttpMethod.ToUpper() == "POST")
             {
                 string dt1 = Request["dt1"];
-                string dt2 = Request["dt2"]; ;
-                string total = Request["total"]; ;
+                string dt2 = Request["dt2"];
+                string total = Request["total"];
 
                 // What does not parse is refused by DoLeave.
                 DateTime dt_1;
