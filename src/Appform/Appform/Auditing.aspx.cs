@@ -122,7 +122,7 @@ namespace Appform.Appform
             }
             else 
             {//找到了对应的审批记录
-                hf_logid.Value = log_id.ToString();
+                hf_logid.Value = log_id;
                 if (log_isprocess == "1")//检查该请假的审批是否已经进行过
                 {
                     pass.Enabled = false;

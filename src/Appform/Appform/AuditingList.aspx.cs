@@ -170,25 +170,25 @@ public partial class AuditingList : System.Web.UI.Page
             {
                 if (isoverime)
                 {
-                    LogHelper.InsertLog( id.ToString(), "申请完成", "申请完成", AppType.overtime );
+                    LogHelper.InsertLog( id, "申请完成", "申请完成", AppType.overtime );
                     DBHelper.Instance.ExeNonquery( " update appform_overtimelists set auditstatus=1 where id=" + id );
                 }
                 else
                 {
-                    LogHelper.InsertLog( id.ToString(), "申请完成", "申请完成", AppType.leave );
+                    LogHelper.InsertLog( id, "申请完成", "申请完成", AppType.leave );
                     DBHelper.Instance.ExeNonquery( " update appform_leavelists set auditstatus=1 where id=" + id );
                 }
             }
-            Helper.Result( (Page)this, "申请流程完成", "AuditingList.aspx" );
+            Helper.Result( this, "申请流程完成", "AuditingList.aspx" );
             return;
         }
         if (isoverime)
         {
-            Helper.Result( (Page)this, "请选择下一步操作", "appform_nextsteps.aspx?t=o&id=" + Server.UrlEncode( theids ) );
+            Helper.Result( this, "请选择下一步操作", "appform_nextsteps.aspx?t=o&id=" + Server.UrlEncode( theids ) );
         }
         else
         {
-            Helper.Result( (Page)this, "请选择下一步操作", "appform_nextsteps.aspx?id=" + Server.UrlEncode( theids ) );
+            Helper.Result( this, "请选择下一步操作", "appform_nextsteps.aspx?id=" + Server.UrlEncode( theids ) );
         }
     }
 

@@ -50,13 +50,13 @@ public partial class Default : System.Web.UI.Page
                 if (LngHelper.IsEn)
                 {
                     popupWin.Title = "Message";
-                    ((Control)popupWin).Visible = true;
+                    popupWin.Visible = true;
                     popupWin.Message = "Hi,you now have <a href=AuditingList.aspx><b style='color:red'>" + i.ToString() + "</b></a> form need yours approval。";
                 }
                 else
                 {
                     popupWin.Title = "事件提醒";
-                    ((Control)popupWin).Visible = true;
+                    popupWin.Visible = true;
                     popupWin.Message = "您好：当前有<a href=AuditingList.aspx><b style='color:red'>" + i.ToString() + "</b></a> 审批需要处理。";
                 }
 
@@ -64,7 +64,7 @@ public partial class Default : System.Web.UI.Page
             }
             else
             {
-                ((Control)popupWin).Visible = false;
+                popupWin.Visible = false;
 
             }
 

@@ -55,7 +55,7 @@ public partial class Dept_Leave : System.Web.UI.Page
             if (ct is LinkButton)
             {
                 LinkButton lb = (LinkButton)ct;
-                if (lb.CommandArgument.ToString() == month.ToString())
+                if (lb.CommandArgument == month.ToString())
                 {
                     lb.CssClass = "btn btn-flat btn-sm btn-success";
                 }
@@ -69,7 +69,7 @@ public partial class Dept_Leave : System.Web.UI.Page
     protected void lbm_click(object sender, EventArgs e)
     {
         LinkButton lb = (LinkButton)sender;
-        string m = lb.CommandArgument.ToString();
+        string m = lb.CommandArgument;
         ViewState["month"] = m;
         setCurrentMonth(int.Parse(m));
         Bind();

@@ -148,7 +148,7 @@ namespace Appform.Appform
                         cellkey = GetKey(thismon + 1);
                         string cellkey2 = GetKey(thismon + nextmons);
 
-                        ws.AddMergedRegion(CellRangeAddress.ValueOf("$" + cellkey.ToString() + "$3:$" + cellkey2.ToString() + "$3"));
+                        ws.AddMergedRegion(CellRangeAddress.ValueOf("$" + cellkey + "$3:$" + cellkey2 + "$3"));
 
                     }
                     else
@@ -179,7 +179,7 @@ namespace Appform.Appform
                             // The second month starts at AA when the first fills F..Z.
                             string aa = thismon < 21 ? ((char)(70 + thismon)).ToString() : GetKey(thismon + 1);
                             string bb = GetKey(thismon + nextmons);
-                            ws.AddMergedRegion(CellRangeAddress.ValueOf("$" + aa.ToString() + "$3:$" + bb.ToString() + "$3"));
+                            ws.AddMergedRegion(CellRangeAddress.ValueOf("$" + aa + "$3:$" + bb + "$3"));
                         }
 
                     }

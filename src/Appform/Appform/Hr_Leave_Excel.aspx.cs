@@ -160,7 +160,7 @@ namespace Appform.Appform
                     string str3 = GetKey(datediff1 + 1);
 
                     string str4 = GetKey(datediff1 + datediff2);
-                    sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + str3.ToString() + "$3:$" + str4.ToString() + "$3"));
+                    sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + str3 + "$3:$" + str4 + "$3"));
                 }
                 else
                 {
@@ -192,7 +192,7 @@ namespace Appform.Appform
                         string strkey2 = GetKey(datediff1 + datediff2);
 
                         // The second month starts at AA when the first fills N..Z.
-                        sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + (datediff1 < 13 ? monthDaysKey.ToString() : GetKey(datediff1 + 1)) + "$3:$" + strkey2.ToString() + "$3"));
+                        sheet.AddMergedRegion(CellRangeAddress.ValueOf("$" + (datediff1 < 13 ? monthDaysKey.ToString() : GetKey(datediff1 + 1)) + "$3:$" + strkey2 + "$3"));
 
                     }
                 }

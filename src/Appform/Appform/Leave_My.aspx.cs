@@ -74,7 +74,7 @@ namespace Appform.Appform
         {
             if (e.CommandName.ToLower() == "del")
             {
-                object pid = int.Parse(e.CommandArgument.ToString());
+                int pid = int.Parse(e.CommandArgument.ToString());
                 string auditstatus = DBHelper.Instance.ExeScalar(" select auditstatus from appform_leavelists where id=" + pid).ToString();
                 if (auditstatus == "1" || auditstatus == "-1")//审批完成
                 {

@@ -112,9 +112,9 @@ namespace Appform.Appform
         {
             if (e.CommandName.ToLower() == "del")
             {
-                object id = e.CommandArgument.ToString();
+                string id = e.CommandArgument.ToString();
                 int idvalue;
-                if (!int.TryParse(id.ToString(), out idvalue))
+                if (!int.TryParse(id, out idvalue))
                 {
                     return;
                 }
@@ -132,7 +132,7 @@ namespace Appform.Appform
                 string username = UserHelper.GetUserName;
 
                 DBHelper.Instance.ExeNonquery(" update appform_overtimelists set process=2 , auditstatus=-2  where id=" + id);
-                LogHelper.InsertLog(id.ToString(), username, username + "取消了ID为" + id + "的加班申请", "取消申请", AppType.overtime);
+                LogHelper.InsertLog(id, username, username + "取消了ID为" + id + "的加班申请", "取消申请", AppType.overtime);
                 Bind();
             }
         }

@@ -24,7 +24,7 @@ namespace Appform.Appform
                     //绑定部门
                     try
                     {               
-                     string department=((object) DBHelper.Instance.ExeScalar(@" select department from  users_users where uid="+UserHelper.GetUserId.ToString())).ToString() ;
+                     string department=DBHelper.Instance.ExeScalar(@" select department from  users_users where uid="+UserHelper.GetUserId.ToString()).ToString() ;
 
                     ddl_dept.Items.FindByText (department).Selected =true;
                     ddl_dept.Enabled  = false;

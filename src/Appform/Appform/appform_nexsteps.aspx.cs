@@ -161,7 +161,7 @@ namespace Appform.Appform
                
                 foreach(string appid in arrids)
                 {
-                    LogHelper.InsertLog(appid.ToString(), username, comment,toOperate, uid.ToString(),nextOperateUserId, appType);
+                    LogHelper.InsertLog(appid, username, comment,toOperate, uid.ToString(),nextOperateUserId, appType);
                 }
 
 
@@ -179,7 +179,7 @@ namespace Appform.Appform
                             if (isovertime)
                             {
                                 //写入日志，更新记录表
-                                LogHelper.InsertLog(appid.ToString(), "申请完成", "申请完成", AppType.overtime);
+                                LogHelper.InsertLog(appid, "申请完成", "申请完成", AppType.overtime);
                                 if (int.TryParse(appid, out id))
                                 {
                                     DBHelper.Instance.ExeNonquery(" update appform_overtimelists set auditstatus=1 where id=" + id);
@@ -188,7 +188,7 @@ namespace Appform.Appform
                             else//请假单
                             {
                                 //写入日志，更新记录表
-                                LogHelper.InsertLog(appid.ToString(), "申请完成", "申请完成", AppType.leave);
+                                LogHelper.InsertLog(appid, "申请完成", "申请完成", AppType.leave);
                                 if (int.TryParse(appid, out id))
                                 {
                                     DBHelper.Instance.ExeNonquery(" update appform_leavelists set auditstatus=1 where id=" + id);
