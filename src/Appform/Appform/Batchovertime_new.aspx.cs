@@ -49,8 +49,8 @@ namespace Appform.Appform
             {
                 string fileName = fudExcel.FileName;
 
-                string kzm = fileName.LastIndexOf('.') >= 0 ? fileName.Substring(fileName.LastIndexOf('.')) : "";//扩展名
-                if (kzm != ".xlsx")
+                string ext = fileName.LastIndexOf('.') >= 0 ? fileName.Substring(fileName.LastIndexOf('.')) : "";//扩展名
+                if (ext != ".xlsx")
                 {
                     Helper.Result(this, "上传文件扩展必须是(xlsx)文件！");
                 }
@@ -77,7 +77,7 @@ namespace Appform.Appform
                     DateTime begintime = DateTime.Today;
                     DateTime endtime = DateTime.Today;
                     string reason = "";//加班原因
-                    string strreason = "";
+                    string sql = "";
                     string username = "";//单据上的用户
 
                     string paytype = "";
@@ -100,16 +100,16 @@ namespace Appform.Appform
 
                         username = dr["姓名"].ToString();
 
-                        strreason = strreason + @"                         
+                        sql = sql + @"                         
                             begin
                           insert into appform_temp_overtime(username,staffcode,begintime,endtime,totalhour,reason,guid,overtimetype,paytype)
                           values('" + username.Replace("'", "''") + "', '" + staffcode.Replace("'", "''") + "' , '" + begintime.ToString() + "' , '" + endtime.ToString() + "' , '" + hours.ToString() + "' , '" + reason.Replace("'", "‘") + "' , '" + this.hf_guid.Value + "', '" + overtimetype.Replace("'", "''") + "','" + paytype.Replace("'", "''") + "') end ";
 
 
                     }
-                    if (strreason != "")
+                    if (sql != "")
                     {
-                        DBHelper.Instance.ExeNonquery(strreason);
+                        DBHelper.Instance.ExeNonquery(sql);
                         Bind();
                     }
 
@@ -123,7 +123,7 @@ namespace Appform.Appform
 
         public void Bind()
         {
-            string str = @"
+            string sql = @"
 select 
 users_users.uid as uid,
 users_users.username,
@@ -141,20 +141,20 @@ from appform_temp_overtime
 inner join  users_users
 on appform_temp_overtime.staffcode=users_users.StaffCode  
 where guid='" + hf_guid.Value.Replace("'", "''") + "'";
-            this.gv_overtimelist.DataSource = DBHelper.Instance.ExeDataSet(str);
+            this.gv_overtimelist.DataSource = DBHelper.Instance.ExeDataSet(sql);
             this.gv_overtimelist.DataBind();
         }
         public void Button1_Click(object sender, EventArgs e)
         {
-            string reason = "";
-            string username = "";
+            string sql = "";
+            string contents = "";
 
             string uid = int.Parse(this.hf_appuid.Value).ToString();
             string displayname = this.txt_uname.Text;
             string email = this.txt_email.Text;
             string staffcode = this.hf_appstaffcode.Value;
             string strlogmsg = "";
-            string _status = "0";
+            string toid = "0";
             string emailto = "";
             string emailnme = "";
             DateTime stime = DateTime.Today;
@@ -172,16 +172,16 @@ where guid='" + hf_guid.Value.Replace("'", "''") + "'";
             string auditid = "";
             auditid = this.rbl_audit.SelectedItem.Value;
             DataSet usds = DBHelper.Instance.ExeDataSet(" select * from users_users where uid=" + int.Parse(auditid).ToString());
-            _status = usds.Tables[0].Rows[0]["uid"].ToString();
+            toid = usds.Tables[0].Rows[0]["uid"].ToString();
             emailto = usds.Tables[0].Rows[0]["email"].ToString();
 
             emailnme = usds.Tables[0].Rows[0]["displayname"].ToString();
 
-            string emailbody = "";
+            string ids = "";
 
             foreach (GridViewRow item in gv_overtimelist.Rows)
             {
-                reason = "";
+                sql = "";
 
                 loginname = item.Cells[3].Text;
                 realname = item.Cells[2].Text;
@@ -203,7 +203,7 @@ where guid='" + hf_guid.Value.Replace("'", "''") + "'";
                 auditid = ((Label)item.FindControl("lbl_audit")).Text;
 
 
-                reason = reason + @"
+                sql = sql + @"
                 insert into appform_overtimelists
  (appuid, appemail, appusername,appstaffcode,
    fromdate,todate,totalhour,  
@@ -212,26 +212,26 @@ where guid='" + hf_guid.Value.Replace("'", "''") + "'";
  )
 values(" + uid + ",'" + email.Replace("'", "''") + "','" + displayname.Replace("'", "''") + "', '" + staffcode.Replace("'", "''") + "',";
 
-                reason = reason + "'" + stime.ToString() + "','" + etime.ToString() + "'," + totalhours.ToString() + ",";
-                reason = reason + "'" + usercode.Replace("'", "''") + "','" + loginname.Replace("'", "''") + "','" + realname.Replace("'", "''") + "','" + deptname.Replace("'", "''") + "', ";
-                reason = reason + "'" + paytype.Replace("'", "''") + "','" + overtimetype.Replace("'", "''") + "', '" + overtimereason.Replace("'", "''") + "',1) ; " +
+                sql = sql + "'" + stime.ToString() + "','" + etime.ToString() + "'," + totalhours.ToString() + ",";
+                sql = sql + "'" + usercode.Replace("'", "''") + "','" + loginname.Replace("'", "''") + "','" + realname.Replace("'", "''") + "','" + deptname.Replace("'", "''") + "', ";
+                sql = sql + "'" + paytype.Replace("'", "''") + "','" + overtimetype.Replace("'", "''") + "', '" + overtimereason.Replace("'", "''") + "',1) ; " +
                              " select SCOPE_IDENTITY()";
 
-                object idobj = DBHelper.Instance.ExeScalar(reason);
+                object idobj = DBHelper.Instance.ExeScalar(sql);
 
-                emailbody = emailbody + idobj?.ToString() + ";";
+                ids = ids + idobj?.ToString() + ";";
 
                 LogHelper.InsertLog(idobj.ToString(), displayname, displayname + "为" + realname + " 提交了一个新的加班申请ID为" + idobj?.ToString(), "", AppType.overtime);
 
                 strlogmsg = "提交审批";
-                username = displayname + "提交了申请，等待" + emailnme + "审批";
+                contents = displayname + "提交了申请，等待" + emailnme + "审批";
 
-                LogHelper.InsertLog(idobj.ToString(), displayname, username, strlogmsg, uid, _status, AppType.overtime);
+                LogHelper.InsertLog(idobj.ToString(), displayname, contents, strlogmsg, uid, toid, AppType.overtime);
             }
 
             if (Helper.IsSendmail)
             {
-                string title = "【OverTimeID:" + emailbody + "】批量加班审批通知，" + this.txt_uname.Text + "请求审批加班。";
+                string title = "【OverTimeID:" + ids + "】批量加班审批通知，" + this.txt_uname.Text + "请求审批加班。";
                 Helper.Sendmail(emailto, title, title + " 详情请到请假系统上查看 ");
             }
             Helper.Result(this, "操作成功", "overtime_my.aspx");
