@@ -84,11 +84,11 @@ namespace Appform.Appform
                 DataTable dt = ExcelHelper.ExcelToTable(excelPath + fullName);
 
                 string staffcode = "";
-                int leavetype = 0;
+                int hours = 0;
                 DateTime d1 = DateTime.Today;
                 DateTime d2 = DateTime.Today;
-                string strData = "";
-                string strData2 = "";
+                string reason = "";
+                string sql = "";
                 string username = "";
                 string leavetext = "";
 
@@ -100,23 +100,23 @@ namespace Appform.Appform
                     {
                         d1 = DateTime.Parse(dr["请假开始时间"].ToString());
                         d2 = DateTime.Parse(dr["请假结束时间"].ToString());
-                        leavetype = System.Convert.ToInt32(10d * double.Parse(dr["请假共计小时"].ToString()));
-                        strData = dr["请假原因"].ToString();
+                        hours = System.Convert.ToInt32(10d * double.Parse(dr["请假共计小时"].ToString()));
+                        reason = dr["请假原因"].ToString();
                         leavetext = dr["请假类别"].ToString();
                         username = dr["姓名"].ToString();
 
-                        strData2 += @"                         
+                        sql += @"                         
                         begin
                         insert into appform_temp_leave(username,staffcode,begintime,endtime,totalhour,reason,guid,leavetype)
-                        values('" + SqlText(username) + "', '" + SqlText(staffcode) + "' , '" + d1.ToString () + "' , '" + d2.ToString() + "' , '" + leavetype.ToString() + "' , '" + strData.Replace ("'","‘") + "' , '" + SqlText(hf_guid.Value) +  "', '" +  SqlText(leavetext)  + "') end ";
+                        values('" + SqlText(username) + "', '" + SqlText(staffcode) + "' , '" + d1.ToString () + "' , '" + d2.ToString() + "' , '" + hours.ToString() + "' , '" + reason.Replace ("'","‘") + "' , '" + SqlText(hf_guid.Value) +  "', '" +  SqlText(leavetext)  + "') end ";
 
                     }
 
                 }
 
-                if (strData2 != "")
+                if (sql != "")
                 {
-                    DBHelper.Instance.ExeNonquery(strData2);
+                    DBHelper.Instance.ExeNonquery(sql);
                     Bind();
                 }
 
@@ -161,7 +161,7 @@ where guid='" + SqlText(hf_guid.Value) + "'";
 
         public void Button1_Click(object sender, EventArgs e)
         {
-            string strData = "";
+            string sql = "";
 
             string appuid = hf_appuid.Value;
             string appusername = txt_uname.Text;
@@ -182,7 +182,7 @@ where guid='" + SqlText(hf_guid.Value) + "'";
             string reason = "";
             string apptext = "";
             string leavetext = "";
-            string overtimetype1 = "";
+            string title = "";
             string paytype1 = "";
 
             string audituid = rbl_audit.SelectedItem.Value;
@@ -255,7 +255,7 @@ where guid='" + SqlText(hf_guid.Value) + "'";
                     }
 
 
-                    strData = "";
+                    sql = "";
 
                     department = mdr.Cells[1].Text;
                     displayname = mdr.Cells[2].Text;
@@ -286,7 +286,7 @@ where guid='" + SqlText(hf_guid.Value) + "'";
                     if (isok == "1")
                     {
 
-                        strData += @"
+                        sql += @"
                 insert into appform_leavelists
  (
 appuid, appemail, appusername,appstaffcode,
@@ -300,22 +300,22 @@ app_pleaveleave, app_workingoffleave, app_travelleave ,process
  )
 values(" + int.Parse(appuid) + ",'" + SqlText(appemail) + "','" + SqlText(appusername) + "', '" + SqlText(appstaffcode) + "',";
 
-                        strData += "'" + d1.ToString() + "','" + d2.ToString() + "'," + totalhour.ToString() + ",";
-                        strData += "'" + SqlText(staffcode) + "','" + SqlText(username) + "','" + SqlText(displayname) + "','" + SqlText(department) + "', ";
-                        strData += "'" + _typeid.ToString() + "', '" + SqlText(reason) + "', ";
-                        strData += app_casualleave + "," + app_sickleave + "," + app_annulleave + "," + app_marriageleave + ",";
-                        strData += app_workinjuryleave + "," + app_funeralleave + "," + app_childbearingleave + "," + app_other + ",";
-                        strData += app_pleaveleave + "," + app_workingoffleave + "," + app_travelleave + ", 1 ); select SCOPE_IDENTITY(); ";
+                        sql += "'" + d1.ToString() + "','" + d2.ToString() + "'," + totalhour.ToString() + ",";
+                        sql += "'" + SqlText(staffcode) + "','" + SqlText(username) + "','" + SqlText(displayname) + "','" + SqlText(department) + "', ";
+                        sql += "'" + _typeid.ToString() + "', '" + SqlText(reason) + "', ";
+                        sql += app_casualleave + "," + app_sickleave + "," + app_annulleave + "," + app_marriageleave + ",";
+                        sql += app_workinjuryleave + "," + app_funeralleave + "," + app_childbearingleave + "," + app_other + ",";
+                        sql += app_pleaveleave + "," + app_workingoffleave + "," + app_travelleave + ", 1 ); select SCOPE_IDENTITY(); ";
 
                         object _newid;
 
-                        _newid = DBHelper.Instance.ExeScalar(strData);
+                        _newid = DBHelper.Instance.ExeScalar(sql);
                         _Ids += _newid + ";";
                         LogHelper.InsertLog(_newid.ToString(), appusername, appusername + "为" + displayname + " 提交了一个新的请假申请ID为" + _newid, "", AppType.leave);
-                        overtimetype1 = "提交审批";
+                        title = "提交审批";
 
-                        department = appusername + "提交了申请，等待" + auditname + "审批";
-                        LogHelper.InsertLog(_newid.ToString(), appusername, department, overtimetype1, appuid, uid, AppType.leave);
+                        string contents = appusername + "提交了申请，等待" + auditname + "审批";
+                        LogHelper.InsertLog(_newid.ToString(), appusername, contents, title, appuid, uid, AppType.leave);
 
 
 
