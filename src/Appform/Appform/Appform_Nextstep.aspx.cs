@@ -238,38 +238,38 @@ namespace Appform.Appform
             string displayname = ds_user.Tables[0].Rows[0]["displayname"].ToString();
 
 
-            string str = "";
-            string str2 = "";
+            string contents = "";
+            string title = "";
             if (isfoward)
             {
                 if (isen)
                 {
-                    str2 = "Forward Form";
-                    str = authusername + " foward the form to " + displayname + " to archive，message:" + txt_msg.Text;
+                    title = "Forward Form";
+                    contents = authusername + " foward the form to " + displayname + " to archive，message:" + txt_msg.Text;
                 }
                 else
                 {
-                    str2 = "转交归档";
-                    str = authusername + "转交了申请给" + displayname + "归档审批，留言：" + txt_msg.Text;
+                    title = "转交归档";
+                    contents = authusername + "转交了申请给" + displayname + "归档审批，留言：" + txt_msg.Text;
                 }
             }
             else
             {
                 if (isen)
                 {
-                    str2 = "Submit  Approval";
-                    str = authusername + " submit the form，waiting " + displayname + " approval，message:" + txt_msg.Text;
+                    title = "Submit  Approval";
+                    contents = authusername + " submit the form，waiting " + displayname + " approval，message:" + txt_msg.Text;
                 }
                 else
                 {
-                    str2 = "提交审批";
-                    str = authusername + "提交了申请，等待" + displayname + "审批，留言：" + txt_msg.Text;
+                    title = "提交审批";
+                    contents = authusername + "提交了申请，等待" + displayname + "审批，留言：" + txt_msg.Text;
                 }
             }
 
 
             //日志里记录一笔申请记录
-            LogHelper.InsertLog(appid.ToString(), authusername, str, str2, authuid.ToString(), nextuid, apptype);
+            LogHelper.InsertLog(appid.ToString(), authusername, contents, title, authuid.ToString(), nextuid, apptype);
 
             if (isfoward)
             {
@@ -369,8 +369,6 @@ namespace Appform.Appform
 
         public void GetSpecialWorkflow()
         {
-            string str = "";
-
             string role = AppRuleHelper.GetMyRole(int.Parse(_hf_uid.Value));
             _hf_myroles.Value = AppRuleHelper.GetMyRole(UserHelper.GetUserId);
 
@@ -409,7 +407,7 @@ namespace Appform.Appform
                 }
                 if (ds_wf.Tables[0].Rows.Count > 0)
                 {
-                    _hf_rule.Value = str = ds_wf.Tables[0].Rows[0]["workflow"].ToString();
+                    _hf_rule.Value = ds_wf.Tables[0].Rows[0]["workflow"].ToString();
                     _hf_description.Value = ds_wf.Tables[0].Rows[0]["description"].ToString();
                     _hf_isforce.Value = ds_wf.Tables[0].Rows[0]["isforce"].ToString();
                 }
