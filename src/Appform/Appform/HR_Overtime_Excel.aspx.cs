@@ -35,7 +35,7 @@ namespace Appform.Appform
             // The name is unique only to the second and is used for both the sheet and the file in
             // ../temp.
             string fname = DateTime.Now.ToString("'Overtime_'yyyyMMddHHmmss");
-            string strufu = "";
+            string staffcode = "";
             string file = "";
             string filterstr = "";
             DataTable dt3 = new DataTable();
@@ -256,8 +256,8 @@ namespace Appform.Appform
                 int rowIndex = 0;
                 DataView dv = new DataView();
                 CurDate = DateTime.Now;
-                string s1 = "";
-                string s2 = "";
+                string overtimetype = "";
+                string hours = "";
                 foreach (DataRow di in ds.Tables[0].Rows)
                 {
 
@@ -280,7 +280,7 @@ namespace Appform.Appform
                             {
                                 // The staff code is kept so each day cell below can be matched
                                 // against the detail rows.
-                                strufu = di[i].ToString();
+                                staffcode = di[i].ToString();
                             }
                         }
                         else
@@ -291,8 +291,8 @@ namespace Appform.Appform
                     }
                     for (int i = 0; i < totaldays; i++)
                     {
-                        s1 = "";
-                        s2 = "";
+                        overtimetype = "";
+                        hours = "";
 
                         filterstr = "";
                         CurDate = dt1.AddDays(i);//计算区间内每一天
@@ -303,31 +303,31 @@ namespace Appform.Appform
                         filterstr = "fromdate=#" + CurDate.ToString("yyyy-M-d") + "# ";
                         // Quotes in the staff code are doubled so the DataView filter expression
                         // stays valid.
-                        dv.RowFilter = " staffcode='" + strufu.Replace("'", "''") + "' and  " + filterstr;
+                        dv.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + filterstr;
 
                         if (dv.Count > 0)
                         {
                             // Only the first match is read. The grouping above gives one row per
                             // staff and date.
-                            s1 = dv[0]["overtimetype"].ToString();
-                            s2 = FormatDt(dv[0]["totalhour"]);
+                            overtimetype = dv[0]["overtimetype"].ToString();
+                            hours = FormatDt(dv[0]["totalhour"]);
                             // Any type other than regular or weekend, including unknown values,
                             // gets the holiday colour.
-                            if (s1.ToLower() == "平常加班")
+                            if (overtimetype.ToLower() == "平常加班")
                             {
                                 cellCol.CellStyle = styles["ot1"];
-                                cellCol.SetCellValue(s2);
+                                cellCol.SetCellValue(hours);
                             }
-                            else if (s1.ToLower() == "周末加班")
+                            else if (overtimetype.ToLower() == "周末加班")
                             {
                                 cellCol.CellStyle = styles["ot2"];
-                                cellCol.SetCellValue(s2);
+                                cellCol.SetCellValue(hours);
                             }
                             else
                             {
 
                                 cellCol.CellStyle = styles["ot3"];
-                                cellCol.SetCellValue(s2);
+                                cellCol.SetCellValue(hours);
                             }
 
                         }

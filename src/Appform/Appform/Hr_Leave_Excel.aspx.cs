@@ -44,7 +44,7 @@ namespace Appform.Appform
 
             string sql = "";
             string staffcode = "";
-            string filename = "";
+            string filter = "";
             DataTable dttype1 = new DataTable();
             DateTime dt1 = DateTime.Parse(txt_start.Text);
             DateTime dt2 = DateTime.Parse(txt_end.Text);
@@ -318,7 +318,7 @@ namespace Appform.Appform
                 {
                     strType = "";
                     strHour = "";
-                    filename = "";
+                    filter = "";
                     NowDate = dt1.AddDays(i);
 
                     cell = row.CreateCell(13 + i);
@@ -330,8 +330,8 @@ namespace Appform.Appform
                     dvType = new DataView(dttype1);
                     // Matches this staff member and this date. The detail query groups by staff
                     // and day, so only the first match is used.
-                    filename = "FromDate=#" + NowDate.ToString("yyyy-M-d") + "#" + " ";
-                    dvType.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + filename;
+                    filter = "FromDate=#" + NowDate.ToString("yyyy-M-d") + "#" + " ";
+                    dvType.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + filter;
 
                     if (dvType.Count > 0)
                     {
