@@ -105,9 +105,9 @@ public partial class Dept_Leave : System.Web.UI.Page
         string sdept = ddl_dept.SelectedItem.Value;
 
         string tfrom = dt.Year.ToString() + "-" + dt.Month.ToString()+"-1";
-        DateTime T = DateTime.Parse(tfrom);
-        T = T.AddMonths(1);
-        string tto =T.ToString("yyyy-MM-dd");
+        DateTime nextmonth = DateTime.Parse(tfrom);
+        nextmonth = nextmonth.AddMonths(1);
+        string tto =nextmonth.ToString("yyyy-MM-dd");
         string sql_subleave = " select 'leave' as apptype, staffcode, username, (totalhour/60.0) as totalhour from v_leavelists where not ( ToDate<'" + tfrom + "'  or  FromDate>'" + tto + "' )   ";
         string sql_leavelist = "select 'leave' as apptype, staffcode, username,fromdate,todate, (totalhour/60.0) as totalhour from v_leavelists where    not ( ToDate<'" + tfrom + "'  or  FromDate>'" + tto + "' )    ";
 

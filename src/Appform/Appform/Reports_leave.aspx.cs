@@ -144,19 +144,19 @@ namespace Appform.Appform
                         {
                             if (fistdayofmonth.AddDays(j-1).DayOfWeek.ToString() != "Saturday" && fistdayofmonth.AddDays(j-1).DayOfWeek.ToString() != "Sunday")
                             {
-                                string force = users.Rows[i - 1]["staffcode"].ToString();
-                                string w = "fromdate >= #" + fistdayofmonth.AddDays(j-1) + "# And fromdate < #" + fistdayofmonth.AddDays(j) + "#";
+                                string staffcode = users.Rows[i - 1]["staffcode"].ToString();
+                                string filter = "fromdate >= #" + fistdayofmonth.AddDays(j-1) + "# And fromdate < #" + fistdayofmonth.AddDays(j) + "#";
                                 DataView dv = new DataView(leave);
                               
-                                dv.RowFilter = " staffcode='" + force.Replace("'", "''") + "' and  " + w;
+                                dv.RowFilter = " staffcode='" + staffcode.Replace("'", "''") + "' and  " + filter;
                                
                                 if (dv.Count > 0)
                                 {
-                                    int man = 0;
+                                    int minutes = 0;
                                     string leavetype ="";
                                     foreach (DataRowView drv in dv)
                                     {
-                                        man += int.Parse(drv["totalhour"].ToString());
+                                        minutes += int.Parse(drv["totalhour"].ToString());
 
                                          if(drv["leavetype"].ToString() !="")
                                         {
@@ -167,7 +167,7 @@ namespace Appform.Appform
                                     HtmlTableCell td = new HtmlTableCell();
                                     td.Attributes.Add("class", "cell");
                                     td.Attributes.Add("style", " background-color:red ");
-                                    td.Controls.Add(new LiteralControl(leavetype + "(" + man / 60.0 + "h)"));
+                                    td.Controls.Add(new LiteralControl(leavetype + "(" + minutes / 60.0 + "h)"));
                                     hr.Cells.Add(td);
                                 }
                                 else
