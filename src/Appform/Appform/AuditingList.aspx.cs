@@ -76,8 +76,8 @@ public partial class AuditingList : System.Web.UI.Page
         }
         DBHelper.Instance.ExeNonquery( sql );
 
-        string[] ds = theids.Split( new char [] { ',' });
-        foreach (string s in ds)
+        string[] ids = theids.Split( new char [] { ',' });
+        foreach (string s in ids)
                 {
                     if (s != "")
                     {
@@ -144,8 +144,8 @@ public partial class AuditingList : System.Web.UI.Page
 
         }
         DBHelper.Instance.ExeNonquery( sql );
-        string[] ds = theids.Split( new char[] { ',' } );
-        foreach (string s in ds)
+        string[] ids = theids.Split( new char[] { ',' } );
+        foreach (string s in ids)
         {
             if (s != "")
             {
@@ -166,7 +166,7 @@ public partial class AuditingList : System.Web.UI.Page
         // if the user is hr operator. means the application is complet
         if (UserHelper.IsInAnyRoles( "hr operator" ))
         {
-            foreach (string id in ds)
+            foreach (string id in ids)
             {
                 if (isoverime)
                 {

@@ -63,11 +63,11 @@ namespace Appform.Appform
                 Button btn_view = e.Item.FindControl("btn_view") as Button;
                 Button btn_print = e.Item.FindControl("btn_print") as Button;
 
-                string pro = dr.Row["process"].ToString();
-                string au = dr["auditstatus"].ToString();
+                string process = dr.Row["process"].ToString();
+                string auditstatus = dr["auditstatus"].ToString();
                 float totalhour = float.Parse(dr["totalhour"].ToString());
-                lbl_process.Text = AppformStatus.GetProcess(pro);
-                lbl_auditstatus.Text = AppformStatus.GetAudit(au);
+                lbl_process.Text = AppformStatus.GetProcess(process);
+                lbl_auditstatus.Text = AppformStatus.GetAudit(auditstatus);
                 btn_view.OnClientClick = "window.open('Overtime_Detail.aspx?id=" + dr["id"].ToString() + "'); return false;";
                 btn_print.OnClientClick = "window.open('Overtime_Print.aspx?id=" + dr["id"].ToString() + "'); return false;";
                 if (isen)
@@ -80,7 +80,7 @@ namespace Appform.Appform
                 {
                     lbl_totalhour.Text = totalhour.ToString()+"小时";
                 }
-                if (pro == "2" || pro == "4")
+                if (process == "2" || process == "4")
                 {
                     btn_print.Visible = false;
                     btn_del.Enabled = false;
@@ -118,8 +118,8 @@ namespace Appform.Appform
                 {
                     return;
                 }
-                string aa = DBHelper.Instance.ExeScalar(" select auditstatus from appform_overtimelists where id=" + id).ToString();
-                if (aa == "1" || aa == "-1")
+                string auditstatus = DBHelper.Instance.ExeScalar(" select auditstatus from appform_overtimelists where id=" + id).ToString();
+                if (auditstatus == "1" || auditstatus == "-1")
                 {//表明已经被审批过或者已经完成申请流程，那么就需要操作人是审批系统的主管。
                     if (!UserHelper.IsInAnyRoles(AppformConst.Admin))
                     {

@@ -58,11 +58,11 @@ namespace Appform.Appform
                 {
                     lbl_id.Text = appid.ToString();
                     DataRow dr = ds.Tables[0].Rows[0];
-                    string exsit = ds.Tables[1].Rows[0][0].ToString();
+                    string staffcode = ds.Tables[1].Rows[0][0].ToString();
 
                     if (!UserHelper.IsInAnyRoles(AppformConst.PowerUser))
                     {
-                        if (dr["staffcode"].ToString() != exsit && dr["appstaffcode"].ToString() != exsit)
+                        if (dr["staffcode"].ToString() != staffcode && dr["appstaffcode"].ToString() != staffcode)
                         {
                             Helper.Result(this, "无权查看其他用户的请假单", "default.aspx");
                             return;
