@@ -68,13 +68,13 @@ namespace Appform.Appform
         protected void btnAdd_Click(object sender, EventArgs e)
         {
 
-            string str =txt_workflow.Text ;
+            string orderrole =txt_workflow.Text ;
 
             // The order role is the part before the first '-'; "a-b-c" gives "a", while the full
             // text is still stored as workflow.
-            if (str.Contains("-"))
+            if (orderrole.Contains("-"))
             {
-               str= str.Split('-')[0];
+               orderrole= orderrole.Split('-')[0];
             }
 
           
@@ -85,7 +85,7 @@ namespace Appform.Appform
 
 
             string strsql=" insert into appform_workflow(low,high,workflow,description,orderrole, types, isforce) values ('" 
-                +SqlText(txt_low.Text) + "','" + SqlText(txt_high.Text) + "','" + SqlText(txt_workflow.Text) + "','"+SqlText(txt_description.Text) +"','" +SqlText(str) +"', '"
+                +SqlText(txt_low.Text) + "','" + SqlText(txt_high.Text) + "','" + SqlText(txt_workflow.Text) + "','"+SqlText(txt_description.Text) +"','" +SqlText(orderrole) +"', '"
                 +SqlText(rbl_types.SelectedItem.Value)+"',"
                 +(cb_isforce.Checked ? "1": "0") +")";
 
@@ -129,12 +129,12 @@ namespace Appform.Appform
 
 
             // Cell 7 is assumed to hold the bound TextBox of the workflow column in edit mode.
-            string str =((TextBox) row.Cells[7].Controls[0]).Text;
+            string orderrole =((TextBox) row.Cells[7].Controls[0]).Text;
 
 
-            if (str.Contains("-"))
+            if (orderrole.Contains("-"))
             {
-                str = str.Split('-')[0];
+                orderrole = orderrole.Split('-')[0];
             }
 
         
@@ -151,7 +151,7 @@ namespace Appform.Appform
             }
 
             // The same "before the first '-'" rule as when adding keeps orderrole consistent.
-            SqlDataSource1.UpdateParameters["orderrole"].DefaultValue = str;
+            SqlDataSource1.UpdateParameters["orderrole"].DefaultValue = orderrole;
 
 
         }
