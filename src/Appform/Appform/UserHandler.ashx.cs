@@ -24,14 +24,14 @@ namespace Appform.Appform
         {
             string StaffCode = context.Request["StaffCode"];
 
-            float n1 = AppformBLLHelper.GetWorkingDayOff(StaffCode);
+            float workingDayOff = AppformBLLHelper.GetWorkingDayOff(StaffCode);
 
-            var r = new { WorkingDayOff = n1 };
+            var r = new { WorkingDayOff = workingDayOff };
 
             System.Web.Script.Serialization.JavaScriptSerializer serial = new System.Web.Script.Serialization.JavaScriptSerializer();
             serial.Serialize(r);
 
-            context.Response.Write(n1);
+            context.Response.Write(workingDayOff);
             context.Response.End();
         }
 
@@ -49,14 +49,14 @@ namespace Appform.Appform
 
             string result = AppformHelper.GetAnnualHour(Year, LoginName, StaffCode);
 
-            string m1 = result.Split('$')[0];
+            string remainAnnualLeave = result.Split('$')[0];
 
-            var r = new { RemainAnnualLeave = m1 };
+            var r = new { RemainAnnualLeave = remainAnnualLeave };
 
             System.Web.Script.Serialization.JavaScriptSerializer serial = new System.Web.Script.Serialization.JavaScriptSerializer();
             serial.Serialize(r);
 
-            context.Response.Write(m1);
+            context.Response.Write(remainAnnualLeave);
             context.Response.End();
         }
 

@@ -88,88 +88,88 @@ namespace Appform.Appform
         public void GetAnnualLeave(DataTable dt1, DataTable dt2)
         {
             float totalyear = 0;
-            float us = 0;
-            string ssss = "";
+            float used = 0;
+            string value = "";
 
             if (dt1.Rows.Count > 0)
             {
-                ssss = dt1.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt1.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    totalyear = float.Parse(ssss);
+                    totalyear = float.Parse(value);
                 }
             }
 
             if (dt2.Rows.Count > 0)
             {
-                ssss = dt2.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt2.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    us = float.Parse(ssss);
+                    used = float.Parse(value);
                 }
             }
 
             lbl_total.Text = AppformHelper.FormatFloat(totalyear);
-            lbl_used.Text = AppformHelper.FormatFloat(us);
-            lbl_remain.Text = AppformHelper.FormatFloat(totalyear - us);
+            lbl_used.Text = AppformHelper.FormatFloat(used);
+            lbl_remain.Text = AppformHelper.FormatFloat(totalyear - used);
         }
 
 
         public void GetAnnualLeave2(DataTable dt3, DataTable dt4)
         {
             float totalyear = 0;
-            float us = 0;
-            string ssss = "";
+            float used = 0;
+            string value = "";
 
             if (dt3.Rows.Count > 0)
             {
-                ssss = dt3.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt3.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    totalyear = float.Parse(ssss);
+                    totalyear = float.Parse(value);
                 }
             }
 
             if (dt4.Rows.Count > 0)
             {
-                ssss = dt4.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt4.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    us = float.Parse(ssss);
+                    used = float.Parse(value);
                 }
             }
 
             lbl_total2.Text = AppformHelper.FormatFloat(totalyear);
-            lbl_used2.Text = AppformHelper.FormatFloat(us);
-            lbl_remain2.Text = AppformHelper.FormatFloat(totalyear - us);
+            lbl_used2.Text = AppformHelper.FormatFloat(used);
+            lbl_remain2.Text = AppformHelper.FormatFloat(totalyear - used);
         }
 
         public void GetAnnualLeave3(DataTable dt3, DataTable dt4)
         {
             float totalyear = 0;
-            float us = 0;
-            string ssss = "";
+            float used = 0;
+            string value = "";
 
             if (dt3.Rows.Count > 0)
             {
-                ssss = dt3.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt3.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    totalyear = float.Parse(ssss);
+                    totalyear = float.Parse(value);
                 }
             }
 
             if (dt4.Rows.Count > 0)
             {
-                ssss = dt4.Rows[0][0].ToString();
-                if (ssss != "")
+                value = dt4.Rows[0][0].ToString();
+                if (value != "")
                 {
-                    us = float.Parse(ssss);
+                    used = float.Parse(value);
                 }
             }
             lbl_total_3.Text = AppformHelper.FormatFloat(totalyear);
-            lbl_used_3.Text = AppformHelper.FormatFloat(us);
-            lbl_remain_3.Text = AppformHelper.FormatFloat(totalyear - us);
+            lbl_used_3.Text = AppformHelper.FormatFloat(used);
+            lbl_remain_3.Text = AppformHelper.FormatFloat(totalyear - used);
         }
 
         public void GetTotal(DataTable dt5, DataTable dt6)
