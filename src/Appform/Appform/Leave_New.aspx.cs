@@ -196,16 +196,16 @@ namespace Appform.Appform
                 Helper.ResultAjax(this.Page, "时间格式不正确");
                 return 0;
             }
-            object val=AppformHelper.AddNewLeave(dafrom, dato, totalminutes, department, loginname, displayname, email, staffcode, maternitycheck, compassionateleave, annual, marriage_sz, maternity, maternity_sz, maternity_52, paternity, marriage, emergency, others, attachments, type, status, reason, applicantUID, applicantName, applicantMail, applicantstaffcode, currentuser, type_cn, type_en);
+            object newid=AppformHelper.AddNewLeave(dafrom, dato, totalminutes, department, loginname, displayname, email, staffcode, maternitycheck, compassionateleave, annual, marriage_sz, maternity, maternity_sz, maternity_52, paternity, marriage, emergency, others, attachments, type, status, reason, applicantUID, applicantName, applicantMail, applicantstaffcode, currentuser, type_cn, type_en);
 
             if (applicantName == txt_loginname.Text)
             {
-                LogHelper.InsertLog(val.ToString(), applicantDisplay, displayname + " 提交了一个新的请假申请ID为" + val,"", AppType.leave);
+                LogHelper.InsertLog(newid.ToString(), applicantDisplay, displayname + " 提交了一个新的请假申请ID为" + newid,"", AppType.leave);
             }
             else
-                LogHelper.InsertLog(val.ToString(), applicantDisplay, applicantDisplay + "为" + displayname + " 提交了一个新的请假申请ID为" + val,"", AppType.leave);
+                LogHelper.InsertLog(newid.ToString(), applicantDisplay, applicantDisplay + "为" + displayname + " 提交了一个新的请假申请ID为" + newid,"", AppType.leave);
 
-            return int.Parse(val.ToString());
+            return int.Parse(newid.ToString());
         }
     }
 }

@@ -187,31 +187,31 @@ namespace Appform.Appform
                 }                
                 return 0;
             }
-            object obj = AppformHelper.AddNewOvertime(dept, username,displayname, email,staffcode, fromdate, todate, totalhour,
+            object newid = AppformHelper.AddNewOvertime(dept, username,displayname, email,staffcode, fromdate, todate, totalhour,
                 reason, laststatu, uid, appusername, appemail, appstaffcode, otype, paytype);
             if (appusername == txt_loginname.Text)
             {
                 if (isen)
                 {
-                    LogHelper.InsertLog(obj.ToString(), appusername, txt_displayname.Text + " submit a new overtime form ,ID is " + obj, "", AppType.overtime);
+                    LogHelper.InsertLog(newid.ToString(), appusername, txt_displayname.Text + " submit a new overtime form ,ID is " + newid, "", AppType.overtime);
                 }
                 else
                 {
-                    LogHelper.InsertLog(obj.ToString(), appusername, txt_displayname.Text + " 提交了一个新的加班申请ID为" + obj, "", AppType.overtime);
+                    LogHelper.InsertLog(newid.ToString(), appusername, txt_displayname.Text + " 提交了一个新的加班申请ID为" + newid, "", AppType.overtime);
                 }
             }
             else
             {
                 if (isen)
                 {
-                    LogHelper.InsertLog(obj.ToString(), appusername, appdisplayname + " on behalf of " + txt_displayname.Text + "  submit a new overtime form ,ID is " + obj, "", AppType.overtime);
+                    LogHelper.InsertLog(newid.ToString(), appusername, appdisplayname + " on behalf of " + txt_displayname.Text + "  submit a new overtime form ,ID is " + newid, "", AppType.overtime);
                 }
                 else
                 {
-                    LogHelper.InsertLog(obj.ToString(), appusername, appdisplayname + "为" + txt_displayname.Text + " 提交了一个新的加班申请ID为" + obj, "", AppType.overtime);
+                    LogHelper.InsertLog(newid.ToString(), appusername, appdisplayname + "为" + txt_displayname.Text + " 提交了一个新的加班申请ID为" + newid, "", AppType.overtime);
                 }
             }          
-            return int.Parse(obj.ToString());
+            return int.Parse(newid.ToString());
         }
     }
 }
