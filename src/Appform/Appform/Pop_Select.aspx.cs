@@ -38,19 +38,19 @@ namespace Appform.Appform
             this.BhMover1.LeftItems.Clear();
             
 
-            string strU="";
+            string selected="";
 
 
             foreach (System.Web.UI.WebControls.ListItem li in BhMover1.RightItems)
             {
-                strU = li.Value ;
+                selected = li.Value ;
 
 
 
             }
                
             string jsStr =
-            "<script language=javascript>window.opener.SetOpValue('" + HttpUtility.JavaScriptStringEncode(strU) +
+            "<script language=javascript>window.opener.SetOpValue('" + HttpUtility.JavaScriptStringEncode(selected) +
             "');window.close();</script>";
 
             this.Page.RegisterStartupScript("returnvalue", jsStr);
@@ -70,9 +70,9 @@ namespace Appform.Appform
         void SearchAD(string search)
         {
 
-            string url1 = "searcdetail_" + search;
+            string key = "searcdetail_" + search;
 
-            System.Data.DataSet ds = Session[url1] as System.Data.DataSet;
+            System.Data.DataSet ds = Session[key] as System.Data.DataSet;
 
             if (ds == null)
             {
@@ -89,7 +89,7 @@ namespace Appform.Appform
                 }
 
 
-                Session[url1] = ds;
+                Session[key] = ds;
             }
 
 
