@@ -43,8 +43,8 @@ namespace Appform.Appform
             string _1stday = "";
             string _nextday = "";
 
-            string j_sql = "";
-            string q_sql = "";
+            string leave_sql = "";
+            string overtime_sql = "";
 
             string dept = ddl_dept.SelectedItem.Value;
             string _year = ddl_year.SelectedItem.Value;
@@ -62,39 +62,39 @@ namespace Appform.Appform
 
                 if (dept == "")
                 {
-                    j_sql = j_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
-                    q_sql = q_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
+                    leave_sql = leave_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
+                    overtime_sql = overtime_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'   ; ";
                 }
 
                 else
                 {
-                    j_sql = j_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
-                    q_sql = q_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
+                    leave_sql = leave_sql + "  select sum(totalhour)/480.0 as value  from v_leavelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
+                    overtime_sql = overtime_sql + "  select sum(totalhour)/480.0 as value  from v_overtimelists  where FromDate>='" + _1stday + "' and FromDate <'" + _nextday + "'  and department='" + dept.Replace("'", "''") + "'  ; ";
                 }
             }
             html = html + "</tr>";
 
-            DataSet ds_j = DBHelper.Instance.ExeDataSet(j_sql);
-            DataSet ds_q = DBHelper.Instance.ExeDataSet(q_sql);
+            DataSet ds_leave = DBHelper.Instance.ExeDataSet(leave_sql);
+            DataSet ds_overtime = DBHelper.Instance.ExeDataSet(overtime_sql);
 
             for (int i = 1; i < 13; i++)
             {
-                var dtj = ds_j.Tables[i - 1];
-                var dtq = ds_q.Tables[i - 1];
+                var dt_leave = ds_leave.Tables[i - 1];
+                var dt_overtime = ds_overtime.Tables[i - 1];
 
-                var j = dtj.Rows[0][0];
-                var q = dtq.Rows[0][0];
-                if (j == null || j == DBNull.Value)
+                var leave = dt_leave.Rows[0][0];
+                var overtime = dt_overtime.Rows[0][0];
+                if (leave == null || leave == DBNull.Value)
                 {
-                    j = "0";
+                    leave = "0";
                 }
-                if (q == null || q == DBNull.Value)
+                if (overtime == null || overtime == DBNull.Value)
                 {
-                    q = "0";
+                    overtime = "0";
                 }
 
-                templatestr = templatestr.Replace("$" + i.ToString() + "$", j.ToString());
-                templatestr = templatestr.Replace("#" + i.ToString() + "#", q.ToString());
+                templatestr = templatestr.Replace("$" + i.ToString() + "$", leave.ToString());
+                templatestr = templatestr.Replace("#" + i.ToString() + "#", overtime.ToString());
             }
 
             lbl_month.Text = templatestr;
